@@ -1,0 +1,12 @@
+namespace IxveNor.Erp.Core.BaseEntities
+{
+	/// <summary>
+	/// None is the zero value and thus the default.
+	/// </summary>
+	public enum EntityDeletionState
+	{
+		None,
+		MarkAsDelete,
+		Deleted
+	}
+}

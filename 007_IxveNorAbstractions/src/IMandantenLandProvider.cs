@@ -1,0 +1,10 @@
+namespace IxveNor.Abstractions
+{
+    /// <summary>
+    /// Returns null when no company country is known.
+    /// </summary>
+    public interface IMandantenLandProvider
+    {
+        MandantenLand? GetMandantenLand();
+    }
+}

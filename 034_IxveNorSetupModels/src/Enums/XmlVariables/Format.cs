@@ -1,0 +1,11 @@
+namespace IxveNor.Setup.Models.Enums.XmlVariables
+{
+    /// <summary>
+    /// Formatting option for an XML variable value.
+    /// </summary>
+    public enum Format
+    {
+        None,
+        Verzeichnis
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxveNor.ServerDiscovery
+{
+    /// <summary>
+    /// Declares no members of its own.
+    /// </summary>
+    public class ServerDiscoveryFactory: IServerDiscoveryFactory
+    {
+    }
+}
