@@ -1,0 +1,7 @@
+namespace IxveNor.Wpf.Dialog
+{
+    public enum DialogIcons
+    {
+        Information,
+    }
+}

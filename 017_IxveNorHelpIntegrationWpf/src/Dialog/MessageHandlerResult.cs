@@ -1,0 +1,9 @@
+namespace IxveNor.Wpf.Dialog.MessageHandler
+{
+    public enum MessageHandlerResult
+    {
+        ButtonYes,
+        ButtonNo,
+        ButtonCancel,
+    }
+}
