@@ -59,6 +59,26 @@ namespace IxveNor.Erp.PerformanceLogging
             return false;
         }
 
+        void ILogger.SetMinimumLogLevel(IxveNor.Logging.LogLevel level)
+        {
+        }
+
+        void ILogger.SetCallerStackFrameCount(int count)
+        {
+        }
+
+        void ILogger.SetGlobalData(string key, object content)
+        {
+        }
+
+        void ILogger.SetThreadData(string key, object content)
+        {
+        }
+
+        void ILogger.SetTimestampOffset(TimeSpan offset)
+        {
+        }
+
         void Microsoft.Extensions.Logging.ILogger.Log<TState>(Microsoft.Extensions.Logging.LogLevel logLevel, EventId eventId, TState state, System.Exception exception, Func<TState, System.Exception, string> formatter)
         {
         }
