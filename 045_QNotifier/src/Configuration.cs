@@ -1,3 +1,5 @@
+using System.Resources;
+
 namespace QNotifier
 {
     public class Configuration : IniFile

@@ -1,0 +1,10 @@
+public class rstNameNotSetException : global::System.Exception
+{
+}
+
+namespace echnungslaufExtensions
+{
+    public class Lauf
+    {
+    }
+}

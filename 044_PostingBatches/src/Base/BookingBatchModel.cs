@@ -1,0 +1,8 @@
+public class ClientScope
+{
+}
+
+public class BookingBatchModel
+{
+    protected global::ClientScope ackingField;
+}

@@ -1,0 +1,6 @@
+namespace QNotifier
+{
+    public class IniFile
+    {
+    }
+}

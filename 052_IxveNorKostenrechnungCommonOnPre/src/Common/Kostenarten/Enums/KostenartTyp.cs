@@ -1,0 +1,6 @@
+namespace IxveNor.Kostenrechnung.Common.Kostenarten.Enums
+{
+    public enum KostenartTyp
+    {
+    }
+}

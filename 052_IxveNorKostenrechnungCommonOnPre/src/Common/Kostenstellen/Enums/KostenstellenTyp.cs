@@ -1,0 +1,6 @@
+namespace IxveNor.Kostenrechnung.Common.Kostenstellen.Enums
+{
+    public enum KostenstellenTyp
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace IxveNor.Kostenrechnung.Common.Kostentraeger.Enums
+{
+    public enum KostentraegerTyp
+    {
+    }
+}
