@@ -84,12 +84,12 @@ namespace IxveNor.Erp.Core.BaseEntities
 				// becomes null.
 				if (p.Type.IsEnum)
 				{
-					if (!EnumMapper.TryGetValueByEnumItem(value as Enum, ref value))
+					if (!EnumMapper.TryGetValueByEnumItem(value as Enum, out value))
 					{
 						value = null;
 					}
 
-					if (!EnumMapper.TryGetValueByEnumItem(oldValue as Enum, ref oldValue))
+					if (!EnumMapper.TryGetValueByEnumItem(oldValue as Enum, out oldValue))
 					{
 						oldValue = null;
 					}

@@ -1,0 +1,12 @@
+namespace IxveNor.Erp.Core.DataTypes
+{
+    /// <summary>
+    /// Used for binary, varbinary and image columns.
+    /// </summary>
+    public class BinaryType : IDataType
+    {
+        public BinaryType()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace IxveNor.Erp.Core.DataTypes
+{
+    /// <summary>
+    /// Used for bit columns.
+    /// </summary>
+    public class BooleanType : IDataType
+    {
+        public BooleanType()
+        {
+        }
+    }
+}

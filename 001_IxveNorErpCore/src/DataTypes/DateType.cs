@@ -1,0 +1,12 @@
+namespace IxveNor.Erp.Core.DataTypes
+{
+    /// <summary>
+    /// Used for date columns (without time).
+    /// </summary>
+    public class DateType : IDataType
+    {
+        public DateType()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace IxveNor.Erp.Core.DataTypes
+{
+    /// <summary>
+    /// Used for timestamp (rowversion) columns.
+    /// </summary>
+    public class TimeStampType : IDataType
+    {
+        public TimeStampType()
+        {
+        }
+    }
+}

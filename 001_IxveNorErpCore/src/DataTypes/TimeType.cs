@@ -1,0 +1,12 @@
+namespace IxveNor.Erp.Core.DataTypes
+{
+    /// <summary>
+    /// Used for time columns.
+    /// </summary>
+    public class TimeType : IDataType
+    {
+        public TimeType()
+        {
+        }
+    }
+}
