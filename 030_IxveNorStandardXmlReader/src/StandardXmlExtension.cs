@@ -57,7 +57,7 @@ namespace IxveNor.StandardXmlReader
 
         private static void ValidateDataType(string tableName, Feld feld)
         {
-            if (feld.Datentyp == StandardXmlDatenTyp.UNDEFINIERTERDATENTYP)
+            if (feld.Datentyp == StandardXmlDatenTyp.Unknown)
                 throw new ArgumentException("Datentyp",
                     $"Das Feld '{feld.Name}' in Tabelle '{tableName}' hat keinen gültigen Datentyp.");
         }
@@ -72,14 +72,14 @@ namespace IxveNor.StandardXmlReader
         private static void ValidateDatabases(string name, IEnumerable<StandardXmlDatenbank> dbList)
         {
             foreach (var dbEntry in dbList)
-                if (dbEntry == StandardXmlDatenbank.Undefiniert)
+                if (dbEntry == StandardXmlDatenbank.Unknown)
                     throw new ArgumentException("db", "In " + name + " existiert eine ungültige Datenbankbezeichnung.");
         }
 
         private static void ValidatePrograms(string name, IEnumerable<StandardXmlProgramm> programList)
         {
             foreach (var programEntry in programList)
-                if (programEntry == StandardXmlProgramm.Undefiniert)
+                if (programEntry == StandardXmlProgramm.Unknown)
                     throw new ArgumentException("program",
                         "In " + name + " existiert eine nicht erlaubte Programmbezeichnung.");
         }

@@ -10,7 +10,7 @@ namespace IxveNor.StandardXmlReader.Helper
     /// </summary>
     public static class Converter
     {
-        public static SqlDbType ConvertFeldDatenTypToSqlDbType(StandardXmlDatenTyp feldDatenTyp)
+        public static SqlDbType ConvertFeldDatenTypToSqlDbType(this StandardXmlDatenTyp feldDatenTyp)
         {
             switch (feldDatenTyp)
             {
@@ -75,7 +75,7 @@ namespace IxveNor.StandardXmlReader.Helper
         /// Returns null for Geography instead of throwing, so a null result means "no .NET type"
         /// rather than an error.
         /// </summary>
-        public static Type ConvertFeldDatenTypToType(StandardXmlDatenTyp feldDatenTyp)
+        public static Type ConvertFeldDatenTypToType(this StandardXmlDatenTyp feldDatenTyp)
         {
             switch (feldDatenTyp)
             {

@@ -30,7 +30,7 @@ namespace IxveNor.StandardXmlReader.Helper
                     // error.
                     throw new ArgumentNullException(nameof(standardXmlDatenbankTyp));
                 case StandardXmlDatenbank.Daten:
-                    dbTypen.Add(DatabaseType.Main);
+                    dbTypen.Add(DatabaseType.Daten);
                     return dbTypen;
                 case StandardXmlDatenbank.Mandant:
                     CollectMandantDatenbankTypen(dbTypen, programmNamen);
@@ -54,23 +54,23 @@ namespace IxveNor.StandardXmlReader.Helper
             // empty year set.
             if (programmNamen.Any(x => x == StandardXmlProgramm.Fakt || x == StandardXmlProgramm.Kasse || x == StandardXmlProgramm.Rewe))
             {
-                dbTypen.Add(DatabaseType.Data);
+                dbTypen.Add(DatabaseType.StandardMandant);
             }
             if (programmNamen.Any(x => x == StandardXmlProgramm.ArtikelMan))
             {
-                dbTypen.Add(DatabaseType.MainArticle);
+                dbTypen.Add(DatabaseType.ArtikelmanagerMandant);
             }
 
             if (programmNamen.Any(x => x == StandardXmlProgramm.LohnCh))
             {
-                dbTypen.Add(DatabaseType.MainHR);
+                dbTypen.Add(DatabaseType.LohnChMandant);
             }
 
             if (programmNamen.Any(x => x == StandardXmlProgramm.Alle_Db))
             {
-                dbTypen.Add(DatabaseType.Data);
-                dbTypen.Add(DatabaseType.MainArticle);
-                dbTypen.Add(DatabaseType.MainHR);
+                dbTypen.Add(DatabaseType.StandardMandant);
+                dbTypen.Add(DatabaseType.ArtikelmanagerMandant);
+                dbTypen.Add(DatabaseType.LohnChMandant);
             }
         }
 
@@ -82,18 +82,18 @@ namespace IxveNor.StandardXmlReader.Helper
         {
             if (programmNamen.Any(x => x == StandardXmlProgramm.Kasse || x == StandardXmlProgramm.Rewe))
             {
-                dbTypen.Add(DatabaseType.YearData);
+                dbTypen.Add(DatabaseType.StandardJahr);
             }
 
             if (programmNamen.Any(x => x == StandardXmlProgramm.LohnCh))
             {
-                dbTypen.Add(DatabaseType.YearHR);
+                dbTypen.Add(DatabaseType.LohnChJahr);
             }
 
             if (programmNamen.Any(x => x == StandardXmlProgramm.Alle_Db))
             {
-                dbTypen.Add(DatabaseType.YearData);
-                dbTypen.Add(DatabaseType.YearHR);
+                dbTypen.Add(DatabaseType.StandardJahr);
+                dbTypen.Add(DatabaseType.LohnChJahr);
             }
         }
     }

@@ -301,7 +301,7 @@ namespace IxveNor.StandardXmlReader.Helper
             {
                 ScriptName = skript.Name,
                 IsIntern = skript.IsIntern,
-                ScriptType = Enum.IsDefined(typeof(ModelScriptInformation.ScriptTypes), skript.SkriptTyp) ? (ModelScriptInformation.ScriptTypes)skript.SkriptTyp : ModelScriptInformation.ScriptTypes.HACK
+                ScriptType = Enum.IsDefined(typeof(ModelScriptInformation.ScriptTypes), skript.SkriptTyp) ? (ModelScriptInformation.ScriptTypes)skript.SkriptTyp : ModelScriptInformation.ScriptTypes.Undefiniert
             };
 
             scriptInformations.Add(scriptInformation);
@@ -389,7 +389,7 @@ namespace IxveNor.StandardXmlReader.Helper
         private static IEnumerable<BlobkeyMitInfo> GetTableKeysByProgrammKlasse(IEnumerable<BlobkeyMitInfo> blobkeys, params StandardXmlProgramm[] programmKlassen)
         {
             // Keys stored in the per-user database are never included.
-            return blobkeys.Where(x => x.Blobkey.Datenbank != StandardXmlDatenBank.PerBenutzerDb)
+            return blobkeys.Where(x => x.Blobkey.Datenbank != StandardXmlDatenbank.PerBenutzerDb)
                            .Where(x => x.Blobkey.ProgrammEnums.IsOneOf(programmKlassen));
         }
 
@@ -434,8 +434,8 @@ namespace IxveNor.StandardXmlReader.Helper
         private static TableInformationPrograms GetProgramme(IEnumerable<StandardXmlProgramm> programmnamen)
         {
             // Flags are combined, so a key listed for several programs carries all of them; an
-            // empty list gives None.
-            TableInformationPrograms programme = TableInformationPrograms.None;
+            // empty list gives no flag (0).
+            TableInformationPrograms programme = default(TableInformationPrograms);
             foreach (StandardXmlProgramm programmname in programmnamen)
             {
                 if (programmname == StandardXmlProgramm.Alle_Db)
@@ -445,32 +445,32 @@ namespace IxveNor.StandardXmlReader.Helper
 
                 if (programmname == StandardXmlProgramm.ArtikelMan)
                 {
-                    programme |= TableInformationPrograms.Artikelverwaltung;
+                    programme |= TableInformationPrograms.Artikelmanager;
                 }
 
                 if (programmname == StandardXmlProgramm.Fakt)
                 {
-                    programme |= TableInformationPrograms.Fakturierung;
+                    programme |= TableInformationPrograms.Fakt;
                 }
 
                 if (programmname == StandardXmlProgramm.Kasse)
                 {
-                    programme |= TableInformationPrograms.Pos;
+                    programme |= TableInformationPrograms.Kasse;
                 }
 
                 if (programmname == StandardXmlProgramm.LohnCh)
                 {
-                    programme |= TableInformationPrograms.Entgeltabrechnung;
+                    programme |= TableInformationPrograms.LohnCh;
                 }
 
                 if (programmname == StandardXmlProgramm.Rewe)
                 {
-                    programme |= TableInformationPrograms.Finance;
+                    programme |= TableInformationPrograms.Rewe;
                 }
 
                 if (programmname == StandardXmlProgramm.Standard)
                 {
-                    programme |= TableInformationPrograms.Warenwirtschaft;
+                    programme |= TableInformationPrograms.Standard;
                 }
             }
 

@@ -100,21 +100,9 @@ namespace IxveNor.StandardXmlReader.Models
         Mandant,
 
         [XmlEnum(Name = @"JAHR")]
-        Jahr
-    }
+        Jahr,
 
-    /// <summary>
-    /// No XmlEnum names here, so the member names themselves are used as values when serialised.
-    /// </summary>
-    public enum StandardXmlProgramm
-    {
-        Unknown,
-        Fakt,
-        Kasse,
-        Rewe,
-        ArtikelMan,
-        LohnCh,
-        Standard,
-        Alle_Db
+        [XmlEnum(Name = @"PERBENUTZERDB")]
+        PerBenutzerDb
     }
 }

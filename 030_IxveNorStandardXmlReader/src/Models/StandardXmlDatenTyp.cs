@@ -3,31 +3,6 @@ using System.Collections.Generic;
 
 namespace IxveNor.StandardXmlReader.Models
 {
-    /// <summary>
-    /// The numbers are part of the stored format, so existing members must keep their values.
-    /// </summary>
-    public enum StandardXmlDatenTyp
-    {
-        Unknown = 0,
-        SmallInt = 1,
-        Integer = 2,
-        Boolean = 3,
-        Date = 4,
-        Time = 5,
-        String = 6,
-        Money = 7,
-        Amount = 8,
-        Float = 9,
-        Memo = 10,
-        Blob = 11,
-        Image = 12,
-        Memo2 = 13,
-        Decimal = 14,
-        DateTime = 15,
-        Bytes = 16,
-        UniqueIdentifier = 17,
-    }
-
     public static class StandardXmlDatenTypExtensions
     {
         /// <summary>
