@@ -6,6 +6,7 @@ namespace IxveNor.Setup.Share.Enum
     public enum AktuellerStatus
     {
         NichtInstalliert,
-        Installiert
+        Installiert,
+        Deinstalliert
     }
 }

@@ -6,6 +6,7 @@ namespace IxveNor.Setup.Share.Enum
     public enum TempFolderChangeResult
     {
         Erfolgreich,
+        Ok = Erfolgreich,
         SpeicherplatzNichtAusreichend,
         DateiSchreibenNichtMoeglich,
         DateiLesenNichtMoeglich,

@@ -136,7 +136,7 @@ namespace IxveNor.Setup.Share.Helper
                 try
                 {
                     logging("Versuche Ordner zu erzeugen");
-                    fileMethods.DirectoryCreate(path: ordner, tempFolder: false);
+                    fileMethods.DirectoryCreate(pfad: ordner, isFilePath: false);
                 }
                 catch (Exception ex)
                 {

@@ -10,7 +10,7 @@ namespace IxveNor.Setup.Share.Helper
         /// Matching is case-sensitive and only takes the short names; any other value, including
         /// null, maps to LocalMachine.
         /// </summary>
-        public static RegistryHive RootStringToHive(string root)
+        public static RegistryHive RootStringToHive(this string root)
         {
             var hive = RegistryHive.LocalMachine;
             switch (root)

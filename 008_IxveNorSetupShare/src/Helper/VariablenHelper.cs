@@ -59,7 +59,7 @@ public static class VariablenHelper
     /// <param name="alleVariablen">Liste aller Variablen. Kann null sein.</param>
     /// <param name="neuBerechnenErzwingen">Gibt an, ob eine neu Berechnung erzwungen werden muss.</param>
     /// <returns>Der ermittelte Wert für die Variable.</returns>
-    public static T? ErmittleVariablenWert<T>(List<XmlVariable> variablen, List<XmlVariable> alleVariablen, ISetupExternalMethods externalMethods, bool neuBerechnenErzwingen = false)
+    public static T? ErmittleVariablenWert<T>(this List<XmlVariable> variablen, List<XmlVariable> alleVariablen, ISetupExternalMethods externalMethods, bool neuBerechnenErzwingen = false)
     {
         // Entries are tried in order. An entry whose condition fails, or whose registry lookup
         // misses while it is not the last entry, falls through to the next one, so the list works
@@ -281,7 +281,7 @@ public static class VariablenHelper
         return value;
     }
 
-    public static string? RemoveFilePrefixAndGetDirectory(string wert)
+    public static string? RemoveFilePrefixAndGetDirectory(this string wert)
     {
         var val = wert;
         if (wert?.StartsWith("file:///", StringComparison.InvariantCultureIgnoreCase) == true)

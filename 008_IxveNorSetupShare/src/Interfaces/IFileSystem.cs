@@ -92,7 +92,7 @@ namespace IxveNor.Setup.Share.Interfaces
 
         ComparablePath CombinePathWithCurrentDirectory(ComparablePath pfad);
 
-        ComparablePath[] DirectoryGetFiles(ComparablePath pfad, string pattern = "*.*", SearchOption option = SearchOption.TopDirectoryOnly, bool log = true);
+        ComparablePath[] DirectoryGetFiles(ComparablePath pfad, string pattern = "*.*", SearchOption option = SearchOption.TopDirectoryOnly, bool logExceptions = true);
 
         /// <summary>
         /// entpackenNichtMoeglichAction receives the TempFolderChangeResult that explains why
@@ -136,14 +136,14 @@ namespace IxveNor.Setup.Share.Interfaces
         /// benoetigterSpeicherplatz is the space needed in bytes. Any result other than Erfolgreich
         /// means the path was not set.
         /// </summary>
-        TempFolderChangeResult LegeNeuenTemppfadFest(Func<ComparablePath> neuerPfadFunc, Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz);
+        TempFolderChangeResult LegeNeuenTemppfadFest(Func<ComparablePath> neuerPfadFunc, Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz = 0);
 
-        TempFolderChangeResult TesteTemppfadMitResult(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz);
+        TempFolderChangeResult TesteTemppfadMitResult(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz = 0);
 
         /// <summary>
         /// The bool form of TesteTemppfadMitResult, without the reason for a failure.
         /// </summary>
-        bool TesteTemppfad(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz);
+        bool TesteTemppfad(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz = 0);
 
         bool Create(ComparablePath pfad, Action<string, Exception> logging);
 

@@ -15,7 +15,11 @@ namespace IxveNor.Setup.Share.Interfaces
         /// </summary>
         PipeModel Read(NamedPipeServerStream server, IExternalMethods methoden, bool testMode);
 
-        void Write(object objekt, IExternalMethods methoden, bool testMode);
+        /// <summary>
+        /// With throwExceptionOnTimeout false, the write gives up when the other side does not
+        /// connect in time instead of waiting for it.
+        /// </summary>
+        void Write(object objekt, IExternalMethods methoden, bool testMode = false, bool throwExceptionOnTimeout = true);
 
         /// <summary>
         /// The name overload tags the payload so the receiver can tell message kinds apart.

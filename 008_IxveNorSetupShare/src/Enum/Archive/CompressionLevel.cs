@@ -47,5 +47,6 @@ namespace IxveNor.Setup.Share.Enum.Archive
         None = 0,
         LZMA = 1,
         LZMA2 = 2,
+        Copy = 3,
     }
 }

@@ -41,7 +41,7 @@ namespace IxveNor.Setup.Share.Interfaces.Archive
         /// filesInDb is the file list already read from LiteDB. Passing it in avoids a second
         /// enumeration over the database while the first is still open.
         /// </summary>
-        bool ExtractFile(List<LiteDB.LiteFileInfo> filesInDb, IExtractFile model, ILogging logging);
+        bool ExtractFile(List<LiteDB.LiteFileInfo<string>> filesInDb, IExtractFile model, ILogging logging);
 
         bool DeletePackageDatabase(IExtractPackageDatabase extractModel, ILogging logging);
 

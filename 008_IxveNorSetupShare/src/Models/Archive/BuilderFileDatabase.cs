@@ -12,7 +12,7 @@ using IxveNor.Setup.Share.Interfaces;
 using IxveNor.Setup.Share.Interfaces.Archive;
 using IxveNor.Setup.Share.Interfaces.Builder;
 using IxveNor.Setup.Share.Models.Packages;
-using IxveNor.Setup.Share.Models.Packages.Dateisammlung;
+using static IxveNor.Setup.Share.Models.Packages.Dateisammlung;
 using IxveNor.Setup.Share.Models.Setup;
 
 namespace IxveNor.Setup.Share.Models.Archive
@@ -58,7 +58,7 @@ namespace IxveNor.Setup.Share.Models.Archive
         public void AddFilesToProductTable(ArchiveInfo info, List<Datei> dateien,
                                            Dictionary<string, List<ProductFile>> erzeugtePackages,
                                            FileMergeMode mode = FileMergeMode.All) {
-            Logger.Konsole();
+            Logger.Konsole(string.Empty);
             Logger.Konsole($"Sammle Dateien für {info.ProduktTyp}. Elementanzahl: {dateien.Count}");
             foreach (Datei d in dateien) {
                 Logger.Konsole($"-> {d.QuellPfad}");
@@ -408,7 +408,7 @@ namespace IxveNor.Setup.Share.Models.Archive
                 // The original is deleted first, then the compressed temp file is copied over its
                 // path. From then on the package file holds compressed data.
                 FileSystem.Delete(packageDatabase);
-                FileSystem.Copy(komprArchiv, packageDatabase);
+                FileSystem.Copy(komprArchiv, packageDatabase, true);
 
                 CompressFileStats.CompressionTimer.Stop();
                 Logger.Log($"Zeit für Komprimierung: {CompressFileStats.CompressionTimer.Elapsed.TotalSeconds} s", LogLevel.Error);
@@ -554,7 +554,7 @@ namespace IxveNor.Setup.Share.Models.Archive
                     // The uninstaller must already have been put into the builder database by
                     // AddUninstallerToDatabase. If it is missing, the build is cancelled with
                     // DateiNichtGefunden.
-                    LiteFileInfo fileInfo = db.FileStorage.FindById("Uninstaller");
+                    LiteFileInfo<string> fileInfo = db.FileStorage.FindById("Uninstaller");
 
                     if (fileInfo != null) {
                         setupDb.FileStorage.Upload("Uninstaller", fileInfo.Filename, fileInfo.OpenRead());
@@ -591,7 +591,7 @@ namespace IxveNor.Setup.Share.Models.Archive
                 // Removes both the stored file and its payload record, so no orphan entry stays
                 // behind.
                 database.FileStorage.Delete(payload.FileIdentifier);
-                database.GetCollection<FilePayload>().Delete((filePayload) => filePayload.PayloadIdentifier == payload.PayloadIdentifier);
+                database.GetCollection<FilePayload>().DeleteMany((filePayload) => filePayload.PayloadIdentifier == payload.PayloadIdentifier);
             }
         }
 

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using IxveNor.DotNetInformation;
-using IxveNor.DotNetInformation.Model;
 using IxveNor.Setup.Share.Interfaces.Archive;
 using IxveNor.Setup.Share.Models.Setup;
 

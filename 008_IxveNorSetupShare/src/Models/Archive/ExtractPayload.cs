@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using IxveNor.Setup.Share.Exceptions;
 using IxveNor.Setup.Share.Interfaces.Archive;
 using IxveNor.Setup.Share.Models.Setup;
 

@@ -14,7 +14,7 @@ namespace IxveNor.Setup.Share.Models.Archive
         /// <summary>
         /// A null entry leaves Id null and Length zero.
         /// </summary>
-        public LiteDatabaseFileInfo(LiteFileInfo info)
+        public LiteDatabaseFileInfo(LiteFileInfo<string> info)
         {
             if (info == null)
             {

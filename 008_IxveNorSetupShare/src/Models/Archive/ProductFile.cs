@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
 using IxveNor.Setup.Share.Enum.Builder;
-using IxveNor.Setup.Share.Enum.Setup;
-using IxveNor.Setup.Share.Exceptions;
 using IxveNor.Setup.Share.Helper;
 using IxveNor.Setup.Share.Interfaces.Archive;
 using IxveNor.Setup.Share.Models.Setup;

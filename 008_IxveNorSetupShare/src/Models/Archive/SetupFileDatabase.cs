@@ -394,7 +394,7 @@ namespace IxveNor.Setup.Share.Models.Archive
             }
         }
 
-        private List<Package> FindPackagesOrEmpty(LiteCollection<InstallationsPackages> collection, string identifier, ILogging logging)
+        private List<Package> FindPackagesOrEmpty(ILiteCollection<InstallationsPackages> collection, string identifier, ILogging logging)
         {
             try
             {
@@ -409,7 +409,7 @@ namespace IxveNor.Setup.Share.Models.Archive
             return new List<Package>();
         }
 
-        private List<PackageEinstellungen> FindPackageEinstellungenOrEmpty(LiteCollection<InstallationsPackagesEinstellungen> collection, string identifier, ILogging logging)
+        private List<PackageEinstellungen> FindPackageEinstellungenOrEmpty(ILiteCollection<InstallationsPackagesEinstellungen> collection, string identifier, ILogging logging)
         {
             try
             {
@@ -582,7 +582,7 @@ namespace IxveNor.Setup.Share.Models.Archive
             return false;
         }
 
-        public bool ExtractFile(List<LiteFileInfo> filesInDb, IExtractFile model, ILogging logging)
+        public bool ExtractFile(List<LiteFileInfo<string>> filesInDb, IExtractFile model, ILogging logging)
         {
             var fileInDb = filesInDb.FirstOrDefault(x => x.Id == model.FileIdentifier);
 

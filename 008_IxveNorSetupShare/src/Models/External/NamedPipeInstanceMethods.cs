@@ -15,6 +15,8 @@ namespace IxveNor.Setup.Share.Models.External
 
         private string ClientPipeName { get; set; }
 
+        private const int ConnectTimeout = 5000;
+
         /// <summary>
         /// Leaves PipeServer and the client name unset; Write fails here unless a client pipe name
         /// is set some other way.
@@ -46,7 +48,7 @@ namespace IxveNor.Setup.Share.Models.External
             return serializedPipeModel;
         }
 
-        public void Write(object objekt, IExternalMethods methoden, bool testMode)
+        public void Write(object objekt, IExternalMethods methoden, bool testMode = false, bool throwExceptionOnTimeout = true)
         {
             if (testMode) { methoden.Logging.Log("Beginne Schreiben eines Objektes in die Pipe.."); }
             try
@@ -56,8 +58,9 @@ namespace IxveNor.Setup.Share.Models.External
                 using (var pipeClient = NewPipeClient())
                 using (var streamWriter = new StreamWriter(pipeClient))
                 {
-                    // Connect with no timeout waits until the server side has created the pipe.
-                    pipeClient.Connect();
+                    // Connect with no timeout waits until the server side has created the pipe;
+                    // without throwExceptionOnTimeout it gives up after ConnectTimeout.
+                    if (throwExceptionOnTimeout) { pipeClient.Connect(); } else { pipeClient.Connect(ConnectTimeout); }
                     methoden.Logging.Log("Erstelle Pipe Model");
                     PipeModel model = new PipeModel(objekt);
                     methoden.Logging.Log("Serialisiere Model");

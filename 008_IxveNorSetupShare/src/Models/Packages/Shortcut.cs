@@ -1,4 +1,3 @@
-using IxveNor.Setup.Share.Models.Files;
 using System.Xml.Serialization;
 
 namespace IxveNor.Setup.Share.Models.Packages

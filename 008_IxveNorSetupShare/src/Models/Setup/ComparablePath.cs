@@ -132,9 +132,9 @@ namespace IxveNor.Setup.Share.Models.Setup
             if (StartsWith(path))
             {
                 // The prefix is matched case-insensitively, and the cut uses the other path's
-                // normalized length.
+                // normalized length. The separator left in front is cut too, '/' where it is one.
                 neuerString = neuerString.Substring(path?.NormalizedPath.Length ?? 0);
-                neuerString = neuerString.TrimStart('\\');
+                neuerString = neuerString.TrimStart('\\', Path.DirectorySeparatorChar);
                 return new ComparablePath(neuerString);
             }
 

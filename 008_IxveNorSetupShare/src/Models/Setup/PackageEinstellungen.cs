@@ -2,7 +2,7 @@ using IxveNor.Setup.Share.Enum.Builder;
 using IxveNor.Setup.Share.Interfaces.Packages;
 using IxveNor.Setup.Share.Models.Helper;
 using IxveNor.Setup.Share.Models.Packages;
-using IxveNor.Setup.Share.Models.Packages.Dateisammlung;
+using static IxveNor.Setup.Share.Models.Packages.Dateisammlung;
 using System;
 using System.Collections.Generic;
 using Instanzen = IxveNor.Setup.Share.Models.Packages.Instanzen;

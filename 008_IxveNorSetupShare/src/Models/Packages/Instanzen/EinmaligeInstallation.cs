@@ -1,6 +1,5 @@
 using IxveNor.Setup.Share.Enum;
 using IxveNor.Setup.Share.Interfaces;
-using IxveNor.Setup.Share.Models.Packages.Functions;
 using IxveNor.Setup.Share.Models.Setup;
 using System;
 using System.Collections.Generic;

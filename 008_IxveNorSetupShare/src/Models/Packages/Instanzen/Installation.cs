@@ -6,7 +6,6 @@ using System.Linq;
 using IxveNor.Setup.Share.Enum;
 using IxveNor.Setup.Share.Interfaces;
 using IxveNor.Setup.Share.Interfaces.Archive;
-using IxveNor.Setup.Share.Interfaces.Json;
 using IxveNor.Setup.Share.Models.Packages;
 using IxveNor.Setup.Share.Models.Setup;
 
