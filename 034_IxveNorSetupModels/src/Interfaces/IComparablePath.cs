@@ -7,6 +7,8 @@ namespace IxveNor.Setup.Models.Interfaces
     {
         bool IsDirectory { get; }
         string NormalizedPath { get; set; }
+        string Path { get; }
+        string PathWithoutExtension { get; }
 
         IComparablePath Combine(params IComparablePath[] pathPart);
 

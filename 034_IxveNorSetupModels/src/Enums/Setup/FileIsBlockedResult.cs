@@ -7,6 +7,7 @@ namespace IxveNor.Setup.Models.Enums.Setup
     {
         KillProcess,
         Retry,
-        CancelSetup
+        CancelSetup,
+        AddToSkipList
     }
 }

@@ -17,6 +17,16 @@ namespace IxveNor.Setup.Models.Enums.Setup
         /// Undefined comes last, so adding values before it keeps existing numbers only if appended
         /// after.
         /// </summary>
-        Undefined
+        Undefined,
+        // The names the file system manager returns, each the same outcome as the one above it
+        // is set to.
+        NoError = None,
+        PathNotAvailable = DirectoryCreateNotPossible,
+        FilePathDoesNotExist = FileCreateNotPossible,
+        WriteAccessDenied = FileWriteNotPossible,
+        ReadAccessDenied = FileReadNotPossible,
+        DeleteAccessDenied = FileDeleteNotPossible,
+        CreateOrDeleteAccessDenied = Undefined,
+        GetAvailableFreeSpaceFailed = SpaceCouldNotBeDetermined
     }
 }

@@ -9,6 +9,7 @@ namespace IxveNor.Setup.Models.Enums.Setup
         Overwritten,
         Error,
         NotFound,
-        Deleted
+        Deleted,
+        Failed = Error
     }
 }

@@ -30,6 +30,29 @@ namespace IxveNor.Setup.Models.Enums.Setup
         workplaceinstallation,
         languageidentifier,
         firstserverinstallation,
-        processid
+        processid,
+        // The setup's standard variables; the name of each is the variable name.
+        SetupStandardAppDataPath,
+        SetupStandardDataPath,
+        SetupStandardFirstInstallation,
+        SetupStandardFunktionslandAbkuerzung,
+        SetupStandardIconDesktop,
+        SetupStandardIconProgramm,
+        SetupStandardInstallationPath,
+        SetupStandardInstallationVersion,
+        SetupStandardIs64Bit,
+        SetupStandardIsServerInstallation,
+        SetupStandardIsWorkplaceInstallation,
+        SetupStandardLanguage,
+        SetupStandardLanguageIdentifier,
+        SetupStandardMultiUser,
+        SetupStandardProcessId,
+        SetupStandardProgramFilesPath,
+        SetupStandardSetupPath,
+        SetupStandardSilentInstallation,
+        SetupStandardSingleUser,
+        SetupStandardSqlInstanceName,
+        SetupStandardSqlPassword,
+        SetupStandardSqlUserName
     }
 }

@@ -6,6 +6,7 @@ namespace IxveNor.Setup.Models.Enums.XmlVariables
     public enum Format
     {
         None,
-        Verzeichnis
+        Verzeichnis,
+        DirectoryCleandedUp = Verzeichnis
     }
 }

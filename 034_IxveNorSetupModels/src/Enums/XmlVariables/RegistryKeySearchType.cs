@@ -6,6 +6,8 @@ namespace IxveNor.Setup.Models.Enums.XmlVariables
     public enum RegistryKeySearchType
     {
         Exists,
-        Value
+        Value,
+        KeyExists = Exists,
+        KeyValue = Value
     }
 }

@@ -5,6 +5,7 @@ namespace IxveNor.Setup.Models.Enums.XmlVariables
     /// </summary>
     public enum SetupCheckType
     {
-        ServerVersion
+        ServerVersion,
+        Server = ServerVersion
     }
 }

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using IxveNor.Setup.Models.Enums.SetupVariants;
 
 namespace IxveNor.Setup.Models.XML.Parsing.Builder
 {

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using IxveNor.Setup.Models.Enums.NamedSharedValues;
 using IxveNor.Setup.Models.XML.Parsing.Builder.MultiProduct;
 
 namespace IxveNor.Setup.Models.XML.Parsing.Builder

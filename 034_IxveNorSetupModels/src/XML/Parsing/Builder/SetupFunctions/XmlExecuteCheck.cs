@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using IxveNor.Setup.Models.Builder.SetupFunctions;
 using IxveNor.Setup.Models.Enums.XmlVariables;
 
 namespace IxveNor.Setup.Models.XML.Parsing.Builder.SetupFunctions

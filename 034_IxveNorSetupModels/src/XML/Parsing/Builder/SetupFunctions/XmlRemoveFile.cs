@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using IxveNor.Setup.Models.Builder.SetupFunctions;
 
 namespace IxveNor.Setup.Models.XML.Parsing.Builder.SetupFunctions
 {
