@@ -138,12 +138,12 @@ namespace IxveNor.Setup.Share.Interfaces
         /// </summary>
         TempFolderChangeResult LegeNeuenTemppfadFest(Func<ComparablePath> neuerPfadFunc, Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz = 0);
 
-        TempFolderChangeResult TesteTemppfadMitResult(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz = 0);
+        TempFolderChangeResult TesteTemppfadMitResult(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz);
 
         /// <summary>
         /// The bool form of TesteTemppfadMitResult, without the reason for a failure.
         /// </summary>
-        bool TesteTemppfad(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz = 0);
+        bool TesteTemppfad(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz);
 
         bool Create(ComparablePath pfad, Action<string, Exception> logging);
 

@@ -45,7 +45,7 @@ namespace IxveNor.Tests.SetupShare
             Assert.Equal(TempFolderChangeResult.SpeicherplatzNichtAusreichend,
                 dateisystem.LegeNeuenTemppfadFest(() => Pfad("anderer"), s => { }, Fehler, long.MaxValue));
             Assert.Equal(Pfad("neu"), dateisystem.TempPath());
-            Assert.True(dateisystem.TesteTemppfad(s => { }, Fehler));
+            Assert.True(dateisystem.TesteTemppfad(s => { }, Fehler, 0));
         }
 
         [Fact]

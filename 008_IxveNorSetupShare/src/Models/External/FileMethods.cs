@@ -409,12 +409,12 @@ namespace IxveNor.Setup.Share.Models.External
             return ergebnis;
         }
 
-        public TempFolderChangeResult TesteTemppfadMitResult(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz = 0)
+        public TempFolderChangeResult TesteTemppfadMitResult(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz)
         {
             return FileHelper.TesteOrder(this, TempPath(), logging, exceptionLogging, benoetigterSpeicherplatz);
         }
 
-        public bool TesteTemppfad(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz = 0)
+        public bool TesteTemppfad(Action<string> logging, Action<string, Exception> exceptionLogging, long benoetigterSpeicherplatz)
         {
             return TesteTemppfadMitResult(logging, exceptionLogging, benoetigterSpeicherplatz) == TempFolderChangeResult.Erfolgreich;
         }
