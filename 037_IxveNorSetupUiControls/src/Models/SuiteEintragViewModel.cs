@@ -11,7 +11,6 @@ using IxveNor.Setup.Share.Helper.Setup;
 using IxveNor.Setup.Share.Models.Packages;
 using IxveNor.Setup.Share.Models.Packages.Instanzen;
 using IxveNor.Setup.Share.Models.Setup;
-using IxveNor.Setup.Ui.Helper;
 
 namespace IxveNor.Setup.Ui.Controls.Models
 {

@@ -5,7 +5,7 @@ namespace IxveNor.Setup.Ui.Controls.Installationspfade.ItemViews
 {
     using System.Windows.Forms;
 
-    public partial class InstallationspfadView : UserControl
+    public partial class InstallationspfadView : System.Windows.Controls.UserControl
     {
         public InstallationspfadView()
         {
