@@ -98,6 +98,8 @@ namespace IxveNor.Setup.Share.Models.Archive
                             info.Add(AddFileToDatabase(packageDatabase, identifier, datei));
                         }
                     }
+                    // The file is compressed or copied afterwards, so the log must be in it.
+                    packageDatabase.Checkpoint();
                 }
 
             } catch (FileLoadException ex) {
@@ -350,6 +352,7 @@ namespace IxveNor.Setup.Share.Models.Archive
                 CompressFileStats.UnCompressedSize += FileSystem.FileSize(FileSystem.GetFileInfo(quellPfad));
                 CompressFileStats.CompressedSize += fileInfo.Length;
 
+                payloadDatabase.Checkpoint();
                 return true;
             }
         }
@@ -558,6 +561,7 @@ namespace IxveNor.Setup.Share.Models.Archive
 
                     if (fileInfo != null) {
                         setupDb.FileStorage.Upload("Uninstaller", fileInfo.Filename, fileInfo.OpenRead());
+                        setupDb.Checkpoint();
                         Logger.Log("Uninstaller zu Setup hinzugefügt", LogLevel.Debug);
                     } else {
                         throw ExceptionHelper.CreateTaskCanceledException("Uninstaller konnte nicht zu Setup hinzugefügt werden", FehlerCodes.DateiNichtGefunden);

@@ -96,6 +96,8 @@ namespace IxveNor.Setup.Share.Models.Archive
                         LogDebug(liteFileInfo.Filename);
                     }
 
+                    // The file is embedded afterwards, so the log must be written into it first.
+                    database.Checkpoint();
                     return;
                 }
                 // Repeated paths are removed, and empty entries are skipped below.
@@ -127,6 +129,7 @@ namespace IxveNor.Setup.Share.Models.Archive
                 {
                     LogDebug("ID: " + liteFileInfo.Id + ", Name: " +liteFileInfo.Filename);
                 }
+                database.Checkpoint();
             }
         }
 

@@ -105,6 +105,8 @@ namespace IxveNor.Setup.Share.Models.Archive
                 {
                     LogDebug($"Definition für '{definition.CultureIdentifier}' mit {definition.Bilder.Count} Bildern eingelesen");
                 }
+                // The file is embedded afterwards, so the log must be written into it first.
+                database.Checkpoint();
             }
         }
 

@@ -34,6 +34,8 @@ namespace IxveNor.Setup.Share.Models.Archive
                 var information = new InstallerSetup(model);
                 // The fixed id 0 keeps a single record under a known key.
                 col.Insert(0, information);
+                // The file is embedded afterwards, so the log must be written into it first.
+                database.Checkpoint();
                 return information;
             }
         }
@@ -53,6 +55,8 @@ namespace IxveNor.Setup.Share.Models.Archive
 
                 var information = new UninstallerSetup(model);
                 col.Insert(0, information);
+                // The file is embedded afterwards, so the log must be written into it first.
+                database.Checkpoint();
                 return information;
             }
         }
