@@ -69,7 +69,7 @@ namespace IxveNor.Setup.Share.Models.Archive
                 // path throws before anything is written to it.
                 var dateien2 = CreateSingleFilesList(dateien, mode);
 
-                using (var packageDatabase = new LiteDatabase(PackageFileDatabasePath?.NormalizedPath)) {
+                using (var packageDatabase = new EinbettbareLiteDatabase(PackageFileDatabasePath?.NormalizedPath)) {
                     // Dateien für Software in Archiv einfügen und MD5-Prüfsummen einfügen
                     foreach (Datei datei in dateien2) {
                         // The identifier comes from the file's MD5 hash, so identical content from
@@ -98,8 +98,6 @@ namespace IxveNor.Setup.Share.Models.Archive
                             info.Add(AddFileToDatabase(packageDatabase, identifier, datei));
                         }
                     }
-                    // The file is compressed or copied afterwards, so the log must be in it.
-                    packageDatabase.Checkpoint();
                 }
 
             } catch (FileLoadException ex) {
@@ -328,7 +326,7 @@ namespace IxveNor.Setup.Share.Models.Archive
         /// </summary>
         public bool AddPayloadToDatabase(FilePayload model, ComparablePath quellPfad) {
 
-            using (var payloadDatabase = new LiteDatabase(PayloadFileDatabasePath?.NormalizedPath)) {
+            using (var payloadDatabase = new EinbettbareLiteDatabase(PayloadFileDatabasePath?.NormalizedPath)) {
                 var payloadCollection = payloadDatabase.GetCollection<FilePayload>();
 
                 // A payload with an existing PayloadIdentifier is not written again, and the
@@ -352,7 +350,6 @@ namespace IxveNor.Setup.Share.Models.Archive
                 CompressFileStats.UnCompressedSize += FileSystem.FileSize(FileSystem.GetFileInfo(quellPfad));
                 CompressFileStats.CompressedSize += fileInfo.Length;
 
-                payloadDatabase.Checkpoint();
                 return true;
             }
         }
@@ -551,7 +548,7 @@ namespace IxveNor.Setup.Share.Models.Archive
         public void InsertUninstaller(ComparablePath setupInfosPfad) {
             Logger.Log("Füge Uninstaller zu Setup hinzu", LogLevel.Error);
 
-            using (var setupDb = new LiteDatabase(setupInfosPfad?.NormalizedPath)) {
+            using (var setupDb = new EinbettbareLiteDatabase(setupInfosPfad?.NormalizedPath)) {
                 // get file from a database
                 using (var db = new LiteDatabase(BuilderDatabasePath?.NormalizedPath)) {
                     // The uninstaller must already have been put into the builder database by
@@ -561,7 +558,6 @@ namespace IxveNor.Setup.Share.Models.Archive
 
                     if (fileInfo != null) {
                         setupDb.FileStorage.Upload("Uninstaller", fileInfo.Filename, fileInfo.OpenRead());
-                        setupDb.Checkpoint();
                         Logger.Log("Uninstaller zu Setup hinzugefügt", LogLevel.Debug);
                     } else {
                         throw ExceptionHelper.CreateTaskCanceledException("Uninstaller konnte nicht zu Setup hinzugefügt werden", FehlerCodes.DateiNichtGefunden);
@@ -590,7 +586,7 @@ namespace IxveNor.Setup.Share.Models.Archive
         }
 
         public void RemovePayloadFromDatabase(FilePayload payload, Action<string> action) {
-            using (var database = new LiteDatabase(PayloadFileDatabasePath?.NormalizedPath))
+            using (var database = new EinbettbareLiteDatabase(PayloadFileDatabasePath?.NormalizedPath))
             {
                 // Removes both the stored file and its payload record, so no orphan entry stays
                 // behind.

@@ -41,7 +41,7 @@ namespace IxveNor.Setup.Share.Models.Archive
         public void CreateIconFileDatabase(XmlSprachversion sprachversion, List<ComparablePath> produktIcons)
         {
             var iconCounter = 0;
-            using (var database = new LiteDatabase(Pfad?.NormalizedPath))
+            using (var database = new EinbettbareLiteDatabase(Pfad?.NormalizedPath))
             {
                 var col = database.GetCollection<FilePayload>();
 
@@ -96,8 +96,6 @@ namespace IxveNor.Setup.Share.Models.Archive
                         LogDebug(liteFileInfo.Filename);
                     }
 
-                    // The file is embedded afterwards, so the log must be written into it first.
-                    database.Checkpoint();
                     return;
                 }
                 // Repeated paths are removed, and empty entries are skipped below.
@@ -129,7 +127,6 @@ namespace IxveNor.Setup.Share.Models.Archive
                 {
                     LogDebug("ID: " + liteFileInfo.Id + ", Name: " +liteFileInfo.Filename);
                 }
-                database.Checkpoint();
             }
         }
 

@@ -46,7 +46,7 @@ namespace IxveNor.Setup.Share.Models.Archive
                 FileSystem.Delete(Pfad);
             }
 
-            using (var database = new LiteDatabase(Pfad?.NormalizedPath))
+            using (var database = new EinbettbareLiteDatabase(Pfad?.NormalizedPath))
             {
                 var col = database.GetCollection<InstallationsverlaufsDefinition>();
                 LogDebug($"Suche Installationsverlaufsbilderdefinitionen in {langFolder}");
@@ -105,8 +105,6 @@ namespace IxveNor.Setup.Share.Models.Archive
                 {
                     LogDebug($"Definition für '{definition.CultureIdentifier}' mit {definition.Bilder.Count} Bildern eingelesen");
                 }
-                // The file is embedded afterwards, so the log must be written into it first.
-                database.Checkpoint();
             }
         }
 

@@ -25,7 +25,7 @@ namespace IxveNor.Setup.Share.Models.Archive
                 File.Delete(Pfad?.NormalizedPath);
             }
 
-            using (var database = new LiteDatabase(Pfad?.NormalizedPath))
+            using (var database = new EinbettbareLiteDatabase(Pfad?.NormalizedPath))
             {
                 
                 // Get setup collection
@@ -34,8 +34,6 @@ namespace IxveNor.Setup.Share.Models.Archive
                 var information = new InstallerSetup(model);
                 // The fixed id 0 keeps a single record under a known key.
                 col.Insert(0, information);
-                // The file is embedded afterwards, so the log must be written into it first.
-                database.Checkpoint();
                 return information;
             }
         }
@@ -47,7 +45,7 @@ namespace IxveNor.Setup.Share.Models.Archive
                 File.Delete(Pfad?.NormalizedPath);
             }
 
-            using (var database = new LiteDatabase(Pfad?.NormalizedPath))
+            using (var database = new EinbettbareLiteDatabase(Pfad?.NormalizedPath))
             {
                 
                 // Get setup collection
@@ -55,8 +53,6 @@ namespace IxveNor.Setup.Share.Models.Archive
 
                 var information = new UninstallerSetup(model);
                 col.Insert(0, information);
-                // The file is embedded afterwards, so the log must be written into it first.
-                database.Checkpoint();
                 return information;
             }
         }
