@@ -423,7 +423,6 @@ namespace IxveNor.Setup.Engine
                 {
                     Methoden.Logging.Log("Datei konnte via " + extractModel + " nicht entpackt werden.");
                 }
-                Methoden.Pipes.Pipe.Write(wurdeEntfernt, Methoden, TestMode);
             }
             catch (Exception e)
             {
@@ -451,7 +450,6 @@ namespace IxveNor.Setup.Engine
                 {
                     Methoden.Logging.Log("Datei konnte via " + extractModel + " nicht entpackt werden.");
                 }
-                Methoden.Pipes.Pipe.Write(wurdeEntpackt, Methoden, TestMode);
             }
             catch (Exception e)
             {
