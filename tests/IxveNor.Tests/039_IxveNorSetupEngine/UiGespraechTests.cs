@@ -20,6 +20,7 @@ namespace IxveNor.Tests.SetupEngine
     /// The engine with its embedded sample definition, and this test as the UI at the other end of
     /// the pipes (the WPF UI can't run here).
     /// </summary>
+    [Collection("SetupExternalMethods")]
     public class UiGespraechTests : SetupUmgebung
     {
         [Fact]
