@@ -90,7 +90,7 @@ namespace IxveNor.Translation.Text
         /// </summary>
         /// <param name="format">Der zu übersetzende Formatstring</param>
         /// <param name="args">Die Zu ersetzenden Parameter</param>
-        public static string FormatTT(string format, params object[]args)
+        public static string FormatTT(this string format, params object[]args)
         {
             // The format string is translated before formatting, so translations must keep the
             // same placeholder indices; a translated index beyond args makes string.Format throw.

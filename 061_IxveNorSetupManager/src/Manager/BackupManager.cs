@@ -9,11 +9,10 @@ using IxveNor.Setup.Models;
 using IxveNor.Setup.Models.Interfaces;
 using IxveNor.Setup.Models.Setup;
 using IxveNor.Setup.Models.XML;
-using IxveNor.Setup.Translation.Manager;
 
 using System.Collections.Concurrent;
 
-using Translation = IxveNor.Setup.Translation.Uebersetzung;
+using Uebersetzung = IxveNor.Translation.Text.Uebersetzung;
 
 namespace IxveNor.Setup.Manager.Manager
 {
@@ -190,7 +189,7 @@ namespace IxveNor.Setup.Manager.Manager
                 // as several attempts.
                 if (!await this.FileSystemManager.DeleteFile(file, 5))
                 {
-                    this.UserProtocollLogger.LogProtocoll(() => Translation.FormatTT("Die Datei '{0}' konnte trotz mehrfacher Versuche nicht gelöscht werden.", file), false);
+                    this.UserProtocollLogger.LogProtocoll(() => Uebersetzung.FormatTT("Die Datei '{0}' konnte trotz mehrfacher Versuche nicht gelöscht werden.", file), false);
                 }
             }
 

@@ -68,6 +68,31 @@ namespace IxveNor.Setup.Manager.Manager
 			return SystemManager.DoesPathExist(path, false);
 		}
 
+		public bool EnsurePathExists(IComparablePath path)
+		{
+			try
+			{
+				if (!SystemManager.DoesPathExist(path, false))
+				{
+					SystemManager.CreateDirectory(path);
+				}
+
+				return SystemManager.DoesPathExist(path, false);
+			}
+			catch (Exception exception)
+			{
+				Logger.LogError(exception, "Fehler beim anlegen des Verzeichnisses: {path}", path.NormalizedPath);
+			}
+
+			return false;
+		}
+
+		public async Task<bool> FileExistsAsync(IComparablePath path)
+		{
+			await Task.Yield();
+			return FileExists(path);
+		}
+
 		public IComparablePath GetAppDataPath(IComparablePath installationPath)
 		{
 			if (ComparablePath.IsNullOrEmpty(installationPath))

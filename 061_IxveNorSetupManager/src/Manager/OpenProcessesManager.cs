@@ -10,7 +10,7 @@ using IxveNor.Setup.Models.Installation;
 using IxveNor.Setup.Models.Interfaces;
 using IxveNor.Setup.Models.Setup;
 using IxveNor.Setup.Models.XML;
-using IxveNor.Setup.Translation;
+using IxveNor.Translation.Text;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -154,7 +154,7 @@ public class OpenProcessesManager : IOpenProcessesManager
                             // feature, so the user sees a product they recognise. If no such
                             // package exists, it keeps its own type.
                             if (package.Configuration.Icon.IsEmptyOrWhitespace() &&
-                                !RuntimeVariablesManager.ConditionMet(package.GetVisibleInProductsList(), overallVariables, throwExceptionOnNoVariable: false))
+                                !RuntimeVariablesManager.ConditionMet(package.GetVisibleInProductsList(), overallVariables, ignoreIfNotFound: true))
                             {
                                 PackageSettings? associatedProduct = packages.FirstOrDefault(x =>
                                     (x.Configuration.Requires?.Contains(associatedPackageType) ?? false) ||

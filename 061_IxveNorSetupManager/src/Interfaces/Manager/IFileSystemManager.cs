@@ -48,6 +48,16 @@ namespace IxveNor.Setup.Manager.Interfaces.Manager
         bool PathExists(IComparablePath path);
 
         /// <summary>
+        /// Creates the directory when it does not exist; <c>true</c> when it exists afterwards.
+        /// </summary>
+        bool EnsurePathExists(IComparablePath path);
+
+        /// <summary>
+        /// Tests if the a file exists, without blocking the caller.
+        /// </summary>
+        Task<bool> FileExistsAsync(IComparablePath path);
+
+        /// <summary>
         /// Returns the path for the roaming application data.
         /// </summary>
         /// <param name="installationPath">The installation path.</param>

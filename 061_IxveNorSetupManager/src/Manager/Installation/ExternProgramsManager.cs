@@ -23,7 +23,7 @@ using IxveNor.Setup.Models;
 using IxveNor.Setup.Models.Installation;
 using IxveNor.Setup.Models.Interfaces;
 using IxveNor.Setup.Models.XML;
-using IxveNor.Setup.Translation;
+using IxveNor.Translation.Text;
 
 namespace IxveNor.Setup.Manager.Manager.Installation
 {

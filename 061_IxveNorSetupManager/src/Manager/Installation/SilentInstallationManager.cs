@@ -11,7 +11,7 @@ using IxveNor.Setup.Models.Installation;
 using IxveNor.Setup.Models.Interfaces;
 using IxveNor.Setup.Models.Setup;
 using IxveNor.Setup.Models.XML;
-using IxveNor.Setup.Translation;
+using IxveNor.Translation.Text;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -6,7 +6,7 @@ using IxveNor.Setup.Models.Configuration;
 using IxveNor.Setup.Models.Installation;
 using IxveNor.Setup.Models.Interfaces;
 using IxveNor.Setup.Models.Setup;
-using IxveNor.Setup.Translation;
+using IxveNor.Translation.Text;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using IxveNor.Setup.Translation;
+using IxveNor.Translation.Text;
 
 namespace IxveNor.Setup.Manager.Models.Runtime
 {

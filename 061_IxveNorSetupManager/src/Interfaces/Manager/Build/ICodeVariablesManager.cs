@@ -1,5 +1,5 @@
 using IxveNor.Setup.Models.XML;
-using IxveNor.Setup.Models.XML.Parsing;
+using IxveNor.Setup.Models.XML.Parsing.Builder;
 using System.Collections.Generic;
 
 namespace IxveNor.Setup.Manager.Interfaces.Manager.Build
@@ -17,6 +17,6 @@ namespace IxveNor.Setup.Manager.Interfaces.Manager.Build
         /// <summary>
         /// Runs a named builder function against the parsed setup definition.
         /// </summary>
-        bool ExecuteSetupBuilderFunction(XmlSetup xmlSetup, string function, IEnumerable<Variable> variables);
+        bool ExecuteSetupBuilderFunction(XmlSetupReadModel xmlSetup, string function, IEnumerable<Variable> variables);
     }
 }

@@ -17,7 +17,7 @@ using IxveNor.Setup.Models.Installation;
 using IxveNor.Setup.Models.Interfaces;
 using IxveNor.Setup.Models.Setup;
 using IxveNor.Setup.Models.XML;
-using IxveNor.Setup.Translation;
+using IxveNor.Translation.Text;
 using System.Text.Json;
 using ISetupRuntimeConfiguration = IxveNor.Setup.Manager.Interfaces.Runtime.Installer.ISetupRuntimeConfiguration;
 
