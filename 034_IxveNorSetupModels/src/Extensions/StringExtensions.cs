@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 
 namespace IxveNor.Setup.Models.Extensions
 {
@@ -37,6 +38,18 @@ namespace IxveNor.Setup.Models.Extensions
 			}
 
 			return val;
+		}
+
+		/// <summary>
+		/// Opens the text with the shell, i.e. in the default browser, when it is an absolute http
+		/// or https URL; any other text is left alone.
+		/// </summary>
+		public static void OpenInBrowserWhenUrl(this string text)
+		{
+			if (Uri.TryCreate(text, UriKind.Absolute, out var uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
+			{
+				Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
+			}
 		}
 	}
 }
