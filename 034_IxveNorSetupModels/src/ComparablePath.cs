@@ -31,6 +31,11 @@ namespace IxveNor.Setup.Models
 
         public string NormalizedPath { get; set; } = "";
 
+        /// <summary>
+        /// The part after the last separator (either one counts, as on Windows).
+        /// </summary>
+        private string LastPart => NormalizedPath?.Substring(NormalizedPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
+
         [BsonIgnore]
         public string Path => NormalizedPath;
 
@@ -55,7 +60,7 @@ namespace IxveNor.Setup.Models
 
                 try
                 {
-                    return !IsFileEvenWithoutExtension && string.IsNullOrEmpty(System.IO.Path.GetExtension(NormalizedPath));
+                    return !IsFileEvenWithoutExtension && string.IsNullOrEmpty(System.IO.Path.GetExtension(LastPart));
                 }
                 catch (Exception)
                 {
@@ -213,7 +218,7 @@ namespace IxveNor.Setup.Models
                 }
                 else
                 {
-                    lastAddedPathPart = lastAddedPathPart.TrimEnd('\\') + "\\" + neuerEintrag?.TrimStart('\\');
+                    lastAddedPathPart = lastAddedPathPart.TrimEnd('\\', '/') + "\\" + neuerEintrag?.TrimStart('\\');
                 }
             }
 
@@ -232,16 +237,25 @@ namespace IxveNor.Setup.Models
                 return this;
             }
 
-            var directoryName = NormalizedPath.Contains("\\") ? NormalizedPath.Substring(0, NormalizedPath.LastIndexOf('\\')) : string.Empty;
-            // "C:\a.txt" keeps the root separator: "C:\".
-            if (directoryName.EndsWith(":"))
-            {
-                directoryName += "\\";
-            }
-
             // The result is cached after the first call. Later changes to NormalizedPath are not
             // reflected.
-            return DirectoryName ?? (DirectoryName = new ComparablePath(directoryName));
+            return DirectoryName ?? (DirectoryName = new ComparablePath(UpToLastSeparator(NormalizedPath)));
+        }
+
+        /// <summary>
+        /// The path without its last part, as Windows reads it: either separator counts, and a
+        /// root keeps its separator ("C:.txt" gives "C:", "\srv\share" gives "\srv").
+        /// </summary>
+        private static string UpToLastSeparator(string path)
+        {
+            var index = path.TrimEnd('\\', '/').LastIndexOfAny(new[] { '\\', '/' });
+            if (index < 0)
+            {
+                return string.Empty;
+            }
+
+            var result = path.Substring(0, index);
+            return result.Length == 0 || result.EndsWith(":") ? result + path[index] : result;
         }
 
         public IComparablePath GetFileName()
@@ -252,7 +266,7 @@ namespace IxveNor.Setup.Models
                 return new ComparablePath();
             }
 
-            return FileName ?? (FileName = new ComparablePath(NormalizedPath.Substring(NormalizedPath.LastIndexOf('\\') + 1)));
+            return FileName ?? (FileName = new ComparablePath(LastPart));
         }
 
         public IComparablePath GetFileNameWithoutExtension()
@@ -267,20 +281,12 @@ namespace IxveNor.Setup.Models
         }
 
         /// <summary>
-        /// The parent is found by dropping the last segment, so it works the same for local and UNC
-        /// paths on every platform: "C:\a\b\f.txt" gives "C:\a", "C:\a\b" (a directory) gives
-        /// "C:\a".
+        /// The parent directory: for a file the parent of its directory, for a directory the one
+        /// above it. The segment is dropped as text, so it works the same for local and UNC paths.
         /// </summary>
         public IComparablePath GetParent()
         {
-            if (Parent != null)
-            {
-                return Parent;
-            }
-
-            var directories = GetDirectories();
-            var result = directories.Length < 2 ? string.Empty : string.Join("\\", directories.Take(directories.Length - 1).Select(x => x.TrimEnd('\\')));
-            return Parent = new ComparablePath(result.EndsWith(":") ? result + "\\" : result);
+            return Parent ?? (Parent = new ComparablePath(UpToLastSeparator(IsDirectory ? NormalizedPath : UpToLastSeparator(NormalizedPath))));
         }
 
         public string GetExtension(bool withLeadingDot = true)
@@ -293,7 +299,7 @@ namespace IxveNor.Setup.Models
             try
             {
                 // The extension is cached in lower case, for example ".TXT" becomes ".txt".
-                var ext = Extension ?? (Extension = System.IO.Path.GetExtension(NormalizedPath).ToLower());
+                var ext = Extension ?? (Extension = System.IO.Path.GetExtension(LastPart).ToLower());
                 return withLeadingDot ? ext : ext.TrimStart('.');
             }
             catch (Exception)

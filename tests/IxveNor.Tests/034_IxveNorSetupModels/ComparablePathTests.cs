@@ -65,6 +65,11 @@ namespace IxveNor.Tests.Setup.Models
             Assert.True(directory.GetFileName().IsEmptyOrWhitespace());
             Assert.Equal(@"\\srv\share", new ComparablePath(@"\\srv\share\dir\f.txt").GetParent().NormalizedPath);
             Assert.Equal(@"\\srv\share\dir", new ComparablePath(@"\\srv\share\dir\f.txt").GetDirectoryName().NormalizedPath);
+            Assert.True(new ComparablePath(@"C:\IxveNor.Setup\bin").IsDirectory);
+            var slashes = new ComparablePath("/tmp/setup/x.txt");
+            Assert.Equal("/tmp/setup", slashes.GetDirectoryName().NormalizedPath);
+            Assert.Equal("/tmp", slashes.GetParent().NormalizedPath);
+            Assert.Equal("x.txt", slashes.GetFileName().NormalizedPath);
         }
 
         [Fact]
