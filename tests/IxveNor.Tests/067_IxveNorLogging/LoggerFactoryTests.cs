@@ -7,6 +7,7 @@ using IxveNor.Logging.Configuration;
 using Microsoft.Extensions.Logging;
 using Xunit;
 using LogLevel = IxveNor.Logging.LogLevel;
+using LoggerFactory = IxveNor.Logging.LoggerFactory;
 
 namespace IxveNor.Tests.Logging
 {
