@@ -15,7 +15,6 @@ using IxveNor.Setup.Share.Models.External;
 using IxveNor.Setup.Share.Models.Packages.Instanzen;
 using IxveNor.Setup.Share.Models.Setup;
 using IxveNor.Setup.Share.Serializing;
-using IxveNor.Setup.Ui.Collections;
 using IxveNor.Setup.Ui.Models;
 using IxveNor.Setup.Ui.ViewModels;
 using IxveNor.Setup.Ui.Views;

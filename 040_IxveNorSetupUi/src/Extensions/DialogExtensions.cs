@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using IxveNor.Setup.Share.Interfaces;
 using IxveNor.Setup.Share.Models.Setup;
 using IxveNor.Setup.Ui.Controls.Helper;
+using IxveNor.WindowsTools;
 
 namespace IxveNor.Setup.Ui.Extensions
 {

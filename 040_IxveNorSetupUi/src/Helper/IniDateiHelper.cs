@@ -1,8 +1,6 @@
 using IxveNor.Cryptography;
 using IxveNor.Setup.Share.Enum;
-using IxveNor.Setup.Share.Exception;
 using IxveNor.Setup.Share.Helper;
-using IxveNor.Setup.Share.Methoden;
 using IxveNor.Setup.Share.Models.Packages;
 using IxveNor.Setup.Share.Models.Packages.Instanzen;
 using IxveNor.Setup.Share.Models.Setup;

@@ -23,6 +23,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
+using Shortcut = IxveNor.Setup.Share.Models.Packages.Shortcut;
 
 namespace IxveNor.Setup.Ui.Helper
 {
@@ -363,9 +364,9 @@ namespace IxveNor.Setup.Ui.Helper
                 {
                     engine.Methoden.Logging.Log("Package enthält Features");
                     logging($"Prüfe Installation der Features von {UebersetzungsHelper.HoleAnzeigename(package.Id)}");
-                    // Features planned as KeineAktion are filtered out; the rest use the silent
+                    // Features planned as Nichts are filtered out; the rest use the silent
                     // setting of the parent.
-                    var comp = package.Features.Where(x => x.GeplanterStatus != InstallationsStatus.KeineAktion).ToList();
+                    var comp = package.Features.Where(x => x.GeplanterStatus != GeplanterStatus.Nichts).ToList();
                     var featureErgebnis = InstallierePackages(engine.Methoden, comp, silentInstallation, reaktion, installiereArchiv, installiereExe, engine.TestMode);
                     ergebnis.Erfolgreich = featureErgebnis.Erfolgreich && ergebnis.Erfolgreich;
                     package.InstallationErfolgreich = ergebnis.Erfolgreich;

@@ -1,6 +1,4 @@
-using IxveNor.Cryptography.Extensionmethods;
 using IxveNor.Setup.Share.Enum;
-using IxveNor.Setup.Share.Exception;
 using IxveNor.Setup.Share.Models.Packages;
 using IxveNor.Setup.Share.Models.Packages.Instanzen;
 using IxveNor.Setup.Share.Models.Setup;

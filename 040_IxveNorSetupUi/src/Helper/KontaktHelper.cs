@@ -1,6 +1,5 @@
 using IxveNor.Setup.Share.Models.Setup;
 using IxveNor.Setup.Share.Models.Setup.Kontakt;
-using IxveNor.Setup.Share.Models.Ui;
 using IxveNor.Setup.Ui.Controls.SocialIcons;
 using IxveNor.Setup.Ui.ViewModels;
 using System;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using IxveNor.Setup.Share.Enums.Packages;
 using IxveNor.Setup.Share.Interfaces;
 using IxveNor.Setup.Share.Models.Packages.Instanzen;
 using IxveNor.Setup.Share.Models.Setup;

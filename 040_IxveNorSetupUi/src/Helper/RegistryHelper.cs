@@ -89,7 +89,7 @@ namespace IxveNor.Setup.Ui.Helper
             //bestehenden asln Uninstaller überschreiben falls noch älterer Uninstaller vorhanden ist
             if (keys.Any(x => x == "IxveNor Uninstaller"))
             {
-                var key = uninstallkey.OpenSubKey("IxveNor Uninstaller", true);
+                var key = uninstallkey.OpenSubKey("IxveNor Uninstaller", true, false);
                 engine.Methoden.Logging.Log("Uninstall-Key bereits vorhanden " + key.Name);
 
                 var versionstring = key.GetValue("DisplayVersion")?.ToString();

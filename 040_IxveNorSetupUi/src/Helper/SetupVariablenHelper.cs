@@ -5,7 +5,6 @@ using IxveNor.Setup.Share.Enum;
 using IxveNor.Setup.Share.Helper;
 using IxveNor.Setup.Share.Models.Helper;
 using IxveNor.Setup.Share.Models.Packages.Instanzen;
-using IxveNor.Setup.Share.Models.Packages.Setup;
 using IxveNor.Setup.Share.Models.Setup;
 using IxveNor.Setup.Ui.Models;
 using WPFLocalizeExtension.Engine;

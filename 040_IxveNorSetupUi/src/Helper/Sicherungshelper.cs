@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using IxveNor.Setup.Share.Models.Archive.SetupFileDatabase;
+using static IxveNor.Setup.Share.Models.Archive.SetupFileDatabase;
 using IxveNor.Setup.Share.Models.Setup;
 using IxveNor.Setup.Ui.Models;
 
@@ -146,7 +146,7 @@ namespace IxveNor.Setup.Ui.Helper
 					if (engine.Methoden.FileSystem.DirectoryExists(pfad, false))
 					{
 						// Prüfung ob Ordner leer ist
-						List<ComparablePath> leererOrdner = engine.Methoden.FileSystem.DirectoryGetFiles(pfad, "*.*", SearchOption.AllDirectories, true);
+						List<ComparablePath> leererOrdner = engine.Methoden.FileSystem.DirectoryGetFiles(pfad, "*.*", SearchOption.AllDirectories, true).ToList();
 
 						// A folder is deleted only if no file remains in it or in any subfolder,
 						// so a folder that still holds user data stays.

@@ -13,11 +13,8 @@ using IxveNor.Setup.Share.Models.Setup;
 using IxveNor.Setup.Share.Serializing;
 using IxveNor.Setup.Ui.Helper;
 using IxveNor.Setup.Ui.Helper.InnoSetupFinder;
-using IxveNor.Tools;
-using IxveNor.WindowsTools.FileSystem;
-using IxveNor.WindowsTools.Interfaces;
-using IxveNor.WindowsTools.Logging;
 using IxveNor.Setup.Share.Interfaces.Packages;
+using RegistryHelper = IxveNor.Setup.Ui.Helper.RegistryHelper;
 
 namespace IxveNor.Setup.Ui.Models
 {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using IxveNor.Setup.Share.Enum;
-using IxveNor.Setup.Share.Extensions;
 using IxveNor.Setup.Share.Models.Packages.Instanzen;
 using IxveNor.Setup.Share.Models.Setup;
 using IxveNor.Setup.Ui.Controls.Helper;
@@ -291,8 +290,8 @@ namespace IxveNor.Setup.Ui.ViewModels
 
                 if (package.Features != null)
                 {
-                    // Features planned as Absent are skipped.
-                    foreach (var feature in package.Features.Where(x => x.GeplanterStatus != InstallationState.Absent))
+                    // Features planned as Nichts are skipped.
+                    foreach (var feature in package.Features.Where(x => x.GeplanterStatus != GeplanterStatus.Nichts))
                     {
                         FuegePackageZurKomponentenListeHinzu(feature);
                     }

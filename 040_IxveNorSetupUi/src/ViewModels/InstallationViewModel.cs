@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using IxveNor.Setup.Share.Download;
-using IxveNor.Setup.Ui.Controls.Enum;
 using IxveNor.Setup.Ui.Controls.Helper;
 using IxveNor.Setup.Ui.Controls.Models;
 using IxveNor.Setup.Ui.Enums;
@@ -386,7 +385,7 @@ namespace IxveNor.Setup.Ui.ViewModels
                 foreach (RegistryValue entry in package.ErstellteRegistryEintraege)
                 {
                     RegistryHive root = Share.Helper.RegistryHelper.RootStringToHive(entry.Root);
-                    RegistryKey key = Engine.Methoden.Registry.OpenKey(root, entry.Key, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    IRegistry key = Engine.Methoden.Registry.OpenKey(root, entry.Key, RegistryKeyPermissionCheck.ReadWriteSubTree);
                     key?.DeleteValue(entry.Name);
                 }
             }

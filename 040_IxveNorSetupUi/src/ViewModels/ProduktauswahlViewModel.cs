@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using IxveNor.Setup.Share.Enum;
-using IxveNor.Setup.Share.Extensions;
 using IxveNor.Setup.Share.Helper.Setup;
 using IxveNor.Setup.Share.Models.Helper;
 using IxveNor.Setup.Share.Models.Packages;
@@ -559,7 +558,7 @@ namespace IxveNor.Setup.Ui.ViewModels
 
             //Alle anderen müssen nun aus ihrer eigenen Packages.xml auf dem Installationsstand zusammengetragen werden
             var packagesEinstellungenVorhanden = Engine.Methoden.FileDatabase.LoadSetupinformationenPackageEinstellungen(AktuelleInstallation.Instanznummer, Engine.Methoden.Logging);
-            Engine.PackagesZurDeinstallation = Engine.ErzeugePackages(packageEinstellungen: packagesEinstellungenVorhanden);
+            Engine.PackagesZurDeinstallation = Engine.ErzeugePackages(null, null, packagesEinstellungenVorhanden);
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ using IxveNor.Setup.Ui.Controls.Helper;
 using IxveNor.Setup.Ui.Helper;
 using IxveNor.Setup.Ui.Models;
 using IxveNor.Setup.Ui.ViewModels;
-using IxveNor.Setup.Ui.Views.Partial.Schritte.DatenbankPasswortAendern;
+using static IxveNor.Setup.Ui.Views.Partial.Schritte.DatenbankPasswortAendern;
 
 namespace IxveNor.Setup.Ui.Views
 {
@@ -141,7 +141,7 @@ namespace IxveNor.Setup.Ui.Views
 
         public void SuitenViewNeueSuiteKlickEvent()
         {
-            FensterViewModel.AktuellerSetupSchritt = new ProduktauswahlViewModel(FensterViewModel.Engine ,null);
+            FensterViewModel.AktuellerSetupSchritt = new ProduktauswahlViewModel(FensterViewModel.Engine ,(Share.Models.Packages.Instanzen.Installation)null);
         }
         #endregion
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using IxveNor.Setup.Share.Interfaces;
-using IxveNor.Setup.Share.Models.Packages.Setup;
 using IxveNor.Setup.Share.Models.Setup;
 
 namespace IxveNor.Setup.Ui.Helper.InnoSetupFinder
