@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using IxveNor.Setup.Share.Enum;
+using IxveNor.Setup.Share.Models.Packages.Instanzen;
+using IxveNor.Setup.Share.Models.Setup;
+using IxveNor.Setup.Ui.Helper;
+using IxveNor.Setup.Ui.Helper.InnoSetupFinder;
+using IxveNor.Setup.Ui.InstallationSetup;
+using IxveNor.Setup.Ui.Models;
+using IxveNor.Tests.SetupShare;
+using Microsoft.Win32;
+using Xunit;
+
+namespace IxveNor.Tests.SetupUi
+{
+    public class SetupUiHelperTests : SetupUmgebung
+    {
+        private readonly string registryKeyName = "IxveNorTest" + Guid.NewGuid().ToString("N");
+
+        public override void Dispose()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(RegistryHelper.Software + registryKeyName, false);
+            base.Dispose();
+        }
+
+        [Theory]
+        [InlineData(new[] { "/Silent", "/InstallPath=/opt/Das", "ist", "ein Pfad", "/NoBackup", "danach" }, "/opt/Das ist ein Pfad")]
+        [InlineData(new[] { "/installpath=\"/opt/Mit\"", "/Silent" }, "/opt/Mit")]
+        [InlineData(new[] { "/Silent" }, "")]
+        public void InstallationspfadAusGeteiltenStartparametern(string[] args, string erwartet)
+        {
+            Assert.Equal(erwartet, StartparameterHelper.HoleInstallPath(args).NormalizedPath);
+        }
+
+        [Fact]
+        public void InstallationSetupDateiSchreibenUndEntfernen()
+        {
+            var installation = Directory.CreateDirectory(Pfad("programm").NormalizedPath);
+            var writer = new InstallationSetupWriter(Methoden.FileSystem, Methoden.Logging);
+            var datei = writer.GetInstallationSetupFile(installation).FullName;
+
+            writer.WriteFile(installation, new DirectoryInfo(installation.FullName + "/"), "D");
+            Assert.Equal("{\"SetupLand\":\"de\"}", File.ReadAllText(datei));
+
+            var daten = new DirectoryInfo(Pfad("daten").NormalizedPath);
+            writer.WriteFile(installation, daten, "CH");
+            Assert.Equal("{\"SetupLand\":\"ch\",\"InstallationDataDirectory\":" + Newtonsoft.Json.JsonConvert.ToString(daten.FullName) + "}", File.ReadAllText(datei));
+
+            writer.RemoveFile(installation);
+            Assert.False(File.Exists(datei));
+            writer.RemoveFile(installation);
+        }
+
+        private void SchreibeInstanz(string instanznummer, ComparablePath installationspfad, string sprachversion)
+        {
+            var key = Methoden.Registry.OpenKey(RegistryHive.LocalMachine, RegistryHelper.Software + registryKeyName + @"\" + instanznummer, true, true);
+            key.Write(SetupRegistryWert.Instanznummer, instanznummer);
+            key.Write(SetupRegistryWert.Installationspfad, installationspfad.NormalizedPath);
+            key.Write(SetupRegistryWert.Sprachversion, sprachversion);
+            key.OpenSubKey("Hauptprogramm", true, true).Write(SetupRegistryWert.Version, "5.1.2");
+        }
+
+        [Fact]
+        public void VorhandeneInstallationenAusDerRegistry()
+        {
+            Directory.CreateDirectory(Pfad("inst31").NormalizedPath);
+            Directory.CreateDirectory(Pfad("inst33").NormalizedPath);
+            SchreibeInstanz("31", Pfad("inst31"), "D");
+            SchreibeInstanz("32", Pfad("geloescht"), "D");
+            SchreibeInstanz("33", Pfad("inst33"), "CH");
+            var engine = new Engine { Methoden = Methoden, Setupinformationen = new InstallerSetup { Packages = new List<PackageEinstellungen>() } };
+
+            var instanzen = RegistryHelper.HoleInstallierteInstanzen(engine, Methoden, registryKey: registryKeyName);
+
+            // The instance whose folder is gone is dropped and its key deleted.
+            Assert.Equal(new[] { "31", "33" }, instanzen.Select(x => x.Instanznummer).OrderBy(x => x));
+            Assert.Null(Methoden.Registry.OpenKey(RegistryHive.LocalMachine, RegistryHelper.Software + registryKeyName + @"\32"));
+            Assert.Equal("5.1.2", instanzen[0].InstallierteProdukteInfos.Single().Version);
+            Assert.Equal(32, instanzen.FreieInstanznummer());
+            Assert.Equal(31, new List<Installation>().FreieInstanznummer());
+
+            var deutschland = new XmlSprachversion("Deutschland", "D", "CH");
+            var schweiz = instanzen.Single(x => x.Instanznummer == "33");
+            schweiz.UnterstuetzteElsterVersion = new Version(1, 0, 0, 0);
+            Assert.True(schweiz.IstSuiteWechselMoeglich(deutschland, LaunchAction.Install));
+            deutschland.UmwandelbarIn = null;
+            Assert.False(schweiz.IstSuiteWechselMoeglich(deutschland, LaunchAction.Install));
+            Assert.True(schweiz.IstSuiteWechselMoeglich(deutschland, LaunchAction.Uninstall));
+        }
+
+        [Theory]
+        [InlineData("<Standard version=\"1,200\" />", 1200)]
+        [InlineData("<Standard />", -1)]
+        [InlineData(null, -1)]
+        public void StandardXmlVersionNebenDemProgramm(string inhalt, int erwartet)
+        {
+            var exe = Pfad("programm", "wawi.exe");
+            var update = Directory.CreateDirectory(Path.Combine(Ordner, "programm", "Daten", "Update"));
+            if (inhalt != null)
+            {
+                File.WriteAllText(Path.Combine(update.FullName, "Standard.xml"), inhalt);
+            }
+
+            Assert.Equal(erwartet, StandardXmlHelper.HoleVersion(Methoden, exe));
+        }
+    }
+}
