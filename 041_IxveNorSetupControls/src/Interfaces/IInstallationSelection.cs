@@ -1,5 +1,3 @@
-using IxveNor.Setup.Controls.Installation;
-using IxveNor.Setup.Controls.ProgramSelection;
 using System.Collections.Generic;
 using System.Windows.Input;
 

@@ -2,7 +2,7 @@ using Microsoft.Extensions.Logging;
 using IxveNor.Setup.Models;
 using IxveNor.Setup.Models.Configuration;
 using IxveNor.Setup.Models.Interfaces;
-using IxveNor.Setup.Translation;
+using IxveNor.Translation.Text;
 using System;
 using System.Windows;
 using System.Windows.Media;

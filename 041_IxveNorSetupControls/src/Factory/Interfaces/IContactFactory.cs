@@ -1,6 +1,5 @@
 using IxveNor.Setup.Models;
 using IxveNor.Setup.Models.Configuration.Sidebar;
-using IxveNor.Setup.Models.Language.Headlines;
 using System.Collections.Generic;
 using System.Windows.Controls;
 
