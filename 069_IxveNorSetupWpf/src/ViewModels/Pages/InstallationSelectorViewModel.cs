@@ -11,7 +11,6 @@ using IxveNor.Setup.Manager.Interfaces.Runtime.Installer;
 using IxveNor.Setup.Models.Setup;
 using IxveNor.Setup.Wpf.Manager;
 using IxveNor.Setup.Wpf.Models;
-using IxveNor.Setup.Wpf.ViewModels.Controls;
 
 namespace IxveNor.Setup.Wpf.ViewModels.Pages
 {

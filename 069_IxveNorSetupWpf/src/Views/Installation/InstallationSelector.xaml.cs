@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using IxveNor.Setup.Manager.RuntimeConfiguration;
-using IxveNor.Setup.Wpf.ViewModels.Controls;
 using IxveNor.Setup.Wpf.ViewModels.Pages;
 
 namespace IxveNor.Setup.Wpf.Views.Installation;

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 
-namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
+namespace IxveNor.Setup.Controls.ViewModels
 {
     /// <summary>
     /// One selectable entry in the list of installed instances.
