@@ -44,7 +44,7 @@ namespace IxveNor.Setup.Controls.Translation
             }
             else
             {
-                dispatcher.BeginInvoke(action);
+                dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
             }
         }
     }
