@@ -30,9 +30,12 @@ namespace IxveNor.Tests.SetupEngine
             var run = new Run(new string[0]);
             run.Methoden.Logging.SetzeLoggingOrdnerUndDateinamen(Pfad("log"), new ComparablePath("engine.txt"));
             run.Methoden.FileSystem.SetzeTempDateipfad(Pfad("temp"));
-            run.Methoden.Assembly = new MitUi(Hilfsprogramm.Kompiliere(Path.Combine(Ordner, "Ui.exe"), "static class Ui { static int Main() { return 3; } }"));
+            var ui = new MitUi(Hilfsprogramm.Kompiliere(Path.Combine(Ordner, "Ui.exe"), "static class Ui { static int Main() { return 3; } }"));
+            run.Methoden.Assembly = ui;
 
             var exitCode = System.Threading.Tasks.Task.Run(() => run.Start());
+            // As the real UI, this side speaks only once the engine has its pipes and extracts the UI.
+            Assert.True(ui.Extrahiert.Wait(60000));
 
             var setup = Methoden.Json.ConvertString<InstallerSetup>(Frage("Setupinformationen").Objekt.ToString());
             Assert.Equal("IxveNor Beispiel", setup.SetupName);
@@ -99,8 +102,15 @@ namespace IxveNor.Tests.SetupEngine
 
             public MitUi(string uiPfad) => this.uiPfad = uiPfad;
 
-            public Stream GetManifestResourceStream(Assembly assembly, string name) =>
-                name == "IxveNor.Setup.Engine.Assembly.IxveNor.Setup.Ui.exe" ? File.OpenRead(uiPfad) : methoden.GetManifestResourceStream(assembly, name);
+            public System.Threading.ManualResetEventSlim Extrahiert { get; } = new System.Threading.ManualResetEventSlim();
+
+            public Stream GetManifestResourceStream(Assembly assembly, string name)
+            {
+                if (name != "IxveNor.Setup.Engine.Assembly.IxveNor.Setup.Ui.exe")
+                    return methoden.GetManifestResourceStream(assembly, name);
+                Extrahiert.Set();
+                return File.OpenRead(uiPfad);
+            }
 
             public System.Type LoadAssembly(string pfad) => methoden.LoadAssembly(pfad);
             public StreamReader NewStreamReader(string pfad) => methoden.NewStreamReader(pfad);

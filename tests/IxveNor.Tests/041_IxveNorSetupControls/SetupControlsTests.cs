@@ -49,6 +49,7 @@ namespace IxveNor.Tests.Setup.Controls
 
             Assert.Equal(new[] { "Beginne Installation English", "Fertig" }, log);
             Assert.Equal(3, logger.GetUserProtocoll().Count);
+            Dispatcher.CurrentDispatcher.InvokeShutdown();
         }
 
         [Fact]
