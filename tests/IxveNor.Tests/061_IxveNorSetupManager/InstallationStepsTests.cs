@@ -30,7 +30,7 @@ namespace IxveNor.Tests.Setup.Manager
             var file = managers.PathOf("Programm", "Einstellungen.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, "vorher");
-            var value = new RegistryValue { Root = "HKLM", Key = managers.RegistryKey, Name = "Modus", Type = "SZ" };
+            var value = new RegistryValue { Root = "HKCU", Key = managers.RegistryKey, Name = "Modus", Type = "SZ" };
             await managers.RegistryManager.WriteKey(value.Root, value.Key, value.Name, value.Type, "vorher");
 
             Assert.True(await managers.BackupManager.BackupFiles("Finanz", new List<IComparablePath> { new ComparablePath(file) }));
@@ -41,7 +41,7 @@ namespace IxveNor.Tests.Setup.Manager
             Assert.True(await managers.BackupManager.RestoreStateBeforeInstallation());
 
             Assert.Equal("vorher", File.ReadAllText(file));
-            Assert.Equal("vorher", managers.RegistryManager.GetKeyValue(RegistryHive.LocalMachine, value.Key, value.Name, string.Empty));
+            Assert.Equal("vorher", managers.RegistryManager.GetKeyValue(RegistryHive.CurrentUser, value.Key, value.Name, string.Empty));
         }
 
         [Fact]

@@ -52,29 +52,29 @@ namespace IxveNor.Tests.Setup.Manager
         public async Task RegistryManagerWritesTypedValuesAndDeletesThem()
         {
             var registry = managers.RegistryManager;
-            var key = managers.RegistryKey + @"\Werte";
+            var key = managers.RegistryKey;
 
-            Assert.Equal(RegistryKeyResult.Created, await registry.WriteKey("HKLM", key, "Anzahl", "DWORD", "7"));
-            Assert.Equal(RegistryKeyResult.Overwritten, await registry.WriteKey("HKLM", key, "Anzahl", "DWORD", "8"));
-            Assert.Equal(RegistryKeyResult.Error, await registry.WriteKey("HKLM", key, "Anzahl", "DWORD", "acht"));
-            Assert.Equal(8, registry.GetKeyValue(RegistryHive.LocalMachine, key, "Anzahl", 0));
-            Assert.Equal("fehlt", registry.GetKeyValue(RegistryHive.LocalMachine, key, "Name", "fehlt"));
+            Assert.Equal(RegistryKeyResult.Created, await registry.WriteKey("HKCU", key, "Anzahl", "DWORD", "7"));
+            Assert.Equal(RegistryKeyResult.Overwritten, await registry.WriteKey("HKCU", key, "Anzahl", "DWORD", "8"));
+            Assert.Equal(RegistryKeyResult.Error, await registry.WriteKey("HKCU", key, "Anzahl", "DWORD", "acht"));
+            Assert.Equal(8, registry.GetKeyValue(RegistryHive.CurrentUser, key, "Anzahl", 0));
+            Assert.Equal("fehlt", registry.GetKeyValue(RegistryHive.CurrentUser, key, "Name", "fehlt"));
 
-            Assert.Equal(RegistryKeyResult.Deleted, await registry.DeleteKey("HKLM", key, "Anzahl"));
-            Assert.Equal(RegistryKeyResult.NotFound, await registry.DeleteKey("HKLM", key, "Anzahl"));
-            Assert.Equal(RegistryKeyResult.Deleted, await registry.DeleteKey("HKLM", key, null));
-            Assert.Null(registry.OpenKey(RegistryHive.LocalMachine, key));
+            Assert.Equal(RegistryKeyResult.Deleted, await registry.DeleteKey("HKCU", key, "Anzahl"));
+            Assert.Equal(RegistryKeyResult.NotFound, await registry.DeleteKey("HKCU", key, "Anzahl"));
+            Assert.Equal(RegistryKeyResult.Deleted, await registry.DeleteKey("HKCU", key, null));
+            Assert.Null(registry.OpenKey(RegistryHive.CurrentUser, key));
         }
 
         [Fact]
         public async Task RuntimeVariablesResolveNestedAndRegistryVariablesAndConditions()
         {
-            await managers.RegistryManager.WriteKey("HKLM", managers.RegistryKey, "Datenpfad", "SZ", @"D:\Daten");
+            await managers.RegistryManager.WriteKey("HKCU", managers.RegistryKey, "Datenpfad", "SZ", @"D:\Daten");
             var variables = new List<Variable>
             {
                 new Variable { Name = "Basis", Value = @"C:\IxveNor" },
                 new Variable { Name = "Programm", Value = @"$Basis$\Programm" },
-                new Variable { Name = "Daten", Root = "HKLM", Key = managers.RegistryKey, SearchedValue = "Datenpfad", ResultType = RegistryKeySearchType.KeyValue },
+                new Variable { Name = "Daten", Root = "HKCU", Key = managers.RegistryKey, SearchedValue = "Datenpfad", ResultType = RegistryKeySearchType.KeyValue },
                 new Variable { Name = "Server", Value = "true", Result = "true" },
                 new Variable { Name = "Land", Value = "CH", Result = "CH" }
             };

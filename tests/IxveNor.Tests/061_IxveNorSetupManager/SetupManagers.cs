@@ -51,6 +51,10 @@ namespace IxveNor.Tests.Setup.Manager
 
         public string Directory { get; } = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         public string RegistryKeyName { get; } = "Test_" + Guid.NewGuid().ToString("N");
+        /// <summary>
+        /// Under HKLM the installations' key; the tests' own values stand under the same path in
+        /// HKCU.
+        /// </summary>
         public string RegistryKey => $@"SOFTWARE\{Branding.CompanyName}\{RegistryKeyName}";
 
         public ProtocolLogger Logger { get; } = new ProtocolLogger();
@@ -101,9 +105,12 @@ namespace IxveNor.Tests.Setup.Manager
 
         public void Dispose()
         {
-            using (var key = Microsoft.Win32.RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default).OpenSubKey($@"SOFTWARE\{Branding.CompanyName}", true))
+            foreach (var hive in new[] { RegistryHive.LocalMachine, RegistryHive.CurrentUser })
             {
-                key?.DeleteSubKeyTree(RegistryKeyName, false);
+                using (var key = Microsoft.Win32.RegistryKey.OpenBaseKey(hive, RegistryView.Default).OpenSubKey($@"SOFTWARE\{Branding.CompanyName}", true))
+                {
+                    key?.DeleteSubKeyTree(RegistryKeyName, false);
+                }
             }
 
             System.IO.Directory.Delete(Directory, true);

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.Win32;
+using IxveNor.Setup.Manager.Manager.Uninstall;
+using IxveNor.Setup.Models;
+using IxveNor.Setup.Models.Configuration;
+using IxveNor.Setup.Models.Enums.Setup;
+using IxveNor.Setup.Models.Installation;
+using IxveNor.Setup.Models.Setup;
+using IxveNor.Setup.Models.XML;
+using Xunit;
+
+namespace IxveNor.Tests.Setup.Manager
+{
+    /// <summary>
+    /// The uninstaller database lies in the local application data folder, which Mono takes from
+    /// XDG_DATA_HOME: the tests point it at their temp folder.
+    /// </summary>
+    public class UninstallTests : IDisposable
+    {
+        private readonly SetupManagers managers = new SetupManagers();
+        private readonly string localApplicationData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+
+        public UninstallTests() => Environment.SetEnvironmentVariable("XDG_DATA_HOME", managers.PathOf("LocalAppData"));
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", localApplicationData);
+            managers.Dispose();
+        }
+
+        /// <summary>
+        /// An installation of the package "Finanz" (bin\Finanz.dll, Finanz.txt, a registry value)
+        /// as the installer leaves it: files, instance key and uninstaller record.
+        /// </summary>
+        private async Task<InstallationInformation> Install()
+        {
+            var programDirectory = managers.PathOf("Programm");
+            Directory.CreateDirectory(Path.Combine(programDirectory, "bin"));
+            File.WriteAllText(Path.Combine(programDirectory, "bin", "Finanz.dll"), "dll");
+            File.WriteAllText(Path.Combine(programDirectory, "Finanz.txt"), "text");
+            var registryValue = new RegistryValue { Root = "HKCU", Key = managers.RegistryKey, Name = "Pfad", Type = "SZ", Value = programDirectory };
+            await managers.RegistryManager.WriteKey(registryValue.Root, registryValue.Key, registryValue.Name, registryValue.Type, registryValue.Value);
+            var instanceNumber = await managers.RegistryManager.WriteNewInstallationRegistryKey(managers.RegistryKeyName, new ComparablePath(programDirectory));
+
+            var information = new InstallationInformation
+            {
+                InstallationspathAsString = programDirectory,
+                AppDataPathAsString = programDirectory,
+                InstanceNumber = instanceNumber.ToString(),
+                VersionString = "24.1.0.0",
+                SetupRegistryKeyName = managers.RegistryKeyName,
+                Packages = new List<PackageInfo>
+                {
+                    new PackageInfo
+                    {
+                        Id = "Finanz", IsInstalled = true, VersionString = "24.1.0.0",
+                        InstalledFiles = new List<InstalledFile>
+                        {
+                            new InstalledFile { PathType = InstalledFilePathType.Installation, InternPath = @"bin\Finanz.dll" },
+                            new InstalledFile { PathType = InstalledFilePathType.Installation, InternPath = "Finanz.txt" }
+                        },
+                        CreatedRegistryEntries = new List<RegistryValue> { registryValue }
+                    }
+                }
+            };
+            var package = new PackageSettings
+            {
+                Type = "Finanz",
+                Configuration = new PackageConfiguration { VisibleInProductsList = "true" },
+                Variables = new List<Variable>(),
+                Files = new List<ProductSettings> { new ProductSettings { Product = "Finanz", TargetPath = new ComparablePath(@"$SetupStandardInstallationPath$\bin\Finanz.dll") } }
+            };
+            var setup = new InstallerSetup { RegistryKeyName = managers.RegistryKeyName, VersionString = "24.1.0.0", LanguageSettings = new LanguageSettings { Kuerzel = "D" } };
+            Assert.True(await managers.UninstallInformationsManager.AddOrUpdateInstallation(setup, information, new List<Icon>(), new[] { package }));
+            return information;
+        }
+
+        [Fact]
+        public async Task UninstallerDatabaseKeepsAnInstallationAndTheConfigurationGivesItsPackages()
+        {
+            var information = await Install();
+            var informations = managers.UninstallInformationsManager;
+
+            Assert.Equal(information.InstanceNumber, (await informations.LoadInstallations()).Single().InstanceNumber);
+            Assert.Equal("Finanz", informations.LoadInstallationPackageConfigurations(information.InstanceNumber).Single().Type);
+
+            var configuration = managers.CreateUninstallRuntimeConfiguration();
+            Assert.True(await configuration.LoadInstallationsFromUninstallerDatabase());
+            Assert.True(await configuration.ValidateInstallationsFromUninstallerDatabase());
+            var installation = configuration.GetInstallations().Single();
+            Assert.Equal("Finanz", configuration.GetInstallerSetup(installation.InstanceNumber).Packages.Single().Type);
+            configuration.SetInstallationToUninstall(installation);
+            configuration.SetSelectedProgramIds(new[] { "Finanz" });
+            Assert.Equal("Finanz", configuration.GetAllPackagesToUninstall().Single().Type);
+            Assert.Equal(managers.PathOf("Programm", "bin", "Finanz.dll"), installation.Packages.Single().InstalledFilesFullPath.First().NormalizedPath.Replace('\\', '/'));
+
+            // An installation whose instance key is gone is no longer offered.
+            await managers.RegistryManager.RemoveInstallationRegistryKey(managers.RegistryKeyName, information.InstanceNumber);
+            await configuration.LoadInstallationsFromUninstallerDatabase();
+            await configuration.ValidateInstallationsFromUninstallerDatabase();
+            Assert.Empty(configuration.GetInstallations());
+
+            Assert.True(await informations.RemoveInstallation(information.InstanceNumber));
+            Assert.Empty(await informations.LoadInstallations());
+        }
+
+        [Fact]
+        public async Task UninstallationManagerRemovesFilesFolderAndRegistryEntries()
+        {
+            var information = await Install();
+            var configuration = managers.CreateUninstallRuntimeConfiguration();
+            await configuration.LoadInstallationsFromUninstallerDatabase();
+            await configuration.ValidateInstallationsFromUninstallerDatabase();
+            configuration.SetInstallationToUninstall(configuration.GetInstallations().Single());
+            configuration.SetSelectedProgramIds(new[] { "Finanz" });
+            var manager = new UninstallationManager(managers.Logger, managers.Logger, managers.BackupManager, configuration, managers.CreateFunctionsManager(configuration),
+                managers.RegistryManager, managers.FileSystemManager, managers.RuntimeVariablesManager, managers.InstallationInformationManger,
+                managers.UninstallInformationsManager, managers.RuntimeInformations);
+
+            // In the order the uninstaller's progress page runs them.
+            Assert.Equal(2, await manager.CalculateMaxProgress());
+            Assert.True(await manager.ExecuteFunctions(x => x.ExecuteAtUninstallation && x.Before && x.AtStart));
+            Assert.True(await manager.UninstallProducts((path, process) => Task.FromResult(FileIsBlockedResult.CancelSetup)));
+            Assert.True(await manager.FinishUninstallation());
+            Assert.True(await managers.BackupManager.TryDeleteSkippedFilesAndDirectories());
+            manager.SetUninstallationDone();
+
+            Assert.True(manager.IsUninstallationDone());
+            Assert.Equal(2, await manager.GetActualProgress());
+            Assert.False(File.Exists(managers.PathOf("Programm", "Finanz.txt")));
+            Assert.False(Directory.Exists(managers.PathOf("Programm", "bin")));
+            Assert.Null(managers.RegistryManager.GetKeyValue(RegistryHive.CurrentUser, managers.RegistryKey, "Pfad", (string)null));
+            Assert.Empty(managers.RegistryManager.GetInstallationRegistryKeys(managers.RegistryKeyName));
+            Assert.Empty(await managers.UninstallInformationsManager.LoadInstallations());
+        }
+    }
+}
