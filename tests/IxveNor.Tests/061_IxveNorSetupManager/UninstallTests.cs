@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Win32;
+using IxveNor.Setup.Manager.Manager;
+using IxveNor.Setup.Manager.Manager.Installation;
 using IxveNor.Setup.Manager.Manager.Uninstall;
 using IxveNor.Setup.Models;
 using IxveNor.Setup.Models.Configuration;
@@ -70,11 +73,19 @@ namespace IxveNor.Tests.Setup.Manager
             var package = new PackageSettings
             {
                 Type = "Finanz",
-                Configuration = new PackageConfiguration { VisibleInProductsList = "true" },
+                Configuration = new PackageConfiguration
+                {
+                    VisibleInProductsList = "true", CheckOpenProcesses = true, Icon = new ComparablePath("Finanz.png"),
+                    DisplayNames = new List<KeyValuePair> { new KeyValuePair { Key = "de-DE", Value = "Finanzbuchhaltung" } }
+                },
                 Variables = new List<Variable>(),
-                Files = new List<ProductSettings> { new ProductSettings { Product = "Finanz", TargetPath = new ComparablePath(@"$SetupStandardInstallationPath$\bin\Finanz.dll") } }
+                Files = new List<ProductSettings>
+                {
+                    new ProductSettings { Product = "Finanz", TargetPath = new ComparablePath(@"$SetupStandardInstallationPath$\bin\Finanz.dll") },
+                    new ProductSettings { Product = "Finanz", TargetPath = new ComparablePath(@"$SetupStandardInstallationPath$\Finanz.exe"), IsExecutable = true }
+                }
             };
-            var setup = new InstallerSetup { RegistryKeyName = managers.RegistryKeyName, VersionString = "24.1.0.0", LanguageSettings = new LanguageSettings { Kuerzel = "D" } };
+            var setup = new InstallerSetup { RegistryKeyName = managers.RegistryKeyName, VersionString = "24.1.0.0", CheckOpenProcesses = true, LanguageSettings = new LanguageSettings { Kuerzel = "D" } };
             Assert.True(await managers.UninstallInformationsManager.AddOrUpdateInstallation(setup, information, new List<Icon>(), new[] { package }));
             return information;
         }
@@ -106,6 +117,32 @@ namespace IxveNor.Tests.Setup.Manager
 
             Assert.True(await informations.RemoveInstallation(information.InstanceNumber));
             Assert.Empty(await informations.LoadInstallations());
+        }
+
+        /// <summary>
+        /// handle.exe (Sysinternals) lists the processes holding files in a folder; a script in its
+        /// place prints the line it gives for the running Finanz.exe.
+        /// </summary>
+        [Fact]
+        public async Task OpenProcessesManagerFindsTheRunningProgramOfThePackage()
+        {
+            await Install();
+            var handle = managers.PathOf("Required", "handle.exe");
+            Directory.CreateDirectory(Path.GetDirectoryName(handle));
+            File.WriteAllText(handle, "#!/bin/sh\nprintf '%s\\n' \"Finanz.exe         pid: " + Process.GetCurrentProcess().Id + "   type: File   TEST\\user   1F4: $1\\Finanz.exe\"\n");
+            Process.Start("chmod", "+x " + handle).WaitForExit();
+            var configuration = managers.CreateUninstallRuntimeConfiguration();
+            await configuration.LoadInstallationsFromUninstallerDatabase();
+            configuration.SetInstallationToUninstall(configuration.GetInstallations().Single());
+            configuration.SetSelectedProgramIds(new[] { "Finanz" });
+            var externProgramsManager = new ExternProgramsManager(managers.Logger, managers.RuntimeInformations, managers.RuntimeVariablesManager, configuration, managers.RegistryManager,
+                managers.FileSystemManager, new CompressManager(managers.Logger, managers.RuntimeInformations, managers.FileSystemManager, managers.SystemManager), managers.Logger,
+                new SqlServerManager(managers.Logger), managers.SystemManager);
+
+            var openProcesses = await new OpenProcessesManager(configuration, managers.FileSystemManager, externProgramsManager, managers.RuntimeInformations,
+                managers.RuntimeVariablesManager, managers.SystemManager).GetOpenProcesses();
+
+            Assert.Equal("Finanzbuchhaltung", openProcesses.Single().Name);
         }
 
         [Fact]
