@@ -8,6 +8,7 @@ using IxveNor.Setup.Ui.Controls.Helper;
 using IxveNor.Setup.Ui.Helper;
 using IxveNor.Setup.Ui.Models;
 using IxveNor.Setup.Ui.ViewModels;
+using IxveNor.Setup.Ui.Views.Partial.Schritte;
 using static IxveNor.Setup.Ui.Views.Partial.Schritte.DatenbankPasswortAendern;
 
 namespace IxveNor.Setup.Ui.Views
@@ -24,7 +25,77 @@ namespace IxveNor.Setup.Ui.Views
             InitializeComponent();
             DataContext = new FensterViewModel(engine, this);
 
+            // Each new step gets its view; the first one is shown right away.
+            FensterViewModel.PropertyChanged += (sender, args) =>
+            {
+                if (args.PropertyName == nameof(FensterViewModel.AktuellerSetupSchritt))
+                {
+                    ZeigeSetupSchritt();
+                }
+            };
+            ZeigeSetupSchritt();
+
             Loaded += LoadedEvent;
+        }
+
+        /// <summary>
+        /// Builds the view of the current setup step and joins its events to the handlers below
+        /// before it is loaded (the progress view starts the installation on Loaded). The view
+        /// inherits the window's FensterViewModel as DataContext.
+        /// </summary>
+        private void ZeigeSetupSchritt()
+        {
+            switch (FensterViewModel.AktuellerSetupSchritt)
+            {
+                case InstallationsauswahlViewModel _:
+                    var installationsauswahl = new Installationsauswahl();
+                    installationsauswahl.NeueSuiteKlickEvent += SuitenViewNeueSuiteKlickEvent;
+                    SetupSchritt.Content = installationsauswahl;
+                    break;
+                case ProduktauswahlViewModel _:
+                    var produktauswahl = new Produktauswahl();
+                    produktauswahl.InstallierenKlickEvent += Produktauswahl_OnInstallierenKlickEvent;
+                    produktauswahl.AnpassenKlickEvent += Produktauswahl_OnAnpassenKlickEvent;
+                    produktauswahl.ZurueckKlickEvent += Produktauswahl_OnZurueckKlickEvent;
+                    SetupSchritt.Content = produktauswahl;
+                    break;
+                case InstallationsoptionenViewModel _:
+                    var installationsoptionen = new Installationsoptionen();
+                    installationsoptionen.WeiterKlickEvent += InstallationsoptionenView_OnWeiterKlickEvent;
+                    installationsoptionen.ZurueckKlickEvent += InstallationsoptionenView_OnZurueckKlickEvent;
+                    installationsoptionen.DbCheckerKlickEvent += InstallationsoptionenView_OnDbCheckerKlickEvent;
+                    SetupSchritt.Content = installationsoptionen;
+                    break;
+                case LizenzbedingungenViewModel _:
+                    var lizenzbedingungen = new Lizenzbedingungen();
+                    lizenzbedingungen.WeiterKlickEvent += Lizenzbedingungen_OnWeiterKlickEvent;
+                    lizenzbedingungen.ZurueckKlickEvent += Lizenzbedingungen_OnZurueckKlickEvent;
+                    SetupSchritt.Content = lizenzbedingungen;
+                    break;
+                case DatenbankPasswortAendernViewModel _:
+                    var datenbankPasswortAendern = new DatenbankPasswortAendern();
+                    datenbankPasswortAendern.WeiterKlickEvent += DatenbankPasswortAendern_OnWeiterKlickEvent;
+                    datenbankPasswortAendern.ZurueckKlickEvent += DatenbankPasswortAendern_OnZurueckKlickEvent;
+                    SetupSchritt.Content = datenbankPasswortAendern;
+                    break;
+                case OffeneProgrammeSchliessenViewModel _:
+                    var offeneProgrammeSchliessen = new OffeneProgrammeSchliessen();
+                    offeneProgrammeSchliessen.WeiterKlickEvent += OffeneProgrammeSchliessen_OnWeiterKlickEvent;
+                    offeneProgrammeSchliessen.ZurueckKlickEvent += OffeneProgrammeSchliessen_OnZurueckKlickEvent;
+                    SetupSchritt.Content = offeneProgrammeSchliessen;
+                    break;
+                case InstallationViewModel _:
+                    var installationsverlauf = new Installationsverlauf();
+                    installationsverlauf.AbbrechenKlickEvent += Installationsverlauf_OnAbbrechenKlickEvent;
+                    installationsverlauf.InstallationFertigEvent += Installationsverlauf_OnInstallationFertigEvent;
+                    SetupSchritt.Content = installationsverlauf;
+                    break;
+                case AbschlussViewModel _:
+                    var abschluss = new Abschluss();
+                    abschluss.SchliessenKlickEvent += FertigView_OnSchliessenKlickEvent;
+                    SetupSchritt.Content = abschluss;
+                    break;
+            }
         }
 
         /// <summary>

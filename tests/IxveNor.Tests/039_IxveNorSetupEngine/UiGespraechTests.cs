@@ -91,9 +91,22 @@ namespace IxveNor.Tests.SetupEngine
             }, 60);
         }
 
+        [Fact]
+        public void EngineTraegtDieSetupUi()
+        {
+            var uiPfad = Path.Combine(Ordner, "Ui.exe");
+            using (var ui = typeof(Run).Assembly.GetManifestResourceStream("IxveNor.Setup.Engine.Assembly.IxveNor.Setup.Ui.exe"))
+            using (var datei = File.Create(uiPfad))
+            {
+                ui.CopyTo(datei);
+            }
+
+            Assert.Equal("IxveNor.Setup.Ui", AssemblyName.GetAssemblyName(uiPfad).Name);
+        }
+
         /// <summary>
-        /// The engine's resources, with a stand-in for the Setup UI exe that the engine does not
-        /// carry yet.
+        /// The engine's resources, with a stand-in for the Setup UI exe the engine carries (the WPF
+        /// UI can't run here).
         /// </summary>
         private class MitUi : IAssembly
         {

@@ -26,6 +26,7 @@ namespace IxveNor.Setup.Ui.Views.Partial.Schritte
 
                           if (ViewModel != null)
                           {
+                              WerbeSlideShow.Bilder = InstallationsverlaufBilderHelper.HoleInstallationsverlaufBildListeFuerKultur(ViewModel.Engine.Installationsverlauf);
                               ViewModel.InstallationFertig += InstallationFertigHandler;
                               ViewModel.Start();
                           }
