@@ -7,7 +7,6 @@ using IxveNor.Setup.Controls.Command;
 using IxveNor.Setup.Controls.Interfaces;
 using IxveNor.Setup.Controls.Translation;
 using IxveNor.Setup.Controls.ViewModels;
-using IxveNor.Setup.Controls.Views;
 using IxveNor.Setup.Manager.Interfaces.Manager;
 using IxveNor.Setup.Manager.Interfaces.Manager.Uninstall;
 using IxveNor.Setup.Manager.Interfaces.Runtime;
@@ -18,7 +17,6 @@ using IxveNor.Setup.Uninstaller.Wpf.Models;
 using IxveNor.Setup.Uninstaller.Wpf.Views;
 using IxveNor.Translation.Text;
 using IxveNor.Uninstaller.Wpf.Manager;
-using IxveNor.Logging;
 
 namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
 {

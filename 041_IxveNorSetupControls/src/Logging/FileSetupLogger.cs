@@ -1,0 +1,48 @@
+using Microsoft.Extensions.Logging;
+using IxveNor.Setup.Manager.Models.Runtime;
+using IxveNor.Setup.Models.Interfaces;
+using NLog.Config;
+using NLog.Extensions.Logging;
+using NLog.Targets;
+
+namespace IxveNor.Setup.Controls.Logging
+{
+    /// <summary>
+    /// The SetupLogger of both setup apps: writes the log lines (through NLog) into the file
+    /// FileName in the logging directory, and after ChangeLoggerTargetDirectory into the file of
+    /// that name in the new directory.
+    /// </summary>
+    public abstract class FileSetupLogger : SetupLogger
+    {
+        private string LoggerFileName { get; set; }
+
+        protected FileSetupLogger(IComparablePath loggingDirectory) : base(loggingDirectory)
+        {
+        }
+
+        /// <summary>
+        /// Read while the base constructor runs, so it must be a constant of the subclass.
+        /// </summary>
+        protected abstract string FileName { get; }
+
+        protected override string GetLoggerFileName()
+        {
+            return LoggerFileName;
+        }
+
+        protected override ILogger CreateLogger(IComparablePath loggingDirectory)
+        {
+            LoggerFileName = loggingDirectory.Combine(FileName).NormalizedPath;
+            var logFactory = new NLog.LogFactory();
+            var configuration = new LoggingConfiguration(logFactory);
+            configuration.AddRuleForAllLevels(new FileTarget
+            {
+                FileName = LoggerFileName,
+                KeepFileOpen = false,
+                Layout = "${longdate} ${level:uppercase=true} ${message} ${exception:format=tostring}"
+            });
+            logFactory.Configuration = configuration;
+            return new NLogLoggerProvider(new NLogProviderOptions(), logFactory).CreateLogger(FileName);
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Windows;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using IxveNor.Setup.Controls;
+using IxveNor.Setup.Controls.Factory;
+using IxveNor.Setup.Controls.Factory.Interfaces;
+using IxveNor.Setup.Controls.Interfaces;
+using IxveNor.Setup.Controls.Manager;
+using IxveNor.Setup.Controls.ViewModels;
+using IxveNor.Setup.Manager.Interfaces.Manager;
+using IxveNor.Setup.Manager.Interfaces.Manager.Installation;
+using IxveNor.Setup.Manager.Interfaces.Manager.Uninstall;
+using IxveNor.Setup.Manager.Interfaces.Runtime;
+using IxveNor.Setup.Manager.Interfaces.Runtime.Uninstaller;
+using IxveNor.Setup.Manager.Manager;
+using IxveNor.Setup.Manager.Manager.Installation;
+using IxveNor.Setup.Manager.Manager.Uninstall;
+using IxveNor.Setup.Manager.Models.Runtime;
+using IxveNor.Setup.Manager.Models.Runtime.Uninstaller;
+using IxveNor.Setup.Models;
+using IxveNor.Setup.Uninstaller.Wpf.Models;
+using IxveNor.Setup.Uninstaller.Wpf.ViewModels;
+using IxveNor.Setup.Uninstaller.Wpf.Views;
+using IxveNor.Translation;
+using IxveNor.Uninstaller.Wpf.Manager;
+
+namespace IxveNor.Setup.Uninstaller.Wpf
+{
+    /// <summary>
+    /// The uninstaller: builds the managers and view models, shows the window with the list of
+    /// installations and serves the view models' calls of Resolve, NavigateTo and
+    /// OnLanguageChanged.
+    /// </summary>
+    public partial class App : ThemableApplication
+    {
+        private static IServiceProvider ServiceProvider { get; set; }
+
+        public static T Resolve<T>()
+        {
+            return ServiceProvider.GetRequiredService<T>();
+        }
+
+        public static void NavigateTo<TViewModel>() where TViewModel : BaseViewModel
+        {
+            Resolve<IAppManager>().NavigateTo<TViewModel>();
+        }
+
+        /// <summary>
+        /// The token is a culture name such as "de-DE": the translation switches to its language
+        /// and the runtime informations take it for the localized package texts.
+        /// </summary>
+        public static void OnLanguageChanged(string languageToken)
+        {
+            var languageIdentifier = StandardLanguageManager.ConvertLegacyCultureToIdentifier(languageToken);
+            AppTranslation.Instance.SetLanguage(languageIdentifier);
+            Resolve<IRuntimeInformations>().SetLocalization(languageIdentifier, languageToken);
+        }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            // The log starts in the temp folder; StartUninstallation moves it into the
+            // installation.
+            var logger = new UninstallLogger(new ComparablePath(Path.GetTempPath()));
+            var languageToken = CultureInfo.CurrentUICulture.Name;
+
+            var services = new ServiceCollection();
+            services.AddSingleton<ILogger>(logger);
+            services.AddSingleton<IUserProtocollLogger>(logger);
+            services.AddSingleton<IRuntimeInformations>(new RuntimeInformations(logger, AppDomain.CurrentDomain.BaseDirectory, StandardLanguageManager.ConvertLegacyCultureToIdentifier(languageToken)));
+            services.AddSingleton<ISystemManager, SystemManager>();
+            services.AddSingleton<ICheckSumManager, CheckSumManager>();
+            services.AddSingleton<IFileSystemManager, FileSystemManager>();
+            services.AddSingleton<IRegistryManager, RegistryManager>();
+            services.AddSingleton<ILiteDbManager, LiteDbManager>();
+            services.AddSingleton<IIniFileManager, IniFileManager>();
+            services.AddSingleton<IXmlManager, XmlManager>();
+            services.AddSingleton<IZipManager, ZipManager>();
+            services.AddSingleton<ICompressManager, CompressManager>();
+            services.AddSingleton<IHttpManager, HttpManager>();
+            services.AddSingleton<IServerManager, ServerManager>();
+            services.AddSingleton<ISqlServerManager, SqlServerManager>();
+            services.AddSingleton<IBackupManager, BackupManager>();
+            services.AddSingleton<IRuntimeVariablesManager, RuntimeVariablesManager>();
+            services.AddSingleton<IInstallationInformationManger, InstallationInformationManger>();
+            services.AddSingleton<IUninstallationLiteDbManager, UninstallationLiteDbManager>();
+            services.AddSingleton<IUninstallInformationsManager, UninstallInformationsManager>();
+            services.AddSingleton<IUninstallRuntimeConfiguration, UninstallRuntimeConfiguration>();
+            services.AddSingleton<IRuntimeConfiguration>(x => x.GetRequiredService<IUninstallRuntimeConfiguration>());
+            services.AddSingleton<IExternProgramsManager, ExternProgramsManager>();
+            services.AddSingleton<IFunctionsManager, FunctionsManager>();
+            services.AddSingleton<IOpenProcessesManager, OpenProcessesManager>();
+            services.AddSingleton<IUninstallationManager, UninstallationManager>();
+            services.AddSingleton<IMessageBoxManager, MessageBoxManager>();
+            services.AddSingleton<IContactFactory, ContactFactory>();
+            services.AddSingleton<IAppManager, AppManager>();
+            services.AddSingleton<UninstallerWindowViewModel>();
+            // The installation list is loaded once and kept for a return to it; the later pages
+            // start anew for each installation.
+            services.AddSingleton<UninstallInstanceViewModel>();
+            services.AddTransient<UninstallProgramViewModel>();
+            services.AddTransient<CheckOpenProcessesViewModel>();
+            services.AddTransient<UninstallProcessViewModel>();
+            ServiceProvider = services.BuildServiceProvider();
+
+            OnLanguageChanged(languageToken);
+            Resolve<IMessageBoxManager>().SetDispatcher(Dispatcher);
+            InitTheme(Resolve<IUninstallRuntimeConfiguration>().GetSetupConfiguration());
+
+            var windowViewModel = Resolve<UninstallerWindowViewModel>();
+            NavigateTo<UninstallInstanceViewModel>();
+            MainWindow = new UninstallerWindow(windowViewModel);
+            MainWindow.Show();
+        }
+    }
+}
