@@ -35,6 +35,8 @@ namespace IxveNor.Setup.Controls.Logging
             LoggerFileName = loggingDirectory.Combine(FileName).NormalizedPath;
             var logFactory = new NLog.LogFactory();
             var configuration = new LoggingConfiguration(logFactory);
+            // ChangeLoggerTargetDirectory rewrites the new file while this logger writes to it, so
+            // the file is opened for each line only.
             configuration.AddRuleForAllLevels(new FileTarget
             {
                 FileName = LoggerFileName,
