@@ -592,11 +592,11 @@ public class SetupRuntimeConfiguration : ISetupRuntimeConfiguration
     {
         // The path is placed on the drive root of Program Files (x86). For example, with the
         // default name this gives C:\<CompanyName> Software rather than a folder under Program
-        // Files.
+        // Files. The separator keeps the root legal where Program Files is empty (Mono): there it is "/".
         return
             Path.Combine(
                 Path.GetPathRoot(this.FileSystemManager
-                    .GetSpecialFolderPath(Environment.SpecialFolder.ProgramFilesX86).NormalizedPath), setupConfig.InstallationPath == null || setupConfig.InstallationPath.IsEmptyOrWhitespace() ? Branding.CompanyName + " Software" : setupConfig.InstallationPath.NormalizedPath);
+                    .GetSpecialFolderPath(Environment.SpecialFolder.ProgramFilesX86).NormalizedPath + Path.DirectorySeparatorChar), setupConfig.InstallationPath == null || setupConfig.InstallationPath.IsEmptyOrWhitespace() ? Branding.CompanyName + " Software" : setupConfig.InstallationPath.NormalizedPath);
     }
 
     /// <inheritdoc />
