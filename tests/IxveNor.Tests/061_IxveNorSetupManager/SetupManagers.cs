@@ -103,6 +103,26 @@ namespace IxveNor.Tests.Setup.Manager
                 RegistryManager, new ServerManager(FileSystemManager, new HttpManager(Logger), Logger), SystemManager);
         }
 
+        /// <summary>
+        /// The silent installation over the installer's managers, with a backup of its own as each
+        /// run of the installer has.
+        /// </summary>
+        public SilentInstallationManager CreateSilentInstallationManager(SetupRuntimeConfiguration configuration)
+        {
+            var backupManager = new BackupManager(Logger, Logger, FileSystemManager, LiteDbManager, RegistryManager, IniFileManager, RuntimeInformations);
+            var sqlServerManager = new SqlServerManager(Logger);
+            var externProgramsManager = new ExternProgramsManager(Logger, RuntimeInformations, RuntimeVariablesManager, configuration, RegistryManager, FileSystemManager,
+                new CompressManager(Logger, RuntimeInformations, FileSystemManager, SystemManager), Logger, sqlServerManager, SystemManager);
+            var functionsManager = new FunctionsManager(Logger, configuration, RuntimeVariablesManager, FileSystemManager, externProgramsManager, backupManager, sqlServerManager,
+                RegistryManager, new ServerManager(FileSystemManager, new HttpManager(Logger), Logger), SystemManager);
+            var installationManager = new InstallationManager(Logger, Logger, configuration, RuntimeInformations, new InstallationLiteDbManager(Logger, LiteDbManager, FileSystemManager),
+                backupManager, RegistryManager, functionsManager, externProgramsManager, IniFileManager, FileSystemManager, RuntimeVariablesManager, InstallationInformationManger,
+                UninstallInformationsManager);
+            return new SilentInstallationManager(Logger, configuration, FileSystemManager, externProgramsManager,
+                new OpenProcessesManager(configuration, FileSystemManager, externProgramsManager, RuntimeInformations, RuntimeVariablesManager, SystemManager), installationManager,
+                backupManager, RuntimeVariablesManager);
+        }
+
         public void Dispose()
         {
             foreach (var hive in new[] { RegistryHive.LocalMachine, RegistryHive.CurrentUser })

@@ -22,6 +22,7 @@ namespace IxveNor.Tests.Setup.Manager
     /// The uninstaller database lies in the local application data folder, which Mono takes from
     /// XDG_DATA_HOME: the tests point it at their temp folder.
     /// </summary>
+    [Collection("SetupExternalMethods")]
     public class UninstallTests : IDisposable
     {
         private readonly SetupManagers managers = new SetupManagers();
