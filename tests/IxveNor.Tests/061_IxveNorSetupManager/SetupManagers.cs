@@ -103,6 +103,21 @@ namespace IxveNor.Tests.Setup.Manager
                 RegistryManager, new ServerManager(FileSystemManager, new HttpManager(Logger), Logger), SystemManager);
         }
 
+        public ExternProgramsManager CreateExternProgramsManager(IRuntimeConfiguration configuration)
+        {
+            return new ExternProgramsManager(Logger, RuntimeInformations, RuntimeVariablesManager, configuration, RegistryManager, FileSystemManager,
+                new CompressManager(Logger, RuntimeInformations, FileSystemManager, SystemManager), Logger, new SqlServerManager(Logger), SystemManager);
+        }
+
+        public InstallationManager CreateInstallationManager(SetupRuntimeConfiguration configuration, BackupManager backupManager, ExternProgramsManager externProgramsManager)
+        {
+            var functionsManager = new FunctionsManager(Logger, configuration, RuntimeVariablesManager, FileSystemManager, externProgramsManager, backupManager, new SqlServerManager(Logger),
+                RegistryManager, new ServerManager(FileSystemManager, new HttpManager(Logger), Logger), SystemManager);
+            return new InstallationManager(Logger, Logger, configuration, RuntimeInformations, new InstallationLiteDbManager(Logger, LiteDbManager, FileSystemManager),
+                backupManager, RegistryManager, functionsManager, externProgramsManager, IniFileManager, FileSystemManager, RuntimeVariablesManager, InstallationInformationManger,
+                UninstallInformationsManager);
+        }
+
         /// <summary>
         /// The silent installation over the installer's managers, with a backup of its own as each
         /// run of the installer has.
@@ -110,17 +125,10 @@ namespace IxveNor.Tests.Setup.Manager
         public SilentInstallationManager CreateSilentInstallationManager(SetupRuntimeConfiguration configuration)
         {
             var backupManager = new BackupManager(Logger, Logger, FileSystemManager, LiteDbManager, RegistryManager, IniFileManager, RuntimeInformations);
-            var sqlServerManager = new SqlServerManager(Logger);
-            var externProgramsManager = new ExternProgramsManager(Logger, RuntimeInformations, RuntimeVariablesManager, configuration, RegistryManager, FileSystemManager,
-                new CompressManager(Logger, RuntimeInformations, FileSystemManager, SystemManager), Logger, sqlServerManager, SystemManager);
-            var functionsManager = new FunctionsManager(Logger, configuration, RuntimeVariablesManager, FileSystemManager, externProgramsManager, backupManager, sqlServerManager,
-                RegistryManager, new ServerManager(FileSystemManager, new HttpManager(Logger), Logger), SystemManager);
-            var installationManager = new InstallationManager(Logger, Logger, configuration, RuntimeInformations, new InstallationLiteDbManager(Logger, LiteDbManager, FileSystemManager),
-                backupManager, RegistryManager, functionsManager, externProgramsManager, IniFileManager, FileSystemManager, RuntimeVariablesManager, InstallationInformationManger,
-                UninstallInformationsManager);
+            var externProgramsManager = CreateExternProgramsManager(configuration);
             return new SilentInstallationManager(Logger, configuration, FileSystemManager, externProgramsManager,
-                new OpenProcessesManager(configuration, FileSystemManager, externProgramsManager, RuntimeInformations, RuntimeVariablesManager, SystemManager), installationManager,
-                backupManager, RuntimeVariablesManager);
+                new OpenProcessesManager(configuration, FileSystemManager, externProgramsManager, RuntimeInformations, RuntimeVariablesManager, SystemManager),
+                CreateInstallationManager(configuration, backupManager, externProgramsManager), backupManager, RuntimeVariablesManager);
         }
 
         public void Dispose()

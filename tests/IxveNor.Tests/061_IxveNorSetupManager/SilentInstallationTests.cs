@@ -156,5 +156,41 @@ namespace IxveNor.Tests.Setup.Manager
             Assert.Empty(managers.RegistryManager.GetInstallationRegistryKeys(managers.RegistryKeyName));
             Assert.Empty(await managers.UninstallInformationsManager.LoadInstallations());
         }
+
+        /// <summary>
+        /// The installer's progress page asks what to do with a blocked file: cancelling stops the
+        /// installation and leaves the file, retrying once it is free writes it.
+        /// </summary>
+        [Fact]
+        public async Task ABlockedFileStopsTheInstallationWhenCanceledAndIsWrittenOnRetry()
+        {
+            var setup = CreateSetup();
+            var program = managers.PathOf("Programm");
+            var blockedFile = Path.Combine(program, "Finanz.txt");
+            Directory.CreateDirectory(program);
+            File.WriteAllText(blockedFile, "alt");
+            var configuration = managers.CreateSetupRuntimeConfiguration(setup);
+            configuration.SetCommandLineOptions(new InstallerArguments { AutomaticInstallationInstallPath = program });
+            var manager = managers.CreateInstallationManager(configuration, managers.BackupManager, managers.CreateExternProgramsManager(configuration));
+            Assert.True(await manager.SelectInstallationViaStartparameter());
+
+            var held = new FileStream(blockedFile, FileMode.Open, FileAccess.Read, FileShare.Read);
+            var blockedPaths = new List<string>();
+            Assert.False(await manager.InstallProducts((path, process) =>
+            {
+                blockedPaths.Add(path.NormalizedPath);
+                return Task.FromResult(FileIsBlockedResult.CancelSetup);
+            }));
+            Assert.Equal("alt", File.ReadAllText(blockedFile));
+
+            Assert.True(await manager.InstallProducts((path, process) =>
+            {
+                blockedPaths.Add(path.NormalizedPath);
+                held.Dispose();
+                return Task.FromResult(FileIsBlockedResult.Retry);
+            }));
+            Assert.Equal("txt 24.1", File.ReadAllText(blockedFile));
+            Assert.Equal(2, blockedPaths.Count(x => x.EndsWith("Finanz.txt")));
+        }
     }
 }
