@@ -219,63 +219,64 @@ namespace IxveNor.Tests.SetupShare
             public Betriebssystem(Version version) => this.version = version;
             public OperatingSystem GetOperatingSystem() => new OperatingSystem(PlatformID.Win32NT, version);
         }
+    }
 
-        /// <summary>
-        /// Loopback HTTP server: "langsam" sends the first part and then stalls, anything unknown
-        /// is 404.
-        /// </summary>
-        private class TestServer : IDisposable
+    /// <summary>
+    /// Loopback HTTP server: "langsam" sends the first part and then stalls, anything unknown
+    /// is 404.
+    /// </summary>
+    internal class TestServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+
+        public TestServer(byte[] daten)
         {
-            private readonly HttpListener listener = new HttpListener();
-
-            public TestServer(byte[] daten)
+            var tcp = new TcpListener(IPAddress.Loopback, 0);
+            tcp.Start();
+            Url = $"http://127.0.0.1:{((IPEndPoint)tcp.LocalEndpoint).Port}/";
+            tcp.Stop();
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            Task.Run(() =>
             {
-                var tcp = new TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                Url = $"http://127.0.0.1:{((IPEndPoint)tcp.LocalEndpoint).Port}/";
-                tcp.Stop();
-                listener.Prefixes.Add(Url);
-                listener.Start();
-                Task.Run(() =>
+                while (listener.IsListening)
                 {
-                    while (listener.IsListening)
-                    {
-                        var kontext = listener.GetContext();
-                        Task.Run(() => Antworte(kontext, daten));
-                    }
-                });
-            }
+                    var kontext = listener.GetContext();
+                    Task.Run(() => Antworte(kontext, daten));
+                }
+            });
+        }
 
-            public string Url { get; }
+        public string Url { get; }
 
-            private static void Antworte(HttpListenerContext kontext, byte[] daten)
+        private static void Antworte(HttpListenerContext kontext, byte[] daten)
+        {
+            try
             {
-                try
+                var pfad = kontext.Request.Url.AbsolutePath;
+                if (pfad == "/fehlt.exe")
                 {
-                    var pfad = kontext.Request.Url.AbsolutePath;
-                    if (pfad == "/fehlt.exe")
-                    {
-                        kontext.Response.StatusCode = 404;
-                        kontext.Response.Close();
-                        return;
-                    }
-                    kontext.Response.ContentLength64 = daten.Length;
-                    kontext.Response.OutputStream.Write(daten, 0, 100000);
-                    kontext.Response.OutputStream.Flush();
-                    if (pfad == "/langsam.exe") Thread.Sleep(3000);
-                    kontext.Response.OutputStream.Write(daten, 100000, daten.Length - 100000);
+                    kontext.Response.StatusCode = 404;
                     kontext.Response.Close();
+                    return;
                 }
-                catch (Exception)
-                {
-                    // The client went away.
-                }
+                kontext.Response.ContentLength64 = daten.Length;
+                var teil = System.Math.Min(100000, daten.Length);
+                kontext.Response.OutputStream.Write(daten, 0, teil);
+                kontext.Response.OutputStream.Flush();
+                if (pfad == "/langsam.exe") Thread.Sleep(3000);
+                kontext.Response.OutputStream.Write(daten, teil, daten.Length - teil);
+                kontext.Response.Close();
             }
-
-            public void Dispose()
+            catch (Exception)
             {
-                listener.Close();
+                // The client went away.
             }
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
         }
     }
 }

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading.Tasks;
 using IxveNor.Setup.Engine;
 using IxveNor.Setup.Engine.Enums;
 using IxveNor.Setup.Engine.Helper;
@@ -33,9 +30,9 @@ namespace IxveNor.Tests.SetupEngine
             var archive = Assembly.LoadFrom(Hilfsprogramm.Kompiliere(Path.Combine(Ordner, "Archive.dll"), "class Archive { }", archivDatei));
             var run = NeueEngine();
 
-            using (var server = new Server(installer))
+            using (var server = new TestServer(installer))
             {
-                Assert.Equal(0, Installiere(run, Produkt("Heruntergeladen", 0, downloadUrl: server.Url), archive, false));
+                Assert.Equal(0, Installiere(run, Produkt("Heruntergeladen", 0, downloadUrl: server.Url + "installer.exe"), archive, false));
             }
             Assert.Equal(0, Installiere(run, Produkt("Eingebettet", 0, quellpfad: "Voraussetzung.exe"), archive, false));
 
@@ -50,10 +47,10 @@ namespace IxveNor.Tests.SetupEngine
             var installer = File.ReadAllBytes(Hilfsprogramm.Kompiliere(Path.Combine(Ordner, "Installer.exe"), Installer));
             var run = NeueEngine();
 
-            using (var server = new Server(installer))
+            using (var server = new TestServer(installer))
             {
-                Assert.Equal((int)ExitCodes.DownloadFehler, Installiere(run, Produkt("Fehlt", 0, downloadUrl: server.Url + "fehlt"), null, true));
-                Assert.Equal((int)ExitCodes.ProduktInstallationFehler, Installiere(run, Produkt("Fehler", 5, downloadUrl: server.Url), null, true));
+                Assert.Equal((int)ExitCodes.DownloadFehler, Installiere(run, Produkt("Fehlt", 0, downloadUrl: server.Url + "fehlt.exe"), null, true));
+                Assert.Equal((int)ExitCodes.ProduktInstallationFehler, Installiere(run, Produkt("Fehler", 5, downloadUrl: server.Url + "installer.exe"), null, true));
             }
             Assert.False(File.Exists(Path.Combine(Ordner, "Fehlt.txt")));
             Assert.True(File.Exists(Path.Combine(Ordner, "Fehler.txt")));
@@ -84,52 +81,6 @@ namespace IxveNor.Tests.SetupEngine
         private static int Installiere(Run run, ExternesProdukt produkt, Assembly assembly, bool silent)
         {
             return Hilfsprogramm.ImEigenenThread(() => produkt.InstalliereExternesProdukt(run, produkt.Name, assembly, silent));
-        }
-
-        /// <summary>
-        /// Serves the installer on a free loopback port; other paths give 404.
-        /// </summary>
-        private class Server : IDisposable
-        {
-            private readonly HttpListener listener = new HttpListener();
-
-            public Server(byte[] daten)
-            {
-                var tcp = new TcpListener(IPAddress.Loopback, 0);
-                tcp.Start();
-                Url = $"http://127.0.0.1:{((IPEndPoint)tcp.LocalEndpoint).Port}/";
-                tcp.Stop();
-                listener.Prefixes.Add(Url);
-                listener.Start();
-                Task.Run(() =>
-                {
-                    while (listener.IsListening)
-                    {
-                        try
-                        {
-                            var kontext = listener.GetContext();
-                            if (kontext.Request.Url.AbsolutePath != "/")
-                            {
-                                kontext.Response.StatusCode = 404;
-                            }
-                            else
-                            {
-                                kontext.Response.ContentLength64 = daten.Length;
-                                kontext.Response.OutputStream.Write(daten, 0, daten.Length);
-                            }
-                            kontext.Response.Close();
-                        }
-                        catch (Exception)
-                        {
-                            // Stopped.
-                        }
-                    }
-                });
-            }
-
-            public string Url { get; }
-
-            public void Dispose() => listener.Close();
         }
     }
 }
