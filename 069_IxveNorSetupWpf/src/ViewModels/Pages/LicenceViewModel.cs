@@ -20,6 +20,7 @@ using IxveNor.Setup.Manager.Interfaces.Runtime.Installer;
 using IxveNor.Setup.Models;
 using IxveNor.Setup.Models.Installation;
 using IxveNor.Setup.Wpf.Manager;
+using IxveNor.Translation.Text;
 using static IxveNor.Translation.Text.Uebersetzung;
 
 namespace IxveNor.Setup.Wpf.ViewModels.Pages
@@ -117,7 +118,7 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
             // before and after the link. If a translation lacks the marker, Split returns one
             // element, so First and Last are the same whole sentence.
             string[] str1 = ((externProductsWithLicence.Any() ?
-                FormatTT("Indem Sie fortfahren, erklären Sie sich mit den {1} der {0} sowie mit den {2} von {3} einverstanden.", companyName, "SLLINK", "FLINK", string.Join(",", missingThirdPartyLicenceTexts)) : FormatTT("Indem Sie fortfahren, erklären Sie sich mit den {1} der {0} einverstanden.", companyName, "SLLINK")).Split(new string[] { "SLLINK" }, StringSplitOptions.None));
+                Uebersetzung.FormatTT("Indem Sie fortfahren, erklären Sie sich mit den {1} der {0} sowie mit den {2} von {3} einverstanden.", companyName, "SLLINK", "FLINK", string.Join(",", missingThirdPartyLicenceTexts)) : Uebersetzung.FormatTT("Indem Sie fortfahren, erklären Sie sich mit den {1} der {0} einverstanden.", companyName, "SLLINK")).Split(new string[] { "SLLINK" }, StringSplitOptions.None));
 
             string before = str1.First().Trim();
             string after = str1.Last().Trim();

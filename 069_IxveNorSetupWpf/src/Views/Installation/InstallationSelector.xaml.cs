@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using IxveNor.Setup.Manager.RuntimeConfiguration;
 using IxveNor.Setup.Wpf.ViewModels.Pages;
 
 namespace IxveNor.Setup.Wpf.Views.Installation;
