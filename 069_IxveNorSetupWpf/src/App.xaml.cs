@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.MemoryMappedFiles;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using IxveNor.Setup.Controls;
+using IxveNor.Setup.Controls.Factory;
+using IxveNor.Setup.Controls.Factory.Interfaces;
+using IxveNor.Setup.Controls.Interfaces;
+using IxveNor.Setup.Controls.Manager;
+using IxveNor.Setup.Controls.Translation;
+using IxveNor.Setup.Controls.ViewModels;
+using IxveNor.Setup.Manager.Interfaces.Manager;
+using IxveNor.Setup.Manager.Interfaces.Manager.Installation;
+using IxveNor.Setup.Manager.Interfaces.Manager.Uninstall;
+using IxveNor.Setup.Manager.Interfaces.Runtime;
+using IxveNor.Setup.Manager.Interfaces.Runtime.Installer;
+using IxveNor.Setup.Manager.Manager;
+using IxveNor.Setup.Manager.Manager.Installation;
+using IxveNor.Setup.Manager.Manager.Uninstall;
+using IxveNor.Setup.Manager.Models.Runtime;
+using IxveNor.Setup.Manager.Models.Runtime.Installer;
+using IxveNor.Setup.Models;
+using IxveNor.Setup.Models.Configuration;
+using IxveNor.Setup.Models.Enums.Setup;
+using IxveNor.Setup.Wpf.Manager;
+using IxveNor.Setup.Wpf.Models;
+using IxveNor.Setup.Wpf.ViewModels.Pages;
+using IxveNor.Setup.Wpf.ViewModels.Windows;
+using IxveNor.Setup.Wpf.Views.Windows;
+using IxveNor.Translation;
+
+namespace IxveNor.Setup.Wpf
+{
+    /// <summary>
+    /// The installer: reads the start arguments, composes the managers, the runtime configuration
+    /// and the pages, and shows the main window; with /silent it installs without a window and
+    /// ends with the exit code of the run.
+    /// </summary>
+    public partial class App : ThemableApplication
+    {
+        private static IServiceProvider ServiceProvider { get; set; }
+
+        /// <summary>
+        /// Kept open for the process that reads them (the server settings of an ini installation).
+        /// </summary>
+        private static List<MemoryMappedFile> MemoryMappedFiles { get; } = new List<MemoryMappedFile>();
+
+        public static T Resolve<T>()
+        {
+            return ServiceProvider.GetRequiredService<T>();
+        }
+
+        public static void NavigateTo<T>() where T : BaseViewModel
+        {
+            Resolve<IAppManager>().NavigateTo<T>();
+        }
+
+        /// <summary>
+        /// The token is a culture name such as "de-DE", as in the uninstaller: the translation
+        /// switches to its language and the runtime informations take it for the localized
+        /// package texts.
+        /// </summary>
+        public static void OnLanguageChanged(string languageToken)
+        {
+            var languageIdentifier = StandardLanguageManager.ConvertLegacyCultureToIdentifier(languageToken);
+            AppTranslation.Instance.SetLanguage(languageIdentifier);
+            Resolve<IRuntimeInformations>().SetLocalization(languageIdentifier, languageToken);
+        }
+
+        protected override async void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            var notParsedArguments = new List<string>();
+            var arguments = StartArguments.Read(e.Args, notParsedArguments);
+            var logger = new InstallerLogger(new ComparablePath(Path.GetTempPath()));
+            var runtimeInformations = new RuntimeInformations(logger, AppDomain.CurrentDomain.BaseDirectory, null);
+            runtimeInformations.SetSetupPath(new ComparablePath(Assembly.GetEntryAssembly().Location));
+
+            ServiceProvider = CreateServices(logger, runtimeInformations).BuildServiceProvider();
+
+            var configuration = Resolve<ISetupRuntimeConfiguration>();
+            configuration.SetCommandLineOptions(arguments);
+            configuration.SetNotParsedCommandLineArguments(notParsedArguments);
+            configuration.SetCreateMemoryMappedFileAction(CreateMemoryMappedFile);
+
+            // The setup starts in the standard language of its language version.
+            var setupConfiguration = configuration.GetSetupConfiguration();
+            OnLanguageChanged(StandardLanguageManager.ConvertIdentifierToLegacyCulture(AppTranslation.Instance.GetDefaultIdentifier(Region(setupConfiguration))));
+
+            if (arguments.AutomaticInstallWithIniFile)
+            {
+                configuration.ReadOptionsFromInifileData();
+            }
+
+            if (arguments.Silent)
+            {
+                Resolve<IMessageBoxManager>().SetSilent();
+                if (!await Resolve<SilentInstallationManager>().StartSilentInstallation())
+                {
+                    configuration.SetExitCode(ExitCode.AutomaticAbort);
+                }
+
+                Shutdown((int)configuration.GetExitCode());
+                return;
+            }
+
+            InitTheme(setupConfiguration);
+            Resolve<IMessageBoxManager>().SetDispatcher(Dispatcher);
+            MainWindow = new MainWindow { DataContext = Resolve<MainWindowViewModel>() };
+            MainWindow.Show();
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            if (ServiceProvider != null)
+            {
+                e.ApplicationExitCode = (int)Resolve<ISetupRuntimeConfiguration>().GetExitCode();
+            }
+
+            base.OnExit(e);
+        }
+
+        private static IServiceCollection CreateServices(InstallerLogger logger, RuntimeInformations runtimeInformations)
+        {
+            var services = new ServiceCollection();
+            services.AddSingleton<ILogger>(logger);
+            services.AddSingleton<IUserProtocollLogger>(logger);
+            services.AddSingleton<IRuntimeInformations>(runtimeInformations);
+
+            services.AddSingleton<ISystemManager, SystemManager>();
+            services.AddSingleton<ICheckSumManager, CheckSumManager>();
+            services.AddSingleton<IFileSystemManager, FileSystemManager>();
+            services.AddSingleton<IRegistryManager, RegistryManager>();
+            services.AddSingleton<ILegacyRegistryManager, LegacyRegistryManager>();
+            services.AddSingleton<IXmlManager, XmlManager>();
+            services.AddSingleton<IZipManager, ZipManager>();
+            services.AddSingleton<IIniFileManager, IniFileManager>();
+            services.AddSingleton<IHttpManager, HttpManager>();
+            services.AddSingleton<IServerManager, ServerManager>();
+            services.AddSingleton<ISqlServerManager, SqlServerManager>();
+            services.AddSingleton<ICompressManager, CompressManager>();
+            services.AddSingleton<ILiteDbManager, LiteDbManager>();
+            services.AddSingleton<IInstallationLiteDbManager, InstallationLiteDbManager>();
+            services.AddSingleton<IUninstallationLiteDbManager, UninstallationLiteDbManager>();
+            services.AddSingleton<IUninstallInformationsManager, UninstallInformationsManager>();
+            services.AddSingleton<IInstallationInformationManger, InstallationInformationManger>();
+            services.AddSingleton<IRuntimeVariablesManager, RuntimeVariablesManager>();
+            services.AddSingleton<IBackupManager, BackupManager>();
+            services.AddSingleton<ILegacyManager, LegacyManager>();
+            services.AddSingleton<IExternProgramsManager, ExternProgramsManager>();
+            services.AddSingleton<IOpenProcessesManager, OpenProcessesManager>();
+            services.AddSingleton<IFunctionsManager, FunctionsManager>();
+            services.AddSingleton<IInstallationManager, InstallationManager>();
+            services.AddSingleton<SilentInstallationManager>();
+
+            services.AddSingleton<SetupRuntimeConfiguration>();
+            services.AddSingleton<ISetupRuntimeConfiguration>(x => x.GetRequiredService<SetupRuntimeConfiguration>());
+            services.AddSingleton<IRuntimeConfiguration>(x => x.GetRequiredService<SetupRuntimeConfiguration>());
+
+            services.AddSingleton<MessageBoxManager>();
+            services.AddSingleton<IMessageBoxManager>(x => x.GetRequiredService<MessageBoxManager>());
+            services.AddSingleton<IContactFactory, ContactFactory>();
+            services.AddSingleton<IAppManager, AppManager>();
+
+            services.AddSingleton(x => AvailableLanguages(x.GetRequiredService<ISetupRuntimeConfiguration>()));
+            services.AddSingleton<MainWindowViewModel>();
+            // A page gets a new view model each time it is shown.
+            services.AddTransient<StartPageViewModel>();
+            services.AddTransient<InstallationSelectorViewModel>();
+            services.AddTransient<SetupTypeViewModel>();
+            services.AddTransient<SetupTypeUpdateViewModel>();
+            services.AddTransient<ProgramSelectorViewModel>();
+            services.AddTransient<InstallationOptionsViewModel>();
+            services.AddTransient<ExecuteCheckViewModel>();
+            services.AddTransient<CheckInstallationPathsViewModel>();
+            services.AddTransient<LicenceViewModel>();
+            services.AddTransient<ChangeSqlPasswordViewModel>();
+            services.AddTransient<CheckOpenProcessesViewModel>();
+            services.AddTransient<InstallationProcessViewModel>();
+            services.AddTransient<InstallationSuccessViewModel>();
+            services.AddTransient<InstallationCanceledViewModel>();
+            return services;
+        }
+
+        /// <summary>
+        /// The languages offered without a licence in the setup's region.
+        /// </summary>
+        private static List<DisplayLanguage> AvailableLanguages(ISetupRuntimeConfiguration configuration)
+        {
+            return AppTranslation.Instance.GetLizenzFreeIdentifiers(Region(configuration.GetSetupConfiguration()))
+                .Select(x => new DisplayLanguage(StandardLanguageManager.ConvertIdentifierToLegacyCulture(x), AppTranslation.Instance.GetDisplayName(x)))
+                .ToList();
+        }
+
+        /// <summary>
+        /// The language version's short name as a translation region: D is DE, CH and AT stay.
+        /// </summary>
+        private static string Region(InstallerSetup setupConfiguration)
+        {
+            var kuerzel = setupConfiguration.LanguageSettings.Kuerzel;
+            return kuerzel == "D" ? "DE" : kuerzel;
+        }
+
+        private static void CreateMemoryMappedFile(string name, string text)
+        {
+            var bytes = Encoding.UTF8.GetBytes(text);
+            var file = MemoryMappedFile.CreateOrOpen(name, bytes.Length);
+            using (var stream = file.CreateViewStream())
+            {
+                stream.Write(bytes, 0, bytes.Length);
+            }
+
+            MemoryMappedFiles.Add(file);
+        }
+    }
+}
