@@ -9,20 +9,16 @@ using System.Windows;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using IxveNor.Setup.Controls;
-using IxveNor.Setup.Controls.Factory;
-using IxveNor.Setup.Controls.Factory.Interfaces;
+using IxveNor.Setup.Controls.Extensions;
 using IxveNor.Setup.Controls.Interfaces;
-using IxveNor.Setup.Controls.Manager;
 using IxveNor.Setup.Controls.Translation;
 using IxveNor.Setup.Controls.ViewModels;
 using IxveNor.Setup.Manager.Interfaces.Manager;
 using IxveNor.Setup.Manager.Interfaces.Manager.Installation;
-using IxveNor.Setup.Manager.Interfaces.Manager.Uninstall;
 using IxveNor.Setup.Manager.Interfaces.Runtime;
 using IxveNor.Setup.Manager.Interfaces.Runtime.Installer;
 using IxveNor.Setup.Manager.Manager;
 using IxveNor.Setup.Manager.Manager.Installation;
-using IxveNor.Setup.Manager.Manager.Uninstall;
 using IxveNor.Setup.Manager.Models.Runtime;
 using IxveNor.Setup.Manager.Models.Runtime.Installer;
 using IxveNor.Setup.Models;
@@ -134,29 +130,10 @@ namespace IxveNor.Setup.Wpf
             services.AddSingleton<IUserProtocollLogger>(logger);
             services.AddSingleton<IRuntimeInformations>(runtimeInformations);
 
-            services.AddSingleton<ISystemManager, SystemManager>();
-            services.AddSingleton<ICheckSumManager, CheckSumManager>();
-            services.AddSingleton<IFileSystemManager, FileSystemManager>();
-            services.AddSingleton<IRegistryManager, RegistryManager>();
+            services.AddSetupManagers();
             services.AddSingleton<ILegacyRegistryManager, LegacyRegistryManager>();
-            services.AddSingleton<IXmlManager, XmlManager>();
-            services.AddSingleton<IZipManager, ZipManager>();
-            services.AddSingleton<IIniFileManager, IniFileManager>();
-            services.AddSingleton<IHttpManager, HttpManager>();
-            services.AddSingleton<IServerManager, ServerManager>();
-            services.AddSingleton<ISqlServerManager, SqlServerManager>();
-            services.AddSingleton<ICompressManager, CompressManager>();
-            services.AddSingleton<ILiteDbManager, LiteDbManager>();
-            services.AddSingleton<IInstallationLiteDbManager, InstallationLiteDbManager>();
-            services.AddSingleton<IUninstallationLiteDbManager, UninstallationLiteDbManager>();
-            services.AddSingleton<IUninstallInformationsManager, UninstallInformationsManager>();
-            services.AddSingleton<IInstallationInformationManger, InstallationInformationManger>();
-            services.AddSingleton<IRuntimeVariablesManager, RuntimeVariablesManager>();
-            services.AddSingleton<IBackupManager, BackupManager>();
             services.AddSingleton<ILegacyManager, LegacyManager>();
-            services.AddSingleton<IExternProgramsManager, ExternProgramsManager>();
-            services.AddSingleton<IOpenProcessesManager, OpenProcessesManager>();
-            services.AddSingleton<IFunctionsManager, FunctionsManager>();
+            services.AddSingleton<IInstallationLiteDbManager, InstallationLiteDbManager>();
             services.AddSingleton<IInstallationManager, InstallationManager>();
             services.AddSingleton<SilentInstallationManager>();
 
@@ -164,9 +141,6 @@ namespace IxveNor.Setup.Wpf
             services.AddSingleton<ISetupRuntimeConfiguration>(x => x.GetRequiredService<SetupRuntimeConfiguration>());
             services.AddSingleton<IRuntimeConfiguration>(x => x.GetRequiredService<SetupRuntimeConfiguration>());
 
-            services.AddSingleton<MessageBoxManager>();
-            services.AddSingleton<IMessageBoxManager>(x => x.GetRequiredService<MessageBoxManager>());
-            services.AddSingleton<IContactFactory, ContactFactory>();
             services.AddSingleton<IAppManager, AppManager>();
 
             services.AddSingleton(x => AvailableLanguages(x.GetRequiredService<ISetupRuntimeConfiguration>()));
