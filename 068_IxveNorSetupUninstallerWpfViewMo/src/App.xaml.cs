@@ -28,29 +28,11 @@ namespace IxveNor.Setup.Uninstaller.Wpf
     /// installations and serves the view models' calls of Resolve, NavigateTo and
     /// OnLanguageChanged.
     /// </summary>
-    public partial class App : ThemableApplication
+    public partial class App : SetupApplication
     {
-        private static IServiceProvider ServiceProvider { get; set; }
-
-        public static T Resolve<T>()
-        {
-            return ServiceProvider.GetRequiredService<T>();
-        }
-
         public static void NavigateTo<TViewModel>() where TViewModel : BaseViewModel
         {
             Resolve<IAppManager>().NavigateTo<TViewModel>();
-        }
-
-        /// <summary>
-        /// The token is a culture name such as "de-DE": the translation switches to its language
-        /// and the runtime informations take it for the localized package texts.
-        /// </summary>
-        public static void OnLanguageChanged(string languageToken)
-        {
-            var languageIdentifier = StandardLanguageManager.ConvertLegacyCultureToIdentifier(languageToken);
-            AppTranslation.Instance.SetLanguage(languageIdentifier);
-            Resolve<IRuntimeInformations>().SetLocalization(languageIdentifier, languageToken);
         }
 
         protected override void OnStartup(StartupEventArgs e)

@@ -38,35 +38,16 @@ namespace IxveNor.Setup.Wpf
     /// and the pages, and shows the main window; with /silent it installs without a window and
     /// ends with the exit code of the run.
     /// </summary>
-    public partial class App : ThemableApplication
+    public partial class App : SetupApplication
     {
-        private static IServiceProvider ServiceProvider { get; set; }
-
         /// <summary>
         /// Kept open for the process that reads them (the server settings of an ini installation).
         /// </summary>
         private static List<MemoryMappedFile> MemoryMappedFiles { get; } = new List<MemoryMappedFile>();
 
-        public static T Resolve<T>()
-        {
-            return ServiceProvider.GetRequiredService<T>();
-        }
-
         public static void NavigateTo<T>() where T : BaseViewModel
         {
             Resolve<IAppManager>().NavigateTo<T>();
-        }
-
-        /// <summary>
-        /// The token is a culture name such as "de-DE", as in the uninstaller: the translation
-        /// switches to its language and the runtime informations take it for the localized
-        /// package texts.
-        /// </summary>
-        public static void OnLanguageChanged(string languageToken)
-        {
-            var languageIdentifier = StandardLanguageManager.ConvertLegacyCultureToIdentifier(languageToken);
-            AppTranslation.Instance.SetLanguage(languageIdentifier);
-            Resolve<IRuntimeInformations>().SetLocalization(languageIdentifier, languageToken);
         }
 
         protected override async void OnStartup(StartupEventArgs e)
