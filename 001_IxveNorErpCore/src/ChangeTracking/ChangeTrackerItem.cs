@@ -135,6 +135,10 @@ namespace IxveNor.Erp.Core.ChangeTracking
                 // is no change. The comparison is ordinal.
                 return Equals(valueA ?? string.Empty, valueB ?? string.Empty);
             }
+            if (valueA is byte[] bytesA && valueB is byte[] bytesB)
+            {
+                return bytesA.SequenceEqual(bytesB);
+            }
             return Equals(valueA, valueB);
         }
     }

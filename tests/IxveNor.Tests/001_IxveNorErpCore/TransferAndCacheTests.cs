@@ -48,6 +48,21 @@ namespace IxveNor.Tests.ErpCore
         }
 
         [Fact]
+        public void UnchangedRowVersionComesBackUnchangedThroughJson()
+        {
+            var source = new Artikel { Id = 4, Name = "Stift", Ts = new byte[] { 0, 0, 0, 0, 0, 0, 7, 209 } };
+            EntityStateChanger.SetEntityAsLoaded(source);
+            var unchanged = Fill(JsonConvert.DeserializeObject<TableEntityDataTransferObject>(JsonConvert.SerializeObject(new TableEntityDataTransferObject(source))));
+            Assert.Equal(EntityState.Unchanged, unchanged.EntityState);
+            Assert.Empty(unchanged.ChangeTracker.GetChanges(true));
+
+            source.Ts = new byte[] { 0, 0, 0, 0, 0, 0, 7, 210 };
+            var changed = Fill(JsonConvert.DeserializeObject<TableEntityDataTransferObject>(JsonConvert.SerializeObject(new TableEntityDataTransferObject(source))));
+            Assert.Equal(EntityState.Changed, changed.EntityState);
+            Assert.Equal("Ts", Assert.Single(changed.ChangeTracker.GetChanges(true)).Name);
+        }
+
+        [Fact]
         public void CacheInvalidatorExpiresOnlyOldEntries()
         {
             var cache = new ObjectCache();
