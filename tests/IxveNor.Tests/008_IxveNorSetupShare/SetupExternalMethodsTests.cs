@@ -29,6 +29,7 @@ namespace IxveNor.Tests.SetupShare
         public override void Dispose()
         {
             Registry.CurrentUser.DeleteSubKeyTree(schluessel, false);
+            Registry.LocalMachine.DeleteSubKeyTree(schluessel, false);
             base.Dispose();
         }
 
@@ -41,10 +42,12 @@ namespace IxveNor.Tests.SetupShare
             var instanz = Methoden.Registry.OpenKey(RegistryHive.CurrentUser, schluessel + @"\7", true, true);
             instanz.Write(SetupRegistryWert.Installationspfad, "/opt/ixvenor");
             instanz.Write("Zaehler", "DWORD", "5");
+            instanz.Write("NoModify", "integer", 1);
 
             var gelesen = Methoden.Registry.OpenKey(RegistryHive.CurrentUser, schluessel + @"\7");
             Assert.Equal("/opt/ixvenor", gelesen.GetValue(nameof(SetupRegistryWert.Installationspfad)));
             Assert.Equal(5, gelesen.GetValue("Zaehler"));
+            Assert.Equal(1, gelesen.GetValue("NoModify"));
             Assert.Null(Methoden.Registry.OpenKey(RegistryHive.CurrentUser, schluessel + @"\8"));
 
             var existiert = new List<XmlVariable> { RegistryVariable(schluessel + @"\7", XmlVariable.RegKeySuche.Existiert) };
@@ -54,6 +57,15 @@ namespace IxveNor.Tests.SetupShare
             Assert.False(fehlt.ErmittleVariablenWert<bool>(fehlt, Methoden));
             Assert.Equal("/opt/ixvenor", wert.ErmittleVariablenWert<string>(wert, Methoden));
             Assert.True(InstallationsBedingung.BedingungErfuellt("Pfad = '/opt/ixvenor'", new List<XmlVariable> { RegistryVariable(schluessel + @"\7", XmlVariable.RegKeySuche.Value) }, Methoden));
+        }
+
+        [Fact]
+        public void SchluesselOhneBasisWirdUnterLocalMachineGeoeffnet()
+        {
+            Registry.LocalMachine.CreateSubKey(schluessel + @"\7").Close();
+
+            Assert.NotNull(Methoden.Registry.OpenSubKey(schluessel + @"\7"));
+            Assert.Null(Methoden.Registry.OpenSubKey(schluessel + @"\8"));
         }
 
         [Fact]

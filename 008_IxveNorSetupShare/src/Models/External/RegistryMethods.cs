@@ -9,7 +9,7 @@ namespace IxveNor.Setup.Share.Models.External
 {
     /// <summary>
     /// IRegistry over Microsoft.Win32.RegistryKey. The instance made with the public constructor
-    /// wraps no key and serves the OpenKey members; every opened key comes back wrapped, or null
+    /// wraps no key, serves the OpenKey members and opens sub keys from HKEY_LOCAL_MACHINE; every opened key comes back wrapped, or null
     /// when it does not exist.
     /// </summary>
     public class RegistryMethods : IRegistry
@@ -25,26 +25,28 @@ namespace IxveNor.Setup.Share.Models.External
 
         private RegistryKey Key { get; }
 
+        private RegistryKey Basis => Key ?? Microsoft.Win32.Registry.LocalMachine;
+
         public string Name => Key?.Name;
 
         public IRegistry OpenSubKey(string schluesselName)
         {
-            return Wrap(Key.OpenSubKey(schluesselName));
+            return Wrap(Basis.OpenSubKey(schluesselName));
         }
 
         public IRegistry OpenSubKey(string schluesselName, bool schreibbar, bool erstellenWennNichExistent)
         {
-            var key = Key.OpenSubKey(schluesselName, schreibbar);
+            var key = Basis.OpenSubKey(schluesselName, schreibbar);
             if (key == null && erstellenWennNichExistent)
             {
-                key = Key.CreateSubKey(schluesselName);
+                key = Basis.CreateSubKey(schluesselName);
             }
             return Wrap(key);
         }
 
         public IRegistry OpenSubKey(string schluesselName, RegistryKeyPermissionCheck permissionCheck)
         {
-            return Wrap(Key.OpenSubKey(schluesselName, permissionCheck));
+            return Wrap(Basis.OpenSubKey(schluesselName, permissionCheck));
         }
 
         public IRegistry OpenKey(RegistryHive hive, string schluesselName)
@@ -113,6 +115,7 @@ namespace IxveNor.Setup.Share.Models.External
             switch (type)
             {
                 case "DWORD":
+                case "integer":
                     Key.SetValue(name, value, RegistryValueKind.DWord);
                     break;
                 case "SZ":
