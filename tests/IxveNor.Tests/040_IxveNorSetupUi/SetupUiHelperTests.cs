@@ -90,6 +90,29 @@ namespace IxveNor.Tests.SetupUi
             Assert.True(schweiz.IstSuiteWechselMoeglich(deutschland, LaunchAction.Uninstall));
         }
 
+        [Fact]
+        public void InstallationsinformationenDesBeispielsWerdenNachEinemUpdateMitIhremPackageGelesen()
+        {
+            InstallerSetup setup;
+            using (var datenbank = typeof(IxveNor.Setup.Engine.Run).Assembly.GetManifestResourceStream("IxveNor.Setup.Engine.SetupInformationen.db"))
+            {
+                setup = (InstallerSetup)Methoden.FileDatabase.GetSetupinformationen(datenbank);
+            }
+            var ziel = Pfad("programm");
+            var engine = new Engine { Methoden = Methoden, Setupinformationen = setup, Icons = new List<Icon>(), Installationsoptionen = new Installationsoptionen { Installationspfad = ziel, Installationsinstanznummer = "31" } };
+            engine.Packages = engine.ErzeugePackages(setup.ExternePackages, setup.DummyPackages, setup.Packages);
+            // The second run is an update: it takes the setup's values into the existing file.
+            engine.ErstelleInstallationsinformationen(engine.Packages, ziel, id => true);
+            engine.ErstelleInstallationsinformationen(engine.Packages, ziel, id => true);
+
+            var key = Methoden.Registry.OpenKey(RegistryHive.LocalMachine, RegistryHelper.Software + registryKeyName + @"\31", true, true);
+            key.Write(SetupRegistryWert.Installationspfad, ziel.NormalizedPath);
+            var installation = new Installation(key, PaketTyp.Zip, Methoden);
+
+            Assert.Equal("Programm", Assert.Single(installation.InstalliertePackagesInfos).Id);
+            Assert.Equal(new Version(setup.UnterstuetzteElsterVersion), installation.UnterstuetzteElsterVersion);
+        }
+
         [Theory]
         [InlineData("<Standard version=\"1,200\" />", 1200)]
         [InlineData("<Standard />", -1)]
