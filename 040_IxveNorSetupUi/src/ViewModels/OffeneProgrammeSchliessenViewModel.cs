@@ -49,6 +49,8 @@ namespace IxveNor.Setup.Ui.ViewModels
 
         public List<OffeneProcessEintragViewModel> OffeneProcesse { get; private set; }
 
+        public bool WeiterMoeglich => OffeneProcesse?.Any() != true;
+
         private void DispatcherTimerTick(object sender, EventArgs e)
         {
             var offeneProgramme = OffeneProcessErkennungsHelper.HoleListeOffenerProcesseVonZuInstallierendenProgramme(
@@ -66,7 +68,7 @@ namespace IxveNor.Setup.Ui.ViewModels
                 // nothing blocks installation any more.
                 OffeneProcesse.Clear();
                 SetPropertyChanged(nameof(OffeneProcesse));
-                SetPropertyChanged("WeiterMoeglich");
+                SetPropertyChanged(nameof(WeiterMoeglich));
             }
         }
 
