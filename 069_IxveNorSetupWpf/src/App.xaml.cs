@@ -64,6 +64,7 @@ namespace IxveNor.Setup.Wpf
 
             var configuration = Resolve<ISetupRuntimeConfiguration>();
             configuration.SetCommandLineOptions(arguments);
+            logger.SetMinimumLevel(configuration.GetLogLevel());
             configuration.SetNotParsedCommandLineArguments(notParsedArguments);
             configuration.SetCreateMemoryMappedFileAction(CreateMemoryMappedFile);
 

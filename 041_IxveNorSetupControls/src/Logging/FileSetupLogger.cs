@@ -1,5 +1,6 @@
 using Microsoft.Extensions.Logging;
 using IxveNor.Setup.Manager.Models.Runtime;
+using IxveNor.Setup.Models;
 using IxveNor.Setup.Models.Interfaces;
 using NLog.Config;
 using NLog.Extensions.Logging;
@@ -15,6 +16,7 @@ namespace IxveNor.Setup.Controls.Logging
     public abstract class FileSetupLogger : SetupLogger
     {
         private string LoggerFileName { get; set; }
+        private LogLevel MinimumLevel { get; set; }
 
         protected FileSetupLogger(IComparablePath loggingDirectory) : base(loggingDirectory)
         {
@@ -24,6 +26,16 @@ namespace IxveNor.Setup.Controls.Logging
         /// Read while the base constructor runs, so it must be a constant of the subclass.
         /// </summary>
         protected abstract string FileName { get; }
+
+        /// <summary>
+        /// Lines below the level are no longer written, also after ChangeLoggerTargetDirectory;
+        /// until it is called, all are.
+        /// </summary>
+        public void SetMinimumLevel(LogLevel level)
+        {
+            MinimumLevel = level;
+            Logger = CreateLogger(new ComparablePath(LoggerFileName).GetDirectoryName());
+        }
 
         protected override string GetLoggerFileName()
         {
@@ -37,7 +49,7 @@ namespace IxveNor.Setup.Controls.Logging
             var configuration = new LoggingConfiguration(logFactory);
             // ChangeLoggerTargetDirectory rewrites the new file while this logger writes to it, so
             // the file is opened for each line only.
-            configuration.AddRuleForAllLevels(new FileTarget
+            configuration.AddRule(NLog.LogLevel.FromOrdinal((int)MinimumLevel), NLog.LogLevel.Fatal, new FileTarget
             {
                 FileName = LoggerFileName,
                 KeepFileOpen = false,

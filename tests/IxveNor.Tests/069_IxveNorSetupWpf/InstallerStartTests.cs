@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using IxveNor.Setup.Manager.Manager;
+using IxveNor.Setup.Manager.Models.Runtime.Installer;
 using IxveNor.Setup.Models;
 using IxveNor.Setup.Wpf.Models;
 using Xunit;
@@ -27,6 +28,31 @@ namespace IxveNor.Tests.Setup.Wpf
             Assert.False(arguments.AutomaticInstallWithIniFile);
             Assert.Equal("C:\\Program Files\\IxveNor", arguments.AutomaticInstallationInstallPath);
             Assert.Equal(new[] { "/unbekannt" }, notParsed);
+        }
+
+        [Theory]
+        [InlineData(new string[0], false)]
+        [InlineData(new[] { "/LogDebug" }, true)]
+        public void DebugLinesReachTheLogOnlyWithLogdebug(string[] args, bool written)
+        {
+            var directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            try
+            {
+                var logger = new InstallerLogger(new ComparablePath(directory));
+                var configuration = new SetupRuntimeConfiguration(logger, logger, null, null, null, null, null, null, null, null);
+                configuration.SetCommandLineOptions(StartArguments.Read(args, new List<string>()));
+                logger.SetMinimumLevel(configuration.GetLogLevel());
+                logger.LogDebug("Pruefe Pfad");
+                logger.LogInformation("Beginne Installation");
+
+                var log = File.ReadAllText(ProtocolPath(logger));
+                Assert.Contains("Beginne Installation", log);
+                Assert.Equal(written, log.Contains("DEBUG Pruefe Pfad"));
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
         }
 
         [Fact]
