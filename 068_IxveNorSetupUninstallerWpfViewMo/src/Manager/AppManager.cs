@@ -14,6 +14,8 @@ namespace IxveNor.Uninstaller.Wpf.Manager
         private IServiceProvider ServiceProvider { get; }
         private UninstallerWindowViewModel WindowViewModel { get; }
 
+        private int navigationCount;
+
         public AppManager(IServiceProvider serviceProvider, UninstallerWindowViewModel windowViewModel)
         {
             ServiceProvider = serviceProvider;
@@ -22,7 +24,16 @@ namespace IxveNor.Uninstaller.Wpf.Manager
 
         public void NavigateTo<T>() where T : BaseViewModel
         {
-            WindowViewModel.CurrentViewModel = ServiceProvider.GetRequiredService<T>();
+            var navigation = ++navigationCount;
+            var viewModel = ServiceProvider.GetRequiredService<T>();
+            // A page may navigate on from its constructor (CheckOpenProcessesViewModel does when
+            // the check is turned off); that later navigation wins.
+            if (navigation != navigationCount)
+            {
+                return;
+            }
+
+            WindowViewModel.CurrentViewModel = viewModel;
         }
 
         public void CanCloseApp(bool canCloseApp)
