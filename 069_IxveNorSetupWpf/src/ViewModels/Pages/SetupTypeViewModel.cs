@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows.Input;
 using Microsoft.Extensions.Logging;
 using IxveNor.Setup.Controls.Command;
@@ -34,7 +35,18 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
             Logger = logger;
             RuntimeConfiguration = configuration;
 
-            BackCommand = new RelayCommand(o => AppManager.NavigateTo<InstallationSelectorViewModel>());
+            // Without installations the installation choice skips itself, so back leads to the
+            // start page shown before it.
+            BackCommand = new RelayCommand(o =>
+            {
+                if (!RuntimeConfiguration.GetInstallations().Any())
+                {
+                    AppManager.NavigateTo<StartPageViewModel>();
+                    return;
+                }
+
+                AppManager.NavigateTo<InstallationSelectorViewModel>();
+            });
             CreateSetupTypes();
         }
 
