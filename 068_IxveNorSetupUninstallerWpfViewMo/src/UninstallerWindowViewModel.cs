@@ -2,8 +2,11 @@ using IxveNor.Setup.Controls.Factory.Interfaces;
 using IxveNor.Setup.Controls.Translation;
 using IxveNor.Setup.Controls.ViewModels;
 using IxveNor.Setup.Manager.Interfaces.Runtime.Uninstaller;
+using IxveNor.Setup.Models.Extensions;
+using IxveNor.Translation;
 
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Controls;
 
 namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
@@ -30,6 +33,19 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
         {
             RuntimeConfiguration = uninstallRuntimeConfiguration;
             ContactFactory = contactFactory;
+
+            // As the installer's window, from the setup: before an installation is chosen the
+            // last installed one.
+            var page = RuntimeConfiguration.GetSetupConfiguration();
+            Versionnumber = page.Version.ToShortString();
+            ShowBuildNumber = page.ShowBuildNumber;
+            Buildnumber = page.Version.Revision.ToString();
+            SetupLanguageVersion = page.LanguageSettings.Kuerzel;
+            SetupArt = page.VariantName;
+            // The languages offered without a licence in the language version's region (D is DE).
+            AvailableLanguages = AppTranslation.Instance.GetLizenzFreeIdentifiers(SetupLanguageVersion == "D" ? "DE" : SetupLanguageVersion)
+                .Select(x => new DisplayLanguage(StandardLanguageManager.ConvertIdentifierToLegacyCulture(x), AppTranslation.Instance.GetDisplayName(x)))
+                .ToList();
         }
         /// <summary>
         /// Raises a change so the window swaps in the new page.

@@ -1,4 +1,5 @@
 using System.Windows;
+using IxveNor.Setup.Controls.Translation;
 using IxveNor.Setup.Uninstaller.Wpf.ViewModels;
 
 namespace IxveNor.Setup.Uninstaller.Wpf.Views
@@ -15,6 +16,13 @@ namespace IxveNor.Setup.Uninstaller.Wpf.Views
             DataContext = viewModel;
             Loaded += (s, e) => viewModel.CreateKontakt(KontaktTextBlock);
             Closing += (s, e) => e.Cancel = !viewModel.CanCloseApp;
+            LanguageComboBox.SelectionChanged += (s, e) =>
+            {
+                if (LanguageComboBox.SelectedItem is DisplayLanguage language)
+                {
+                    viewModel.OnLanguageChanged(language.Token);
+                }
+            };
         }
     }
 }
