@@ -3,10 +3,8 @@ using IxveNor.Setup.Controls.Translation;
 using IxveNor.Setup.Controls.ViewModels;
 using IxveNor.Setup.Manager.Interfaces.Runtime.Uninstaller;
 using IxveNor.Setup.Models.Extensions;
-using IxveNor.Translation;
 
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Controls;
 
 namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
@@ -42,10 +40,7 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
             Buildnumber = page.Version.Revision.ToString();
             SetupLanguageVersion = page.LanguageSettings.Kuerzel;
             SetupArt = page.VariantName;
-            // The languages offered without a licence in the language version's region (D is DE).
-            AvailableLanguages = AppTranslation.Instance.GetLizenzFreeIdentifiers(SetupLanguageVersion == "D" ? "DE" : SetupLanguageVersion)
-                .Select(x => new DisplayLanguage(StandardLanguageManager.ConvertIdentifierToLegacyCulture(x), AppTranslation.Instance.GetDisplayName(x)))
-                .ToList();
+            AvailableLanguages = DisplayLanguage.LizenzFreeLanguages(page);
         }
         /// <summary>
         /// Raises a change so the window swaps in the new page.

@@ -70,7 +70,7 @@ namespace IxveNor.Setup.Wpf
 
             // The setup starts in the standard language of its language version.
             var setupConfiguration = configuration.GetSetupConfiguration();
-            OnLanguageChanged(StandardLanguageManager.ConvertIdentifierToLegacyCulture(AppTranslation.Instance.GetDefaultIdentifier(Region(setupConfiguration))));
+            OnLanguageChanged(StandardLanguageManager.ConvertIdentifierToLegacyCulture(AppTranslation.Instance.GetDefaultIdentifier(DisplayLanguage.Region(setupConfiguration))));
 
             if (arguments.AutomaticInstallWithIniFile)
             {
@@ -125,7 +125,7 @@ namespace IxveNor.Setup.Wpf
 
             services.AddSingleton<IAppManager, AppManager>();
 
-            services.AddSingleton(x => AvailableLanguages(x.GetRequiredService<ISetupRuntimeConfiguration>()));
+            services.AddSingleton(x => DisplayLanguage.LizenzFreeLanguages(x.GetRequiredService<ISetupRuntimeConfiguration>().GetSetupConfiguration()));
             services.AddSingleton<MainWindowViewModel>();
             // A page gets a new view model each time it is shown.
             services.AddTransient<StartPageViewModel>();
@@ -143,25 +143,6 @@ namespace IxveNor.Setup.Wpf
             services.AddTransient<InstallationSuccessViewModel>();
             services.AddTransient<InstallationCanceledViewModel>();
             return services;
-        }
-
-        /// <summary>
-        /// The languages offered without a licence in the setup's region.
-        /// </summary>
-        private static List<DisplayLanguage> AvailableLanguages(ISetupRuntimeConfiguration configuration)
-        {
-            return AppTranslation.Instance.GetLizenzFreeIdentifiers(Region(configuration.GetSetupConfiguration()))
-                .Select(x => new DisplayLanguage(StandardLanguageManager.ConvertIdentifierToLegacyCulture(x), AppTranslation.Instance.GetDisplayName(x)))
-                .ToList();
-        }
-
-        /// <summary>
-        /// The language version's short name as a translation region: D is DE, CH and AT stay.
-        /// </summary>
-        private static string Region(InstallerSetup setupConfiguration)
-        {
-            var kuerzel = setupConfiguration.LanguageSettings.Kuerzel;
-            return kuerzel == "D" ? "DE" : kuerzel;
         }
 
         private static void CreateMemoryMappedFile(string name, string text)
