@@ -385,9 +385,9 @@ namespace IxveNor.Erp.Core.BaseEntities
         /// </value>
         private bool GetHasErrorsInclusiveDetails()
         {
-            // Only the entity and its direct details are checked. Details of details are not
-            // included here, unlike GetErrorsInclusiveDetails.
-            return GetHasErrors() || MetaInfo.DetailEntities.Any(detailEntity => detailEntity.GetHasErrors());
+            // Each detail recurses through its own call, so the whole tree is checked, as in
+            // GetErrorsInclusiveDetails.
+            return GetHasErrors() || MetaInfo.DetailEntities.Any(detailEntity => detailEntity.GetHasErrorsInclusiveDetails());
         }
         /// <summary>
         /// Gets a value indicating whether this instance has errors.
