@@ -130,21 +130,23 @@ namespace IxveNor.Erp.Core.BaseEntities
         /// <summary />
         PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties()
         {
-            // Descriptor-based consumers see only the extra fields here, not the class's declared
-            // properties.
-            return ExtraFieldPropertyCollection;
+            // Descriptor-based consumers see the class's declared properties followed by the
+            // extra fields.
+            var declaredProperties = TypeDescriptor.GetProperties(this, true).Cast<PropertyDescriptor>();
+            return new PropertyDescriptorCollection(declaredProperties.Concat(ExtraFieldPropertyCollection.Cast<PropertyDescriptor>()).ToArray());
         }
 
         /// <summary />
         PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties(Attribute[] attributes)
         {
-            return PropertyDescriptorCollection.Empty;
+            var declaredProperties = TypeDescriptor.GetProperties(this, attributes, true).Cast<PropertyDescriptor>();
+            return new PropertyDescriptorCollection(declaredProperties.Concat(ExtraFieldPropertyCollection.Cast<PropertyDescriptor>()).ToArray());
         }
 
         /// <summary />
         object ICustomTypeDescriptor.GetPropertyOwner(PropertyDescriptor pd)
         {
-            return null;
+            return this;
         }
 
         #endregion
