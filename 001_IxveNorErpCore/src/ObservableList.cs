@@ -78,8 +78,10 @@ namespace IxveNor.Erp.Core {
         }
 
         public int Add(object value) {
-            Items.Add((T)value);
-            return Items.IndexOf((T)value);
+            var item = (T)value;
+            int index = FindIndex(item);
+            Insert(index, item);
+            return index;
         }
 
         public bool Contains(object value) {
@@ -101,11 +103,11 @@ namespace IxveNor.Erp.Core {
         }
 
         public void Insert(int index, object value) {
-            Items.Insert(index, (T)value);
+            Insert(index, (T)value);
         }
 
         public void Remove(object value) {
-            Items.Remove((T)value);
+            Remove((T)value);
         }
 
         public bool Contains(T item) {
@@ -169,7 +171,7 @@ namespace IxveNor.Erp.Core {
                 return Items[index];
             }
             set {
-                Items[index] = (T)value;
+                this[index] = (T)value;
             }
         }
 
@@ -195,6 +197,8 @@ namespace IxveNor.Erp.Core {
                 // it removes and re-adds the value to keep the order, which raises Remove and Add
                 // instead of Replace.
                 if (Comparer == null || Comparer.Compare(oldValue, value) == 0) {
+                    RemovePropertyChanged(oldValue);
+                    AddPropertyChanged(value);
                     Items[index] = value;
                     OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, oldValue, index));
                 } else {
