@@ -51,6 +51,10 @@ namespace IxveNor.Erp.Core.Validation
 		/// </summary>
 		public static bool IsBaseModelPropertyValid(IBaseEntityProperty baseEntityProperty, object value)
 		{
+			if (value is string stringValue && string.IsNullOrEmpty(stringValue))
+			{
+				value = null;
+			}
 			return !GetInvalidAttributes(GetAllValidationAttributes(baseEntityProperty), value).Any();
 		}
 
@@ -117,13 +121,16 @@ namespace IxveNor.Erp.Core.Validation
 			// Only the event fires for an empty result; no empty list is stored.
 			if (validationMessages.Any())
 			{
-				if (PropertyValidationMessages.ContainsKey(propertyName))
+				lock (PropertyValidationCheckLock)
 				{
-					PropertyValidationMessages[propertyName].AddRange(validationMessages);
-				}
-				else
-				{
-					PropertyValidationMessages.Add(propertyName, new List<ValidationViolation>(validationMessages));
+					if (PropertyValidationMessages.ContainsKey(propertyName))
+					{
+						PropertyValidationMessages[propertyName].AddRange(validationMessages);
+					}
+					else
+					{
+						PropertyValidationMessages.Add(propertyName, new List<ValidationViolation>(validationMessages));
+					}
 				}
 			}
 			PropertyValidationChanged?.Invoke(propertyName);
@@ -160,9 +167,12 @@ namespace IxveNor.Erp.Core.Validation
 
 		private void ClearStoredValidationMessages(string propertyName)
 		{
-			if (PropertyValidationMessages.ContainsKey(propertyName))
+			lock (PropertyValidationCheckLock)
 			{
-				PropertyValidationMessages.Remove(propertyName);
+				if (PropertyValidationMessages.ContainsKey(propertyName))
+				{
+					PropertyValidationMessages.Remove(propertyName);
+				}
 			}
 		}
 
