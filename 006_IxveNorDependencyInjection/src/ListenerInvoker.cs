@@ -72,7 +72,7 @@ internal sealed class ListenerInvoker<T>(
 
     public async Task InvokeScopedParallelAsync(ListenerCaller<T> listenerCaller, CancellationToken cancellationToken)
     {
-        using AsyncServiceScope serviceScope = ServiceScopeFactory.CreateAsyncScope();
+        await using AsyncServiceScope serviceScope = ServiceScopeFactory.CreateAsyncScope();
         await InvokeParallelInternalAsync(serviceScope.ServiceProvider, listenerCaller, cancellationToken);
     }
 
