@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 
 namespace IxveNor.DependencyInjection;
 
@@ -19,6 +20,8 @@ public static class ServiceCollectionDecoratorExtensions
         {
             throw new ArgumentNullException($"Keine registrierten Services für Type '{interfaceType}' gefunden.");
         }
+
+        services.TryAddTransient<DisposalTracker>();
 
         foreach (var originalProviderDescriptor in serviceDescriptors)
         {
@@ -47,10 +50,38 @@ public static class ServiceCollectionDecoratorExtensions
         }
         if (descriptor.ImplementationFactory is not null)
         {
-            return descriptor.ImplementationFactory(serviceProvider);
+            return Track(serviceProvider, descriptor.ImplementationFactory(serviceProvider));
         }
         // When neither an instance nor a factory is set, ImplementationType is used; the provider
         // is tried first, then the type is constructed directly.
-        return ActivatorUtilities.GetServiceOrCreateInstance(serviceProvider, descriptor.ImplementationType!);
+        return serviceProvider.GetService(descriptor.ImplementationType!)
+            ?? Track(serviceProvider, ActivatorUtilities.CreateInstance(serviceProvider, descriptor.ImplementationType!));
+    }
+
+    private static object Track(IServiceProvider serviceProvider, object instance)
+    {
+        if (instance is IDisposable or IAsyncDisposable
+            && serviceProvider.GetService(typeof(DisposalTracker)) is DisposalTracker tracker)
+        {
+            tracker.Instance = instance;
+        }
+        return instance;
+    }
+
+    private sealed class DisposalTracker : IDisposable, IAsyncDisposable
+    {
+        public object? Instance { get; set; }
+
+        public void Dispose() => (Instance as IDisposable)?.Dispose();
+
+        public ValueTask DisposeAsync()
+        {
+            if (Instance is IAsyncDisposable asyncDisposable)
+            {
+                return asyncDisposable.DisposeAsync();
+            }
+            Dispose();
+            return default;
+        }
     }
 }
