@@ -3,9 +3,7 @@ using System.Collections.Generic;
 namespace IxveNor.Abstractions.Types
 {
     /// <summary>
-    /// Equality ignores case, but GetHashCode uses case-sensitive string hashes. "A" and "a"
-    /// compare equal yet may hash differently, so dictionary or set lookups keyed by this struct
-    /// can miss.
+    /// Equality and GetHashCode both ignore case, so "A" and "a" compare equal and hash alike.
     /// </summary>
     public struct MultiDatabaseIdentifier
 	{
@@ -30,9 +28,9 @@ namespace IxveNor.Abstractions.Types
         public override int GetHashCode()
         {
             var hashCode = 704786219;
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(DatenDatabaseName);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(MandantDatabaseName);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(JahrDatabaseName);
+            hashCode = hashCode * -1521134295 + (DatenDatabaseName == null ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(DatenDatabaseName));
+            hashCode = hashCode * -1521134295 + (MandantDatabaseName == null ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(MandantDatabaseName));
+            hashCode = hashCode * -1521134295 + (JahrDatabaseName == null ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(JahrDatabaseName));
             return hashCode;
         }
 
