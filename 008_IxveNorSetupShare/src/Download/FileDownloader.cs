@@ -37,8 +37,8 @@ namespace IxveNor.Setup.Share.Download
                     throw new HttpRequestException($"Request failed with statuscode: {response.StatusCode}");
                 }
 
-                // .Value throws when the server sends no Content-Length header.
-                int totalContentLength = (int)response.Content.Headers.ContentLength.Value;
+                // Null when the server sends no Content-Length header; progress then reports the bytes received so far as the total.
+                int? totalContentLength = (int?)response.Content.Headers.ContentLength;
                 var currentContentLength = 0;
 
                 if (destinationFile.Exists)
@@ -70,7 +70,7 @@ namespace IxveNor.Setup.Share.Download
                                 // Progress is reported before the chunk is written. For example, 3
                                 // reads of 8192 bytes against 20000 total report 8192, 16384, then
                                 // 20000.
-                                progressCallback?.Invoke(totalContentLength, currentContentLength);
+                                progressCallback?.Invoke(totalContentLength ?? currentContentLength, currentContentLength);
 
                                 await fileStream.WriteAsync(buffer, 0, bytesRead, cancellationToken);
                             }
@@ -93,8 +93,8 @@ namespace IxveNor.Setup.Share.Download
                     throw new HttpRequestException($"Request failed with statuscode: {response.StatusCode}");
                 }
 
-                // Throws if the header is missing. The cast wraps values above int.MaxValue.
-                return (int)response.Content.Headers.ContentLength.Value;
+                // 0 if the header is missing. The cast wraps values above int.MaxValue.
+                return (int)(response.Content.Headers.ContentLength ?? 0);
             }
         }
     }

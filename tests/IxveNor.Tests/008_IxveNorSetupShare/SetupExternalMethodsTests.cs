@@ -151,6 +151,24 @@ namespace IxveNor.Tests.SetupShare
         }
 
         [Fact]
+        public void DateiOhneLaengenangabeWirdHeruntergeladen()
+        {
+            var daten = new byte[300000];
+            new Random(2).NextBytes(daten);
+            using (var server = new TestServer(daten))
+            {
+                // As the UI downloads an external product: first the size, then the file.
+                Assert.Equal(0, Methoden.Download.GetFileSizeAsync(server.Url + "ohnelaenge.exe").Result);
+                var fortschritte = new List<(int Gesamt, int Empfangen)>();
+                Assert.True(Methoden.Download.DownloadAsync(server.Url + "ohnelaenge.exe", new FileInfo(Pfad("ohnelaenge.exe").NormalizedPath), CancellationToken.None,
+                    (gesamt, empfangen) => fortschritte.Add((gesamt, empfangen))).Wait(TimeSpan.FromSeconds(20)));
+
+                Assert.Equal(daten, File.ReadAllBytes(Pfad("ohnelaenge.exe").NormalizedPath));
+                Assert.Equal((daten.Length, daten.Length), fortschritte.Last());
+            }
+        }
+
+        [Fact]
         public void ZweiInstanzenTauschenPipeModelsInBeideRichtungenAus()
         {
             var name = Guid.NewGuid().ToString("N");
@@ -234,8 +252,8 @@ namespace IxveNor.Tests.SetupShare
     }
 
     /// <summary>
-    /// Loopback HTTP server: "langsam" sends the first part and then stalls, anything unknown
-    /// is 404.
+    /// Loopback HTTP server: "langsam" sends the first part and then stalls, "ohnelaenge" sends
+    /// no length, anything unknown is 404.
     /// </summary>
     internal class TestServer : IDisposable
     {
@@ -272,7 +290,8 @@ namespace IxveNor.Tests.SetupShare
                     kontext.Response.Close();
                     return;
                 }
-                kontext.Response.ContentLength64 = daten.Length;
+                if (pfad == "/ohnelaenge.exe") kontext.Response.SendChunked = true;
+                else kontext.Response.ContentLength64 = daten.Length;
                 var teil = System.Math.Min(100000, daten.Length);
                 kontext.Response.OutputStream.Write(daten, 0, teil);
                 kontext.Response.OutputStream.Flush();
