@@ -27,7 +27,7 @@ namespace IxveNor.Setup.Share.Helper.Betriebssystem
                 {
                     // The default "0" is used when the value is missing. Only "1", "2" or "3"
                     // count as pending.
-                    var statusUpdateExe = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Updates", "UpdateExeVolatile", "0");
+                    var statusUpdateExe = Convert.ToString(Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Updates", "UpdateExeVolatile", "0"));
                     istUpdateAusstehend = (statusUpdateExe == "1" || statusUpdateExe == "2" || statusUpdateExe == "3");
                 }
                 catch (Exception)
