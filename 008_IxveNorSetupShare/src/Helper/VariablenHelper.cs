@@ -174,7 +174,7 @@ public static class VariablenHelper
                         // Referenced variables are looked up by exact, case-sensitive name. An
                         // unknown name gives an empty list, so it resolves to null and the $name$
                         // placeholder stays in the text.
-                        var subVariables = alleVariablen.Where(x => x.Name == variablenName).ToList();
+                        var subVariables = alleVariablen?.Where(x => x.Name == variablenName).ToList() ?? new List<XmlVariable>();
 
                         // Already computed values are reused; otherwise the referenced variable is
                         // evaluated recursively, without forced recalculation.
