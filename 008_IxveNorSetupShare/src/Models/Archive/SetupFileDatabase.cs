@@ -156,7 +156,7 @@ namespace IxveNor.Setup.Share.Models.Archive
                     }
 
                 }
-                else
+                else if (collectionInstallationsPackages.FindById(identifier) != null)
                 {
                     var installationsPackages = collectionInstallationsPackages.FindById(identifier).Packages;
                     foreach (var packageInfo in informationen.PackageInformationen)
