@@ -31,25 +31,21 @@ namespace IxveNor.Setup.Share.Models.External
         {
             // A null model writes nothing and leaves any existing file untouched.
             if (model == null) { return; }
-            try
-            {
-                var dokument = new XmlDocument() { XmlResolver = null };
-                // Uses the runtime type, so derived models serialize with their own members rather
-                // than those of T.
-                var serializer = new XmlSerializer(model.GetType());
+            var dokument = new XmlDocument() { XmlResolver = null };
+            // Uses the runtime type, so derived models serialize with their own members rather
+            // than those of T.
+            var serializer = new XmlSerializer(model.GetType());
 
-                using (var stream = new MemoryStream())
-                {
-                    serializer.Serialize(stream, model);
-                    // Rewind after serializing, otherwise Load would start at the end of the
-                    // stream.
-                    stream.Position = 0;
-                    dokument.Load(stream);
-                    dokument.Save(fileName?.NormalizedPath);
-                    stream.Close();
-                }
+            using (var stream = new MemoryStream())
+            {
+                serializer.Serialize(stream, model);
+                // Rewind after serializing, otherwise Load would start at the end of the
+                // stream.
+                stream.Position = 0;
+                dokument.Load(stream);
+                dokument.Save(fileName?.NormalizedPath);
+                stream.Close();
             }
-            catch (Exception) { }
         }
 
         public T DeserializeModelFromXmlStream<T>(Stream stream)
