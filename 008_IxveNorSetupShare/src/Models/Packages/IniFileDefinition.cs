@@ -25,6 +25,7 @@ namespace IxveNor.Setup.Share.Models.Packages
 				Section = iniFileDefinition.Section;
 				Key = iniFileDefinition.Key;
 				Value = iniFileDefinition.Value;
+				Overwrite = iniFileDefinition.Overwrite;
 			}
 		}
 
