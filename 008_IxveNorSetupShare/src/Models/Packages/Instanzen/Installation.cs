@@ -421,9 +421,11 @@ namespace IxveNor.Setup.Share.Models.Packages.Instanzen
             }
             else
             {
-                // This throws on an empty or badly formed version string, and the constructor then
-                // logs the error and abandons the rest of the mapping.
-                UnterstuetzteElsterVersion = new Version(model.UnterstuetzteElsterVersion);
+                // A missing or empty version string parses as zero. A badly formed one throws, and
+                // the constructor then logs the error and abandons the rest of the mapping.
+                UnterstuetzteElsterVersion = string.IsNullOrEmpty(model.UnterstuetzteElsterVersion)
+                    ? new Version("0.0.0.0")
+                    : new Version(model.UnterstuetzteElsterVersion);
                 int temp;
                 // An unparsable value leaves temp at 0, so the Standard.xml version becomes 0.
                 int.TryParse(model.StandardXmlVersion, out temp);
