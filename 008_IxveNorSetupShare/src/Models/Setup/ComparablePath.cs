@@ -354,7 +354,7 @@ namespace IxveNor.Setup.Share.Models.Setup
             }
 
             var array = path?.NormalizedPath.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
-            if (array == null)
+            if (array == null || array.Length == 0)
             {
                 return new string[] { };
             }
@@ -396,12 +396,11 @@ namespace IxveNor.Setup.Share.Models.Setup
         }
 
         /// <summary>
-        /// The hash uses the exact case, while IsEqual ignores case, so paths equal apart from case
-        /// can hash differently.
+        /// The hash uses the lower-cased path, matching IsEqual, which ignores case.
         /// </summary>
         public override int GetHashCode()
         {
-            return 550573991 + EqualityComparer<string>.Default.GetHashCode(NormalizedPath);
+            return 550573991 + EqualityComparer<string>.Default.GetHashCode(NormalizedPath?.ToLower());
         }
     }
 }
