@@ -217,7 +217,7 @@ namespace IxveNor.EnumMapping
                 EnumMapperAttribute enumMapper = GetEnumMapperAttribute((Enum)enumItemOff);
 
                 // Prüfe den Wert aus dem Mapper gegen den übergebenen Wert
-                if (value?.ToString() == enumMapper?.Value?.ToString())
+                if (enumMapper != null && value?.ToString() == enumMapper.Value?.ToString())
                     return ((Enum)enumItemOff);
             }
             return null;
