@@ -78,7 +78,7 @@ namespace IxveNor.SearchCH.Legacy.Factories
 
         /// <summary>
         /// Nullable targets are converted to their underlying type, for example int? to int. Only
-        /// an InvalidCastException yields null; any other conversion error propagates.
+        /// an InvalidCastException or a FormatException yields null; any other conversion error propagates.
         /// </summary>
         private static object? ConvertStringToType(string value, Type type)
         {
@@ -89,6 +89,10 @@ namespace IxveNor.SearchCH.Legacy.Factories
                 return nullableType.IsEnum ? EnumMapper.GetEnumItemByValue(nullableType, value) : System.Convert.ChangeType(value, nullableType);
             }
             catch (InvalidCastException)
+            {
+                return null;
+            }
+            catch (FormatException)
             {
                 return null;
             }
