@@ -95,9 +95,8 @@ namespace IxveNor.StandardXmlReader.Helper
 
                 ////Primary Schlüssel Spalten müssen mehrmals angezeigt werden
                 var primaryIndex = GetPrimaryIndex(foundTabelle.Tabelle);
-                // The primary index is dereferenced without a null check, so a table without a
-                // PRIMARY index throws here.
-                foreach (string feldname in primaryIndex.Feldnamen)
+                // A table without a PRIMARY index yields no key columns here.
+                foreach (string feldname in primaryIndex?.Feldnamen ?? Enumerable.Empty<string>())
                 {
                     // First throws when the index names a field the table does not define.
                     Feld foundFeld = foundTabelle.Tabelle.Felder.Items.First(x => string.Equals(x.Name, feldname, StringComparison.OrdinalIgnoreCase));
@@ -334,10 +333,10 @@ namespace IxveNor.StandardXmlReader.Helper
                         TableName = tableKey.Blobkey.Tabelle
                     };
 
-                    // A view can name its own id field; otherwise the id is the table name plus
-                    // "_ID", without the mapping GetUnderlineIdFieldName applies.
+                    // A view can name its own id field; otherwise the id is named as in
+                    // GetUnderlineIdFieldName.
                     tableInformation.TableIdFieldname = string.IsNullOrEmpty(tableKey.Blobkey.ViewIdFeld)
-                        ? tableKey.Blobkey.Tabelle + @"_ID"
+                        ? tableKey.Blobkey.Tabelle.GetUnderlineIdFieldName()
                         : tableKey.Blobkey.ViewIdFeld;
 
                     tableInformation.IsIntern = tableKey.IsIntern;

@@ -55,7 +55,7 @@ namespace IxveNor.Tests.StandardXmlReader
                 Assert.Equal("NR", fakt.KeyFieldName);
                 Assert.Equal(TableInformationPrograms.Fakt | TableInformationPrograms.Rewe, fakt.Programme);
                 var alle = MappingExtensions.GetTableKeyInformations(schema.Tabellen, schema.Blobkeys, StandardXmlProgramm.Alle_Db).Single();
-                Assert.Equal("DEBITOREN_ID", alle.TableIdFieldname);
+                Assert.Equal("KUNDEN_ID", alle.TableIdFieldname);
                 Assert.Equal(TableInformationPrograms.All, alle.Programme);
                 Assert.True(alle.IsKeyAuto);
                 Assert.Equal("KU", alle.NutzerVorgabenKuerzel);
