@@ -47,22 +47,22 @@ namespace IxveNor.StandardXmlReader.Models
             [XmlArray("FelderAusSichten"), XmlArrayItem("FeldAusSicht")]
             public List<FeldAusSicht> FelderAusSichten { get; set; }
 
-            public bool FelderAusSichtenSpecified => FelderAusSichten.Count > 0;
+            public bool FelderAusSichtenSpecified => FelderAusSichten?.Count > 0;
 
             [XmlArray("FelderAusTabellen"), XmlArrayItem("FeldAusTabelle")]
             public List<FeldAusTabelle> FelderAusTabellen { get; set; }
 
-            public bool FelderAusTabellenSpecified => FelderAusTabellen.Count > 0;
+            public bool FelderAusTabellenSpecified => FelderAusTabellen?.Count > 0;
 
             [XmlArray("UnterModelle"), XmlArrayItem("UnterModell")]
             public List<UnterModell> UnterModelle { get; set; }
 
-            public bool UnterModelleSpecified => UnterModelle.Count > 0;
+            public bool UnterModelleSpecified => UnterModelle?.Count > 0;
 
             [XmlArray("AlleFelderImportierenAus"), XmlArrayItem("TabellenName")]
             public List<string> AlleFelderImportierenAus { get; set; }
 
-            public bool AlleFelderImportierenAusSpecified => AlleFelderImportierenAus.Count > 0;
+            public bool AlleFelderImportierenAusSpecified => AlleFelderImportierenAus?.Count > 0;
 
             /// <summary>
             /// The clone gets new lists for table fields, view fields and sub-models, but the items
@@ -73,19 +73,19 @@ namespace IxveNor.StandardXmlReader.Models
             {
                 Komposition copy = (Komposition)MemberwiseClone();
                 copy.FelderAusTabellen = new List<FeldAusTabelle>();
-                foreach (FeldAusTabelle feld in FelderAusTabellen)
+                foreach (FeldAusTabelle feld in FelderAusTabellen ?? new List<FeldAusTabelle>())
                 {
                     copy.FelderAusTabellen.Add(feld);
                 }
 
                 copy.FelderAusSichten = new List<FeldAusSicht>();
-                foreach (FeldAusSicht feld in FelderAusSichten)
+                foreach (FeldAusSicht feld in FelderAusSichten ?? new List<FeldAusSicht>())
                 {
                     copy.FelderAusSichten.Add(feld);
                 }
 
                 copy.UnterModelle = new List<UnterModell>();
-                foreach (UnterModell feld in UnterModelle)
+                foreach (UnterModell feld in UnterModelle ?? new List<UnterModell>())
                 {
                     copy.UnterModelle.Add(feld);
                 }
