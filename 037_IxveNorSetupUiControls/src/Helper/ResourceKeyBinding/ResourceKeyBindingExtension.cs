@@ -64,6 +64,7 @@ namespace IxveNor.Setup.Ui.Controls.Helper.ResourceKeyBinding
             // the key at index 1.
             var multiBinding = new MultiBinding()
             {
+                Mode = BindingMode.OneWay,
                 Bindings =
                 {
                     resourceKeyBinding,
