@@ -36,7 +36,7 @@ namespace IxveNor.Setup.Ui.Controls.Helper.ResourceKeyBinding
                 resourceKey = String.Format(this.StringFormat, resourceKey).Replace(" ", String.Empty);
             }
 
-            if (target == null)
+            if (target == null || resourceKey == null)
             {
                 return null;
             }
