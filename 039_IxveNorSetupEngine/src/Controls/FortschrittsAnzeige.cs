@@ -101,6 +101,7 @@ namespace IxveNor.Setup.Engine.Controls
 
         protected override void OnVisibleChanged(EventArgs e)
         {
+            base.OnVisibleChanged(e);
             timer.Enabled = Visible && Stil == FortschrittStil.Fortlaufend;
         }
 
