@@ -96,11 +96,11 @@ namespace IxveNor.Setup.Ui.Helper.InnoSetupFinder
                     continue;
                 }
 
-                // Version is the largest first token as a string, not as a number: "9.0" beats
-                // "10.1". A group with only Elster entries gets a null Version.
+                // Version is the largest first token compared as a number: "10.1" beats
+                // "9.0". A group with only Elster entries gets a null Version.
                 var installation = new Installation
                 {
-                    Installationsdatum = gruppe.Max(x => x.InstalliertAm), Installationspfad = pfadRoot, AppDataPfad = pfadRoot, Instanznummer = VorhandeneInstallationenHelper.FreieInstanznummer(installierteSuiten).ToString(), Version = gruppe.Where(x => x.Name != null && !x.Name.ToLower().StartsWith("elster")).Max(x => x.Version.Split(' ').First()), HatStandardXml = gruppe.Any(x => x.HatStandardXml), ServerInstallation = gruppe.Any(x => !x.IstArbeitsplatzInstallation)
+                    Installationsdatum = gruppe.Max(x => x.InstalliertAm), Installationspfad = pfadRoot, AppDataPfad = pfadRoot, Instanznummer = VorhandeneInstallationenHelper.FreieInstanznummer(installierteSuiten).ToString(), Version = gruppe.Where(x => x.Name != null && !x.Name.ToLower().StartsWith("elster")).Select(x => x.Version.Split(' ').First()).OrderByDescending(v => new Version(v)).FirstOrDefault(), HatStandardXml = gruppe.Any(x => x.HatStandardXml), ServerInstallation = gruppe.Any(x => !x.IstArbeitsplatzInstallation)
                 };
                 // The lowest Standard.xml version in the group wins; int.MaxValue means none was
                 // found.
