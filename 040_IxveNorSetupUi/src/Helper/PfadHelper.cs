@@ -15,6 +15,8 @@ namespace IxveNor.Setup.Ui.Helper {
         /// as the same folder.
         /// </summary>
         public static bool CheckObPfadMitAnderenUeberlappt(ComparablePath pfad, List<ComparablePath> anderePfade) {
+            if (ComparablePath.IsNullOrEmpty(pfad))
+                return false;
             pfad = NormalisierePfad(pfad);
             anderePfade = anderePfade?.Select(NormalisierePfad).ToList();
             if (anderePfade == null)
@@ -74,7 +76,7 @@ namespace IxveNor.Setup.Ui.Helper {
 
                 // Only shares hosted on this machine become local paths; a remote host keeps the
                 // UNC form.
-                if (IsLocalIpAddress(host)) {
+                if (!string.IsNullOrEmpty(host) && IsLocalIpAddress(host)) {
                     pfad = new ComparablePath(localPfad);
                     return;
                 }
