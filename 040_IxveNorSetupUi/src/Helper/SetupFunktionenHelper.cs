@@ -182,7 +182,7 @@ namespace IxveNor.Setup.Ui.Helper
 				engine.Methoden.Logging.Log($"Deregistriere Dll {dateipfad}");
 				// /s suppresses regsvr32 dialogs and /u unregisters; failures only get logged,
 				// they never stop the setup.
-				FuehreDateiAus(new ComparablePath("regsvr32.exe"), "/s /u " + dateipfad, engine);
+				FuehreDateiAus(new ComparablePath("regsvr32.exe"), "/s /u \"" + dateipfad + "\"", engine);
 			}
 			catch (Exception ex)
 			{
@@ -204,7 +204,7 @@ namespace IxveNor.Setup.Ui.Helper
 			try
 			{
 				engine.Methoden.Logging.Log($"Registriere Dll {dateipfad}");
-				FuehreDateiAus(new ComparablePath("regsvr32.exe"), "/s " + dateipfad, engine);
+				FuehreDateiAus(new ComparablePath("regsvr32.exe"), "/s \"" + dateipfad + "\"", engine);
 			}
 			catch (Exception ex)
 			{
@@ -295,7 +295,7 @@ namespace IxveNor.Setup.Ui.Helper
 						}
 						var frameworkRoot = new ComparablePath(Microsoft.Build.Utilities.ToolLocationHelper.GetPathToDotNetFramework(dotnetVersion));
 						engine.Methoden.Logging.Log($"Registriere Assembly {dateipfad} via {funktion.FrameworkVersion} in {frameworkRoot}");
-						FuehreDateiAus(frameworkRoot?.Combine("RegAsm.exe"), string.Format("{0} {1}", dateipfad, funktion.StartParameter), engine);
+						FuehreDateiAus(frameworkRoot?.Combine("RegAsm.exe"), string.Format("\"{0}\" {1}", dateipfad, funktion.StartParameter), engine);
 					}
 					catch (Exception ex)
 					{
@@ -481,13 +481,13 @@ namespace IxveNor.Setup.Ui.Helper
 				{
 					directory.Create();
 				}
-				// InheritOnly with object and container inheritance makes the rule apply to files
-				// and subfolders beneath the folder, not to the folder's own entry.
+				// Object and container inheritance without propagation flags makes the rule apply to
+				// the folder itself and to the files and subfolders beneath it.
 				var accessRule = new FileSystemAccessRule(
 					new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinUsersSid, null).Translate(typeof(System.Security.Principal.NTAccount)),
 					System.Security.AccessControl.FileSystemRights.FullControl,
 					System.Security.AccessControl.InheritanceFlags.ObjectInherit | System.Security.AccessControl.InheritanceFlags.ContainerInherit,
-					System.Security.AccessControl.PropagationFlags.InheritOnly,
+					System.Security.AccessControl.PropagationFlags.None,
 					System.Security.AccessControl.AccessControlType.Allow);
 				var directorySecurity = directory.GetAccessControl();
 				directorySecurity.AddAccessRule(accessRule);
