@@ -72,6 +72,7 @@ namespace IxveNor.Setup.Ui.Helper
 
         private struct NET_VALIDATE_OUTPUT_ARG
         {
+            public NET_VALIDATE_PERSISTED_FIELDS ChangedPersistedFields;
             public NET_API_STATUS ValidationStatus;
         }
 
