@@ -370,7 +370,7 @@ namespace IxveNor.Setup.Ui.Models
                                 eigenstaendigeInstanz.AktuellerStatus = AktuellerStatus.NichtInstalliert;
                             }
 
-                            if (!string.IsNullOrEmpty(installierteVersion))
+                            else if (!string.IsNullOrEmpty(installierteVersion))
                             {
                                 eigenstaendigeInstanz.InstallierteAnzeigeVersion = new Version(installierteVersion);
                                 eigenstaendigeInstanz.InstallierteVersion = new Version(installierteVersion);
@@ -853,7 +853,7 @@ namespace IxveNor.Setup.Ui.Models
                         p.Operation = GeplanteOperation.Downgrade;
                         p.GeplanterStatus = GeplanterStatus.Nichts;
                     }
-                    else if (installierteInterneVersion < p.Version) //update
+                    else if (installierteInterneVersion < (p.InterneVersion ?? p.Version)) //update
                     {
                         p.Operation = GeplanteOperation.Update;
                         p.GeplanterStatus = GeplanterStatus.Installieren;
