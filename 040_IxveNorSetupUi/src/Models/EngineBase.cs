@@ -413,7 +413,7 @@ namespace IxveNor.Setup.Ui.Models
                         break;
                 }
 
-                if (pipeModel.Typ == typeof(string)) { GetTextMessage?.Invoke(e.Result?.ToString()); }
+                if (pipeModel.Typ == typeof(string)) { GetTextMessage?.Invoke(pipeModel.Objekt?.ToString()); }
                 // Setupinformationen is set by the payload type, not by the message name. An
                 // uninstaller payload is wrapped, so the rest of the code sees only
                 // InstallerSetup.
