@@ -167,14 +167,18 @@ namespace IxveNor.Setup.Ui
             }
             catch (Exception exception)
             {
-                // If the failure happened before Methoden was assigned, this line and the finally
-                // block throw NullReferenceException themselves.
+                // If the failure happened before Methoden was assigned, there is no log yet, so the
+                // original exception is rethrown.
+                if (Methoden == null)
+                {
+                    throw;
+                }
                 Methoden.Logging.ExceptionWithStackTrace("Unbehandelter Fehler beim Ausführen der Setup-UI.", exception);
             }
             finally
             {
                 SetzeArbeitsverzeichnisZurueck();
-                Methoden.Logging.Flush();
+                Methoden?.Logging.Flush();
             }
         }
 
