@@ -121,9 +121,9 @@ namespace IxveNor.Setup.Ui.ViewModels
                 // Otherwise the final branch below is taken.
                 if (!string.IsNullOrEmpty(produktname) && !(produktname.ToLower()?.StartsWith("key:") ?? false))
                 {
-                    // Every other package showed the same name as the last one, so the singular
-                    // text is used.
-                    if (produktnamenInReihenfolgeDerDeinstallation.Contains(produktname) && produktnamenInReihenfolgeDerDeinstallation.Count == 1)
+                    // No other package has a usable name, or every other one showed the same name
+                    // as the last one, so the singular text is used.
+                    if (produktnamenInReihenfolgeDerDeinstallation.Count == 0 || produktnamenInReihenfolgeDerDeinstallation.Contains(produktname) && produktnamenInReihenfolgeDerDeinstallation.Count == 1)
                     {
                         return string.Format(UebersetzungsHelper.Uebersetzung("FertigDeinstallationUntertitelSingular") ?? "{0}",
                                              produktname);
@@ -144,18 +144,24 @@ namespace IxveNor.Setup.Ui.ViewModels
 
                     // Example: [A, B] with last C gives "A, B" and "C".
                     return string.Format(deinstallationsTitelPluralAnzeigetext ?? "{0}",
-                                         produktnamenInReihenfolgeDerDeinstallation.Distinct().Aggregate((c, n) => c + ", " + n),
+                                         string.Join(", ", produktnamenInReihenfolgeDerDeinstallation.Distinct()),
                                          UebersetzungsHelper.HoleAnzeigename(last.Id));
                 }
 
                 // The last package's name is unusable, so the list's last name takes its place.
                 // Example: [A, B, C] gives "A, B" and "C".
-                var letzter = produktnamenInReihenfolgeDerDeinstallation.Last();
+                var letzter = produktnamenInReihenfolgeDerDeinstallation.LastOrDefault();
 
                 produktnamenInReihenfolgeDerDeinstallation?.Remove(letzter);
 
+                // One usable name gets the singular text; with none the title is empty.
+                if (produktnamenInReihenfolgeDerDeinstallation.Count == 0)
+                {
+                    return letzter == null ? string.Empty : string.Format(UebersetzungsHelper.Uebersetzung("FertigDeinstallationUntertitelSingular") ?? "{0}", letzter);
+                }
+
                 return string.Format(deinstallationsTitelPluralAnzeigetext ?? "{0}",
-                                     produktnamenInReihenfolgeDerDeinstallation.Aggregate((c, n) => c + ", " + n),
+                                     string.Join(", ", produktnamenInReihenfolgeDerDeinstallation),
                                      letzter);
             }
         }
