@@ -141,7 +141,7 @@ namespace IxveNor.Setup.Ui.ViewModels
                     vm.Dispose();
                 }
                 aktuellerSetupSchritt = value;
-                AktuellerSetupSchritt.PropertyChanged -= AktuellerSetupSchrittOnPropertyChanged;
+                AktuellerSetupSchritt.PropertyChanged += AktuellerSetupSchrittOnPropertyChanged;
                 SetPropertyChanged(nameof(AktuellerSetupSchritt));
             }
         }
