@@ -134,7 +134,7 @@ namespace IxveNor.Setup.Ui.ViewModels
                     bool kompletteDeinstallation =
                         zuDeinstallierendePackages.Count + zuDeinstallierendeProdukte.Count
                         ==
-                        installation.InstallierteMsiPackagesInfos.Count;
+                        installation.InstallierteMsiPackagesInfos.Count + installation.InstallierteProdukteInfos.Count;
 
                     MaximumFortschritt = zuDeinstallierendePackages.Count + zuDeinstallierendeProdukte.Count;
                     Task.Run(async () => { await StarteDeinstallation(zuDeinstallierendePackages, zuDeinstallierendeProdukte, installation.Instanznummer, kompletteDeinstallation); });
@@ -323,6 +323,7 @@ namespace IxveNor.Setup.Ui.ViewModels
             catch (Exception e)
             {
                 Engine.Methoden.Logging.Exception( "Fehler beim Deinstallieren der Instanz " + instanznummer + ".", e);
+                InstallationFertig?.Invoke();
             }
         }
 
@@ -442,6 +443,7 @@ namespace IxveNor.Setup.Ui.ViewModels
             catch (Exception e)
             {
                 Engine.Methoden.Logging.Exception("Fehler während der Deinstallation von Msi-Packages der Instanz " + instanznummer + ".", e);
+                InstallationFertig?.Invoke();
             }
         }
         
@@ -528,6 +530,8 @@ namespace IxveNor.Setup.Ui.ViewModels
             catch (Exception e)
             {
                 Engine.Methoden.Logging.Log($"StarteInstallation() - Fehler bei der Setup-Ausführung:\r\n\r\nFehler:\r\n{e}");
+                InstallationAutomatischAbgebrochen = true;
+                InstallationsAbbruch();
             }
         }
 
@@ -651,6 +655,7 @@ namespace IxveNor.Setup.Ui.ViewModels
             catch (Exception e)
             {
                 Engine.Methoden.Logging.Log($"StarteInstallationAsync() - Fehler bei der Setup-Ausführung:\r\n\r\nFehler:\r\n{e}");
+                InstallationAutomatischAbgebrochen = true;
                 return false;
             }
         }
