@@ -64,9 +64,9 @@ namespace IxveNor.Setup.Ui.ViewModels
             }
             else
             {
-                // Clearing keeps the same list instance; WeiterMoeglich is raised only here, once
+                // An empty list replaces the old one; WeiterMoeglich is raised only here, once
                 // nothing blocks installation any more.
-                OffeneProcesse.Clear();
+                OffeneProcesse = new List<OffeneProcessEintragViewModel>();
                 SetPropertyChanged(nameof(OffeneProcesse));
                 SetPropertyChanged(nameof(WeiterMoeglich));
             }
