@@ -1023,13 +1023,14 @@ namespace IxveNor.Setup.Ui.ViewModels
                     var fehlendeKomponente = new KomponenteNichtEnthaltenViewModel(Engine.Icons, missingPackage);
                     // Wenn die aus XML kommende Position der Komponente nicht mehr in der ListBox Passt, die Komponente
                     // am Ende der ListBox hinzufügen.
-                    if (missingPackage.Position >= KomponentenListenEintraege.Count)
+                    var position = Math.Abs(missingPackage.Position);
+                    if (position >= KomponentenListenEintraege.Count)
                     {
                         KomponentenListenEintraege.Add(fehlendeKomponente);
                     }
                     else
                     {
-                        KomponentenListenEintraege.Insert(missingPackage.Position, fehlendeKomponente);
+                        KomponentenListenEintraege.Insert(position, fehlendeKomponente);
                     }
                 }
             }
