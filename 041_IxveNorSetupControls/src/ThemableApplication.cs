@@ -108,14 +108,14 @@ namespace IxveNor.Setup.Controls
 
         /// <summary>
         /// Color.Subtract and Color.Add work per channel, including alpha. Example: default R 100,
-        /// resource R 60, theme R 200 gives difference 40 and new R 240.
+        /// resource R 60, theme R 200 gives difference 40 and new R 160.
         /// </summary>
         private Color GetThemedColor(string resourceName)
         {
             var color = GetColorFromResource(resourceName);
 
             var difference = Color.Subtract(DefaultColor, color);
-            var newColor = Color.Add(ThemeColor, difference);
+            var newColor = Color.Subtract(ThemeColor, difference);
             return newColor;
         }
 
