@@ -59,10 +59,13 @@ namespace IxveNor.Math.Geography
             // the date line it lies, e.g. other 170..-170 contains this 175..-175.
             if (otherArea.LeftLongitude > otherArea.RightLongitude)
             {
-                bool isLeftOfAntiMeridian = LeftLongitude < otherArea.RightLongitude ? otherArea.LeftLongitude >= LeftLongitude : otherArea.LeftLongitude <= LeftLongitude;
-                bool isRightOfAntiMeridian = otherArea.LeftLongitude < RightLongitude ? RightLongitude >= otherArea.RightLongitude : RightLongitude <= otherArea.RightLongitude;
+                bool isLeftOfAntiMeridian = LeftLongitude >= otherArea.LeftLongitude;
+                bool isRightOfAntiMeridian = RightLongitude <= otherArea.RightLongitude;
+                bool isLongitudeInside = LeftLongitude > RightLongitude
+                    ? isLeftOfAntiMeridian && isRightOfAntiMeridian
+                    : isLeftOfAntiMeridian || isRightOfAntiMeridian;
 
-                return isLeftOfAntiMeridian && isRightOfAntiMeridian && otherArea.TopLatitude >= TopLatitude && BottomLatitude >= otherArea.BottomLatitude;
+                return isLongitudeInside && otherArea.TopLatitude >= TopLatitude && BottomLatitude >= otherArea.BottomLatitude;
             }
             else
                 return otherArea.LeftLongitude <= LeftLongitude
