@@ -218,14 +218,15 @@ namespace IxveNor.Setup.Manager.Manager
             while (!directory.IsEmptyOrWhitespace())
             {
                 this.TryDeleteDirectoriesAtInstallationEnd.Remove(directory);
-                // The loop ends once the parent's directory name equals the current directory;
-                // otherwise it moves to that parent directory name and checks again.
-                if (targetPath.GetParent().GetDirectoryName().IsEqual(directory))
+                // The directory is read as a file entry, so its parent is found also when its name
+                // has a dot; the loop ends at the root, whose parent is itself or empty.
+                var parent = new ComparablePath(directory.NormalizedPath, true).GetDirectoryName();
+                if (parent.IsEqual(directory))
                 {
                     break;
                 }
 
-                directory = targetPath.GetParent().GetDirectoryName();
+                directory = parent;
             }
         }
 
