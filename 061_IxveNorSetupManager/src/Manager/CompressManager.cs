@@ -139,7 +139,7 @@ namespace IxveNor.Setup.Manager.Manager
 
         private async Task<bool> StartProcessAsync(string filename, string arguments, IComparablePath? workingDirectory = default)
         {
-            await Task.Run(() =>
+            var success = await Task.Run(() =>
             {
                 try
                 {
@@ -184,17 +184,19 @@ namespace IxveNor.Setup.Manager.Manager
                     // WaitForExit blocks the Task.Run worker, not the caller, and output and error
                     // lines keep arriving through the async readers until the process ends.
                     process.WaitForExit();
+                    var exitCode = process.ExitCode;
                     process.Close();
+                    return exitCode == 0;
                 }
                 catch (Exception e)
                 {
                     Logger.LogError(e, $"Fehler beim Starten einer Datei '{{filename}}'", filename);
+                    return false;
                 }
             });
-            // Every call site treats a false result as a failed step, but this method returns true
-            // whenever it finishes, including after a caught start exception, so callers only see
-            // false from their own checks.
-            return true;
+            // Every call site treats a false result as a failed step; this method returns false
+            // when the process cannot be started or exits with a non-zero code.
+            return success;
         }
     }
 }
