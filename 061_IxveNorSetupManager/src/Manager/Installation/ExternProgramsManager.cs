@@ -414,7 +414,7 @@ namespace IxveNor.Setup.Manager.Manager.Installation
                         ProcessStartInfo psi = new()
                         {
                             FileName = new ComparablePath().Combine(RuntimeInformations.GetExecutingDirectory().ToString(), "Required", "handle.exe").NormalizedPath,
-                            Arguments = $"{path} /accepteula -u -nobanner",
+                            Arguments = $"\"{path}\" /accepteula -u -nobanner",
                             Verb = "runas",
                             CreateNoWindow = true,
                             RedirectStandardInput = true,
@@ -473,7 +473,15 @@ namespace IxveNor.Setup.Manager.Manager.Installation
         {
             Logger.LogDebug("Versuche Prozess mit Namen '{name}' zu beenden", blockingProcess.ProcessName);
 
-            Process? process = Process.GetProcessById(blockingProcess.ProcessId);
+            Process? process;
+            try
+            {
+                process = Process.GetProcessById(blockingProcess.ProcessId);
+            }
+            catch (ArgumentException)
+            {
+                process = null;
+            }
 
             try
             {
@@ -505,7 +513,7 @@ namespace IxveNor.Setup.Manager.Manager.Installation
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex, "Fehler beim beenden des Prozesses '{name}'. Pfad: '{file}' auf '{machine}'", blockingProcess.ProcessName, process.MainModule.FileName, process.MachineName);
+                Logger.LogError(ex, "Fehler beim beenden des Prozesses '{name}'. Pfad: '{file}' auf '{machine}'", blockingProcess.ProcessName, GetMainModuleFileName(process), process?.MachineName);
                 return false;
             }
 
@@ -596,7 +604,7 @@ namespace IxveNor.Setup.Manager.Manager.Installation
                 Logger.LogDebug("{name}: Instanzname -> {instance}", product.Name, installationOptions.SqlInstanceName);
 
                 parameter = parameter.Replace(instanceVarName, installationOptions.SqlInstanceName).Replace(passwordVarName, installationOptions.SqlPassword);
-                Logger.LogDebug("{name}: Installationsparameter -> {parameter}", product.Name, parameter);
+                Logger.LogDebug("{name}: Installationsparameter -> {parameter}", product.Name, MaskSqlPassword(parameter));
 
                 systemLanguage = RegistryManager.GetSystemLocale();
                 if (!string.IsNullOrEmpty(systemLanguage) && systemLanguage != "de-DE")
@@ -616,10 +624,10 @@ namespace IxveNor.Setup.Manager.Manager.Installation
 
             if (changedSystemLanguage)
             {
-                UserProtocollLogger.LogProtocoll(() => Uebersetzung.FormatTT("{0}: Setze Systemsprache zurück auf '{systemLanguage}'", product.Name));
+                UserProtocollLogger.LogProtocoll(() => Uebersetzung.FormatTT("{0}: Setze Systemsprache zurück auf '{1}'", product.Name, systemLanguage));
                 if (!await ChangeSystemLanguage(systemLanguage))
                 {
-                    UserProtocollLogger.LogProtocoll(() => Uebersetzung.FormatTT("{0}: Fehler beim zurücksetzen der Systemsprache auf '{systemLanguage}'", product.Name));
+                    UserProtocollLogger.LogProtocoll(() => Uebersetzung.FormatTT("{0}: Fehler beim zurücksetzen der Systemsprache auf '{1}'", product.Name, systemLanguage));
                 }
             }
 
@@ -630,7 +638,7 @@ namespace IxveNor.Setup.Manager.Manager.Installation
         {
             int exitCode = 0;
 
-            UserProtocollLogger.LogProtocoll(() => Uebersetzung.FormatTT("Starte Installation von '{0}' mit Parametern: '{1}", path, parameter), true);
+            UserProtocollLogger.LogProtocoll(() => Uebersetzung.FormatTT("Starte Installation von '{0}' mit Parametern: '{1}", path, MaskSqlPassword(parameter)), true);
 
             switch (path.GetExtension(false))
             {
@@ -782,6 +790,24 @@ namespace IxveNor.Setup.Manager.Manager.Installation
             maxNumber++;
 
             return maxNumber > 1 ? $"{standardInstance}{maxNumber}" : standardInstance;
+        }
+
+        private string MaskSqlPassword(string parameter)
+        {
+            string? sqlPassword = RuntimeConfiguration.GetInstallationOptions()?.SqlPassword;
+            return string.IsNullOrEmpty(sqlPassword) || string.IsNullOrEmpty(parameter) ? parameter : parameter.Replace(sqlPassword, "********");
+        }
+
+        private static string? GetMainModuleFileName(Process? process)
+        {
+            try
+            {
+                return process?.MainModule?.FileName;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         /// <summary>
