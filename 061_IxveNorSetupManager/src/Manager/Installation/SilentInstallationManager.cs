@@ -200,7 +200,10 @@ namespace IxveNor.Setup.Manager.Manager.Installation
 				var options = RuntimeConfiguration.GetInstallationOptions();
 
 				// Passwort für Datenbank verschlüsseln
-				await EncryptDatabaseSettings(setupConfig, startParameter, options);
+				if (!await EncryptDatabaseSettings(setupConfig, startParameter, options))
+				{
+					return false;
+				}
 
 				// offene fremde Dateien testen
 				if (!await TestOpenProcesses(setupConfig, installPath))
@@ -278,7 +281,7 @@ namespace IxveNor.Setup.Manager.Manager.Installation
 					return false;
 				}
 
-				await InstallationManager.ExecuteFunctions(f => f.ExecuteAtInstallation && f.After);
+				await InstallationManager.ExecuteFunctions(f => f.ExecuteAtInstallation && f.After && !f.AtEnd);
 
 				if (RuntimeConfiguration.InstallationWasCanceled())
 				{
