@@ -77,7 +77,7 @@ namespace IxveNor.Setup.Manager.Manager
 		}
 
 		/// <summary>
-		/// Deletes named values rather than keys, in both registry views. A key or value that is
+		/// Deletes named values, or subkeys of that name, in both registry views. A key or value that is
 		/// missing is skipped silently.
 		/// </summary>
 		public void RemoveMobileInstallShieldEntries()
@@ -106,6 +106,10 @@ namespace IxveNor.Setup.Manager.Manager
 						if (subKey?.GetValueNames().Contains(pair.Value) == true)
 						{
 							subKey.DeleteValue(pair.Value);
+						}
+						else if (subKey?.GetSubKeyNames().Contains(pair.Value) == true)
+						{
+							subKey.DeleteSubKeyTree(pair.Value);
 						}
 					}
 				}
