@@ -120,7 +120,7 @@ namespace IxveNor.Setup.Manager.Manager
             {
                 Logger.LogError(ex, "Fehler beim Entpacken von Dateien in der Datenbank '{productBackup}'", productBackup);
             }
-            return true;
+            return false;
         }
 
 
@@ -131,7 +131,7 @@ namespace IxveNor.Setup.Manager.Manager
             {
                 using (var stream = new MemoryStream(content))
                 {
-                    db.FileStorage.Upload(uniqueId, filePath.NormalizedPath, stream);
+                    db.FileStorage.Upload(uniqueId, System.IO.Path.GetFileName(filePath.NormalizedPath), stream);
                     var metaDataDoc = new BsonDocument { { "Directory", filePath.GetDirectoryName().NormalizedPath } };
                     foreach (var meta in metaData)
                     {
@@ -174,6 +174,7 @@ namespace IxveNor.Setup.Manager.Manager
                         catch (Exception ex)
                         {
                             Logger.LogError(ex, "Fehler beim Speichern der Datei '{filePath}' in der Datenbank '{databasePath}'", filePath, databasePath);
+                            return false;
                         }
                     }
                     return true;
@@ -300,6 +301,7 @@ namespace IxveNor.Setup.Manager.Manager
                     catch (Exception ex)
                     {
                         Logger.LogError(ex, "Fehler beim hinzufügen eines Dokumentes in die Collection '{collectionName}' in der Datenbank '{databasePath}'", collectionName, databasePath);
+                        return false;
                     }
                     return true;
                 }
@@ -327,6 +329,7 @@ namespace IxveNor.Setup.Manager.Manager
                     catch (Exception ex)
                     {
                         Logger.LogError(ex, "Fehler beim hinzufügen eines Dokumentes in die Collection '{name}' in der Datenbank '{databasePath}'", typeof(T).Name, databasePath);
+                        return false;
                     }
                     return true;
                 }
