@@ -88,9 +88,9 @@ namespace IxveNor.Setup.Manager.Manager
                         {
                             if (toResolve.ToLower().Contains(variableName.ToLower()))
                             {
-                                // The name is used as a regular expression pattern, so "$" in it
-                                // acts as an end anchor rather than a literal character.
-                                toResolve = Regex.Replace(toResolve, variableName, variableResult, RegexOptions.IgnoreCase);
+                                // The name is escaped for the pattern and "$" in the value is
+                                // escaped so both are taken literally.
+                                toResolve = Regex.Replace(toResolve, Regex.Escape(variableName), variableResult.Replace("$", "$$"), RegexOptions.IgnoreCase);
                             }
                         }
                     }
