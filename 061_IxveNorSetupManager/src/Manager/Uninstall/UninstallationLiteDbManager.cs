@@ -154,12 +154,11 @@ namespace IxveNor.Setup.Manager.Manager.Uninstall
                                 // Schreibe Aus der OldDb in die newDb wenn kein Key vorhanden ist
                                 if (equalFoundedInNewDb == null)
                                 {
-                                    // If the legacy record had no package settings, packages is
-                                    // null here, and that insert may throw. The exception falls to
-                                    // the outer catch, which skips the file deletions, so the
-                                    // merge runs again on the next call.
                                     newDbCollection.Insert(entry.InstanceNumber, entry);
-                                    newDbPackagesCollection.Insert(entry.InstanceNumber, packages);
+                                    if (packages != null)
+                                    {
+                                        newDbPackagesCollection.Insert(entry.InstanceNumber, packages);
+                                    }
                                     continue;
                                 }
 
@@ -167,9 +166,12 @@ namespace IxveNor.Setup.Manager.Manager.Uninstall
                                 if (entry.Installationdate >= equalFoundedInNewDb.Installationdate)
                                 {
                                     newDbCollection.Delete(entry.InstanceNumber);
-                                    newDbPackagesCollection.Delete(entry.InstanceNumber);
                                     newDbCollection.Insert(entry.InstanceNumber, entry);
-                                    newDbPackagesCollection.Insert(entry.InstanceNumber, packages);
+                                    if (packages != null)
+                                    {
+                                        newDbPackagesCollection.Delete(entry.InstanceNumber);
+                                        newDbPackagesCollection.Insert(entry.InstanceNumber, packages);
+                                    }
                                 }
                             }
 
