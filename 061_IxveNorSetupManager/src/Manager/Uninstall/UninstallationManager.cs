@@ -157,7 +157,7 @@ namespace IxveNor.Setup.Manager.Manager.Uninstall
             // are being removed, so the records are updated and the installation itself is kept.
             // InstalledFiles is dereferenced without a null check, so a package marked installed
             // must carry a file list here.
-            if (setupInfo.Packages.Count(x => x.IsInstalled && x.InstalledFiles.Any()) != packagesToUninstall.Count(x => x.Files.Any() && setupInfo.Packages.Find(package => package.Id == x.Type) != null))
+            if (setupInfo.Packages.Count(x => x.IsInstalled && x.InstalledFiles.Any()) != packagesToUninstall.Count(x => (x.Files?.Any() ?? false) && setupInfo.Packages.Find(package => package.Id == x.Type) != null))
             {
                 UserProtocollLogger.LogProtocoll(() => Uebersetzung.TT("Update Setupinformationen wegen teilweiser Deinstallation"), false);
                 // Drops the removed packages from the stored record before it is rewritten, so
@@ -333,7 +333,7 @@ namespace IxveNor.Setup.Manager.Manager.Uninstall
                 packageConfiguration.Configuration.MoveFile).Where(x => !x.AtStart && !x.AtEnd).ToList() ?? new List<SetupFunction>();
             // Package variables come after the setup variables, so they are passed last when
             // values are resolved.
-            var allVariables = setupVariables.Concat(packageConfiguration.Variables).ToList();
+            var allVariables = setupVariables.Concat(packageConfiguration.Variables ?? new List<Variable>()).ToList();
             // A failing before-function aborts this package before any registry entry or file is
             // touched.
             if (!await FunctionsManager.ExecuteFunctions(functions.Where(x => x.ExecuteAtUninstallation && x.Before), allVariables))
@@ -369,7 +369,7 @@ namespace IxveNor.Setup.Manager.Manager.Uninstall
                             product.TestXmlVersion).Concat(
                             product.DeleteDirectory).Concat(
                             product.DeleteFile).Concat(
-                            product.MoveFile).ToList();
+                            product.MoveFile).ToList() ?? new List<SetupFunction>();
                     }
 
                     if (!await FunctionsManager.ExecuteFunctionsWithPath(fileFunctions.Where(x => x.ExecuteAtUninstallation && x.Before), file, allVariables))
