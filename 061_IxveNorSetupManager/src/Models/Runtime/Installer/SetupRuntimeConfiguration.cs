@@ -283,9 +283,9 @@ public class SetupRuntimeConfiguration : ISetupRuntimeConfiguration
 
                 installationsInRegistry.Remove(installationInRegistry);
                 // Stale registry keys are deleted by instance number. Non-numbered keys have no
-                // number, so the default number is passed for them.
+                // number, so their key name is passed instead.
                 await this.RegistryManager.RemoveInstallationRegistryKey(
-                    this.GetSetupConfiguration().RegistryKeyName, installationInRegistry.InstanceNumber.ToString());
+                    this.GetSetupConfiguration().RegistryKeyName, installationInRegistry.IsNumberedInstance ? installationInRegistry.InstanceNumber.ToString() : installationInRegistry.RegistryKeyName);
                 continue;
             }
 
@@ -295,7 +295,7 @@ public class SetupRuntimeConfiguration : ISetupRuntimeConfiguration
                     "Die Setupinformationen.info Datei existiert nicht. Die Installation wird ignoriert.");
                 installationsInRegistry.Remove(installationInRegistry);
                 await this.RegistryManager.RemoveInstallationRegistryKey(
-                    this.GetSetupConfiguration().RegistryKeyName, installationInRegistry.InstanceNumber.ToString());
+                    this.GetSetupConfiguration().RegistryKeyName, installationInRegistry.IsNumberedInstance ? installationInRegistry.InstanceNumber.ToString() : installationInRegistry.RegistryKeyName);
             }
         }
 
@@ -509,7 +509,7 @@ public class SetupRuntimeConfiguration : ISetupRuntimeConfiguration
     /// <inheritdoc />
     public IEnumerable<ExternProduct> GetSelectedExternProducts()
     {
-        var requiredByPackagesNames = this.GetAllPackagesToInstall().SelectMany(x => x.Configuration.Requires).Distinct()
+        var requiredByPackagesNames = this.GetAllPackagesToInstall().SelectMany(x => x.Configuration.Requires ?? new List<string>()).Distinct()
             .ToList();
         return this.GetSetupConfiguration().ExternProducts.Where(x =>
             x.MustBeInstalled || this.SelectedProgramIdentifiers.Contains(x.Name) ||
