@@ -71,13 +71,16 @@ namespace IxveNor.Setup.Manager.Models.Runtime
             var oldFileLogger = await fileSystemManager.ReadFile(oldFileLoggerName);
 
             // Beide Protkolle zusammenführen
-            if (!await fileSystemManager.WriteFile(new ComparablePath(GetLoggerFileName()), oldFileLogger, FileMode.Create))
+            var newFileLoggerName = new ComparablePath(GetLoggerFileName());
+            if (!await fileSystemManager.WriteFile(newFileLoggerName, oldFileLogger, FileMode.Create))
             {
                 Logger.LogError("Das Log des Setupstarts konnte nicht mit diesem Protokoll zusammengeführt werden.");
             }
-
-            // Removes the old log even when merging failed.
-            await fileSystemManager.DeleteFile(oldFileLoggerName, 1);
+            else if (!newFileLoggerName.Equals(oldFileLoggerName))
+            {
+                // Removes the old log only after a successful merge into a different file.
+                await fileSystemManager.DeleteFile(oldFileLoggerName, 1);
+            }
 
             return true;
         }
