@@ -80,7 +80,7 @@ namespace IxveNor.Setup.Controls.ViewModels
                     var independentPackage = SetupConfiguration.Packages.FirstOrDefault( x => x.Configuration.IndependentProduct?.Name == InstallationInformation.NameOfSingleInstanceInstallation);
                     if (independentPackage != null)
                     {
-                        return "IxveNor " + independentPackage.Configuration.DisplayNames.FirstOrDefault( x => x.Key == RuntimeInformations.GetLocalizationName()).Value;
+                        return "IxveNor " + independentPackage.Configuration.DisplayNames.FirstOrDefault( x => x.Key == RuntimeInformations.GetLocalizationName())?.Value;
                     }
                     
                 }
