@@ -236,7 +236,7 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
                             MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No) ==
                         MessageBoxResult.No)
                     {
-                        RuntimeConfiguration.SetInstallationWasCanceled(false);
+                        RuntimeConfiguration.SetInstallationWasCanceled(true);
                         CanCancelProcess = false;
                         OnPropertyChanged(nameof(CanCancelProcess));
                     }
@@ -388,7 +388,7 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
             // A failed product installation ends the run here, with the cancel option disabled.
             if (!await InstallationManager.InstallProducts(getFileIsBlockedAction))
             {
-                RuntimeConfiguration.SetInstallationWasCanceled(false);
+                RuntimeConfiguration.SetInstallationWasCanceled(true);
                 CanCancelProcess = false;
                 OnPropertyChanged(nameof(CanCancelProcess));
                 return false;
