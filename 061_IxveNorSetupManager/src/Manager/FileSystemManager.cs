@@ -822,7 +822,7 @@ namespace IxveNor.Setup.Manager.Manager
 
 				// The local path is used only when the share's host resolves to a loopback or own
 				// address; otherwise the UNC path is kept.
-				if (IsLocalIpAddress(server))
+				if (!string.IsNullOrEmpty(server) && IsLocalIpAddress(server))
 				{
 					path = new ComparablePath(localPath);
 					return;
