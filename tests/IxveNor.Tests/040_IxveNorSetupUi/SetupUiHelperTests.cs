@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using IxveNor.Setup.Share.Enum;
+using IxveNor.Setup.Share.Models.Helper;
+using IxveNor.Setup.Share.Models.Packages;
 using IxveNor.Setup.Share.Models.Packages.Instanzen;
 using IxveNor.Setup.Share.Models.Setup;
 using IxveNor.Setup.Ui.Helper;
@@ -111,6 +113,45 @@ namespace IxveNor.Tests.SetupUi
 
             Assert.Equal("Programm", Assert.Single(installation.InstalliertePackagesInfos).Id);
             Assert.Equal(new Version(setup.UnterstuetzteElsterVersion), installation.UnterstuetzteElsterVersion);
+        }
+
+        [Fact]
+        public void EigenstaendigesProduktMitUnaufgeloesterVersionsvariableGiltAlsNichtInstalliert()
+        {
+            // The version variable points at a value that is not there, so its placeholder stays.
+            var package = new Package
+            {
+                Id = "Mobil",
+                Type = PaketTyp.Zip,
+                EigeneProduktInstanz = new EigeneProduktInstanz("Mobil", null, "true", "$Version$"),
+                Variablen = new List<XmlVariable> { new XmlVariable("Version", "$FehlenderWert$") }
+            };
+            var engine = new Engine { Methoden = Methoden, Setupinformationen = new InstallerSetup() };
+
+            engine.ErmittleStatusVonEigenstaendigenInstallationen(new List<Package> { package });
+
+            Assert.Equal(AktuellerStatus.NichtInstalliert, package.AktuellerStatus);
+            Assert.Equal(GeplanteOperation.Nichts, package.Operation);
+            Assert.Null(package.InstallierteVersion);
+        }
+
+        [Fact]
+        public void EigenstaendigesZipPackageWirdNachDerInternenVersionAktualisiert()
+        {
+            var package = new Package { Id = "Programm", Type = PaketTyp.Zip, Version = new Version(5, 1), InterneVersion = new Version(5, 1, 3) };
+            var engine = new Engine
+            {
+                Methoden = Methoden,
+                Setupinformationen = new InstallerSetup { Versionsnummer = "5.1", KompatibleSetupVersion = "5.0", Sprachversion = new XmlSprachversion("Deutschland", "D", "CH") },
+                Packages = new List<Package> { package }
+            };
+            var installation = new Installation { Version = "5.0" };
+            installation.InstallierteProdukteInfos.Add(new PackageInfo("Programm", "Programm", "5.1", "5.1.2"));
+
+            engine.SetzeAktuelleStatus(installation);
+
+            Assert.Equal(GeplanteOperation.Update, package.Operation);
+            Assert.Equal(GeplanterStatus.Installieren, package.GeplanterStatus);
         }
 
         [Theory]
