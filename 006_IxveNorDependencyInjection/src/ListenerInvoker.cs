@@ -41,7 +41,7 @@ internal sealed class ListenerInvoker<T>(
     /// </summary>
     public async Task InvokeScopedAsync(ListenerCaller<T> listenerCaller, CancellationToken cancellationToken)
     {
-        using IServiceScope serviceScope = ServiceScopeFactory.CreateScope();
+        await using AsyncServiceScope serviceScope = ServiceScopeFactory.CreateAsyncScope();
         // The scope is disposed only after all listeners have completed, since the await comes
         // before the end of the using block.
         await InvokeInternalAsync(serviceScope.ServiceProvider, listenerCaller, cancellationToken);
