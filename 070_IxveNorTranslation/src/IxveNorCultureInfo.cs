@@ -35,7 +35,7 @@ namespace IxveNor.Translation
 
         public override int GetHashCode()
         {
-            return EqualityComparer<string>.Default.GetHashCode(Identifier);
+            return Identifier == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(Identifier);
         }
         /// <summary>
         /// Two nulls are equal and one null never is; otherwise Equals decides.
