@@ -44,4 +44,14 @@ namespace IxveNor.Tests.ErpCore
         public string AngelegtVon { get => _angelegtVon; set { _angelegtVon = value; OnPropertyChanged(); } }
         [Calculated] public int Summe { get; set; }
     }
+
+    /// <summary>Entity with a detail of its own type, so trees of any depth can be built.</summary>
+    public class Beleg : TableEntity
+    {
+        private string _name;
+        private Beleg _detail;
+
+        [Required] public string Name { get => _name; set { _name = value; OnPropertyChanged(); } }
+        public Beleg Detail { get => _detail; set { _detail = value; OnPropertyChanged(); } }
+    }
 }

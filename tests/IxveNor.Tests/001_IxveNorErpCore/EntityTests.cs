@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
@@ -105,6 +107,16 @@ namespace IxveNor.Tests.ErpCore
         }
 
         [Fact]
+        public void HasErrorsSeesAViolationTwoDetailsDeep()
+        {
+            var enkel = new Beleg { Name = "" };
+            var wurzel = new Beleg { Name = "Kopf", Detail = new Beleg { Name = "Position", Detail = enkel } };
+
+            Assert.NotEmpty(wurzel.GetErrorsInclusiveDetails());
+            Assert.True(wurzel.HasErrors);
+        }
+
+        [Fact]
         public void ExtraFieldAppearsInPropertiesAndTypeDescriptor()
         {
             var artikel = new Artikel();
@@ -121,6 +133,35 @@ namespace IxveNor.Tests.ErpCore
             descriptor.SetValue(artikel, "rot");
             Assert.Equal("rot", farbe.Value);
             Assert.True(artikel.ChangeTracker.IsPropertyChanged("_Farbe"));
+        }
+
+        [Fact]
+        public void TypeDescriptorKeepsDeclaredPropertiesBesideExtraFields()
+        {
+            var artikel = new Artikel { Name = "Stift" };
+            artikel.AddExtraField(new ExtraField("_Farbe", typeof(string), SqlDbType.NVarChar, 20));
+
+            var properties = TypeDescriptor.GetProperties(artikel);
+
+            Assert.Equal("Stift", properties["Name"].GetValue(artikel));
+            Assert.NotNull(properties["_Farbe"]);
+        }
+
+        [Fact]
+        public void ItemAddedThroughNonGenericListIsSortedAndRelaysItsChanges()
+        {
+            var list = new ObservableList<Artikel>(Comparer<Artikel>.Create((a, b) => a.Menge.CompareTo(b.Menge)));
+            list.Add(new Artikel { Menge = 1 });
+            list.Add(new Artikel { Menge = 3 });
+            var actions = new List<NotifyCollectionChangedAction>();
+            list.CollectionChanged += (s, e) => actions.Add(e.Action);
+            var artikel = new Artikel { Menge = 2 };
+
+            Assert.Equal(1, ((IList)list).Add(artikel));
+            Assert.Same(artikel, list[1]);
+            Assert.Equal(NotifyCollectionChangedAction.Add, Assert.Single(actions));
+            artikel.Name = "Heft";
+            Assert.Equal(NotifyCollectionChangedAction.Replace, actions.Last());
         }
 
         [Fact]

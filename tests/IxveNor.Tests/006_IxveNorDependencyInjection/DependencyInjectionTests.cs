@@ -25,6 +25,19 @@ namespace IxveNor.Tests.DependencyInjection
         public string Lesen() => "Protokoll(" + _inner.Lesen() + ")";
     }
 
+    public class Datei : ILeser, IDisposable
+    {
+        public static int Geschlossen;
+        public string Lesen() => "Datei";
+        public void Dispose() => Interlocked.Increment(ref Geschlossen);
+    }
+
+    public class AsyncListener : IListener, IAsyncDisposable
+    {
+        public Task OnAsync(List<string> calls) { lock (calls) calls.Add("Async"); return Task.CompletedTask; }
+        public ValueTask DisposeAsync() => default;
+    }
+
     public interface IPlugin { }
     public class PluginA : IPlugin { }
     public class PluginB : IPlugin { }
@@ -104,6 +117,38 @@ namespace IxveNor.Tests.DependencyInjection
             Assert.Equal("Protokoll(Speicher)", provider.GetRequiredService<ILeser>().Lesen());
             Assert.Single(services, d => d.ServiceType == typeof(ILeser));
             Assert.Throws<ArgumentNullException>(() => new ServiceCollection().ReplaceWithDecorator<ILeser, Protokoll>());
+        }
+
+        [Fact]
+        public void ReplaceWithDecoratorDisposesTheDecoratedInstance()
+        {
+            var services = new ServiceCollection().AddScoped<ILeser, Datei>();
+            services.ReplaceWithDecorator<ILeser, Protokoll>();
+            Datei.Geschlossen = 0;
+
+            using (var provider = services.BuildServiceProvider())
+            {
+                using (var scope = provider.CreateScope())
+                {
+                    Assert.Equal("Protokoll(Datei)", scope.ServiceProvider.GetRequiredService<ILeser>().Lesen());
+                }
+                Assert.Equal(1, Datei.Geschlossen);
+            }
+        }
+
+        [Fact]
+        public async Task ScopedParallelInvokeDisposesAsyncOnlyListeners()
+        {
+            using var provider = new ServiceCollection()
+                .AddListenerInvoker<IListener>()
+                .AddScoped<IListener, AsyncListener>()
+                .BuildServiceProvider();
+            var calls = new List<string>();
+
+            var invoker = provider.GetRequiredService<IListenerInvoker<IListener>>();
+            await invoker.InvokeScopedParallelAsync((listener, token) => listener.OnAsync(calls), CancellationToken.None);
+
+            Assert.Equal("Async", Assert.Single(calls));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using IxveNor.Abstractions;
+using IxveNor.Abstractions.Types;
 using IxveNor.Benutzerverwaltung.Core.Common;
 using Xunit;
 
@@ -69,6 +70,17 @@ namespace IxveNor.Tests.Abstractions
             {
                 Assert.Equal(land, MandantenLandExtensions.Parse(land.ToStorageValue()));
             }
+        }
+
+        [Fact]
+        public void MultiDatabaseIdentifierFindsKeyInOtherLetterCase()
+        {
+            var bekannt = new HashSet<MultiDatabaseIdentifier>
+            {
+                new MultiDatabaseIdentifier { DatenDatabaseName = "IxveNorDaten", MandantDatabaseName = "Mandant_M01", JahrDatabaseName = "Jahr_2024" }
+            };
+
+            Assert.Contains(new MultiDatabaseIdentifier { DatenDatabaseName = "IXVENORDATEN", MandantDatabaseName = "mandant_m01", JahrDatabaseName = "JAHR_2024" }, bekannt);
         }
 
         [Fact]

@@ -44,6 +44,14 @@ namespace IxveNor.Tests.EnumMapping
         }
 
         [Fact]
+        public void NullValueMatchesNoUnmappedItem()
+        {
+            Assert.False(EnumMapper.TryGetEnumItemByValue(typeof(Land), null, out var enumItem));
+            Assert.Null(enumItem);
+            Assert.Equal(Land.Schweiz, ((object)null).ToEnumFromValue<Land>(Land.Schweiz));
+        }
+
+        [Fact]
         public void JsonConverterFactoryWritesAndReadsMappedValue()
         {
             var options = new JsonSerializerOptions();

@@ -67,6 +67,22 @@ namespace IxveNor.Tests.StandardXmlReader
         }
 
         [Fact]
+        public void MemoExtraColumnsOfATableWithoutPrimaryIndex()
+        {
+            using (var folder = new SampleFolder())
+            {
+                var notiz = "<Tabelle><Name>NOTIZ</Name><Felder><Feld><Name>NR</Name><Datentyp>String</Datentyp><Laenge>10</Laenge></Feld></Felder>" +
+                            "<Indizes><Index><Name>NR</Name><Feldnamen><Feldname>NR</Feldname></Feldnamen></Index></Indizes></Tabelle>";
+                folder.Write(folder.Locator.GetStandardXmlFullFileName(), SampleFolder.Schema(notiz, "<Blobkeys/>"));
+                var schema = new XmlRepository(folder.Locator).ReadDbSchema(true);
+
+                var columns = schema.GetColumnInformationsMemoExtra("NOTIZ");
+
+                Assert.Equal(new[] { "NOTIZ_EXTRA_ID", "TS" }, columns.Select(c => c.Name));
+            }
+        }
+
+        [Fact]
         public void DatenbankenTypCollectorMapsProgramsToDatabases()
         {
             var blobkey = new Blobkey { Datenbank = StandardXmlDatenbank.Mandant, Programmnamen = new List<string> { "FAKT", "ARTIKELMAN" } };

@@ -107,5 +107,30 @@ namespace IxveNor.Tests.StandardXmlReader
                 Assert.Throws<FileNotFoundException>(() => repository.GetScriptStatement("Fehlt"));
             }
         }
+
+        [Fact]
+        public void CompositionWithoutFieldListsIsSaved()
+        {
+            using (var folder = new SampleFolder())
+            {
+                var locator = folder.Locator;
+                folder.Write(locator.GetStandardCompositionXmlFullFileName(), "<DBSchema xmlns=\"http://www.ixvenor.de\" />");
+                var repository = new XmlRepository(locator);
+                var komposition = new StandardCompositionXml.Komposition { OrmName = "Kunde" };
+
+                repository.SaveCompositionXml(new StandardCompositionXml { Kompositionen = new[] { komposition } });
+
+                Assert.Equal("Kunde", repository.ReadCompositionDescriptors().Single().OrmName);
+            }
+        }
+
+        [Fact]
+        public void CompositionWithoutFieldListsIsCloned()
+        {
+            var copy = new StandardCompositionXml.Komposition { OrmName = "Kunde" }.Clone();
+
+            Assert.Equal("Kunde", copy.OrmName);
+            Assert.Empty(copy.FelderAusTabellen);
+        }
     }
 }

@@ -43,6 +43,14 @@ namespace IxveNor.Tests.Mathematik
         }
 
         [Fact]
+        public void AreaSpanningMostLongitudesIsNotInsideDateLineArea()
+        {
+            var dateLineArea = new GeographyArea(170, 10, -170, -10);
+
+            Assert.False(new GeographyArea(-175, 5, 175, -5).IsInside(dateLineArea));
+        }
+
+        [Fact]
         public void GeographyPointWrapsLongitudeAndClampsLatitude()
         {
             var point = new GeographyPoint(190, 95);
