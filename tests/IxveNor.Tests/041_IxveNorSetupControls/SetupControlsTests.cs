@@ -94,5 +94,28 @@ namespace IxveNor.Tests.Setup.Controls
             Assert.Same(installation, selected);
             Assert.Equal(new[] { "AlternativeName", "DisplayText", "PackageInformations" }, changed);
         }
+
+        [Fact]
+        public void InstallationSelectionShowsAProductInstallationWithoutANameInTheLanguage()
+        {
+            var runtime = new RuntimeInformations(null, "Deutsch-DE");
+            runtime.SetLocalization("Deutsch-DE", "de-DE");
+            var setup = new InstallerSetup
+            {
+                Packages = new List<PackageSettings>
+                {
+                    new PackageSettings
+                    {
+                        Type = "Lohn",
+                        Configuration = new PackageConfiguration { IndependentProduct = new IndependentProduct { Name = "Lohn" }, DisplayNames = new List<KeyValuePair> { new KeyValuePair { Key = "fr-CH", Value = "Salaires" } } }
+                    }
+                }
+            };
+            var installation = new InstallationInformation { VersionString = "24.1.3.1200", IsSingleInstanceInstallation = true, NameOfSingleInstanceInstallation = "Lohn", Packages = new List<PackageInfo>() };
+
+            var viewModel = new InstallationSelectionViewModel(setup, installation, new RelayCommand(o => { }), true, runtime);
+
+            Assert.Contains("24.1.3", viewModel.DisplayText);
+        }
     }
 }

@@ -44,6 +44,25 @@ namespace IxveNor.Tests.Setup.Manager
             Assert.Equal("vorher", managers.RegistryManager.GetKeyValue(RegistryHive.CurrentUser, value.Key, value.Name, string.Empty));
         }
 
+        /// <summary>
+        /// A folder put off for deletion at the installation end is taken off again when a file is
+        /// installed below it, also three levels down.
+        /// </summary>
+        [Fact]
+        public async Task BackupManagerKeepsAPutOffFolderThatAnInstalledFileLiesIn()
+        {
+            var folder = managers.PathOf("Programm", "Alt");
+            var file = Path.Combine(folder, "Module", "bin", "Finanz.dll");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "dll");
+            managers.BackupManager.AddDirectoryToDeleteAtInstallationEnd(new ComparablePath(folder));
+
+            managers.BackupManager.RemoveFileFromDeletionAtEnd(new ComparablePath(file));
+            Assert.True(await managers.BackupManager.TryDeleteSkippedFilesAndDirectories());
+
+            Assert.True(File.Exists(file));
+        }
+
         [Fact]
         public async Task FunctionsManagerDeletesAFileAndADirectoryAtInstallation()
         {

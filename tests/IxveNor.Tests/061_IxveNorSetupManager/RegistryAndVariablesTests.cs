@@ -4,8 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using IxveNor.Setup.Models;
+using IxveNor.Setup.Models.Configuration;
 using IxveNor.Setup.Models.Enums.Setup;
 using IxveNor.Setup.Models.Enums.XmlVariables;
+using IxveNor.Setup.Models.Installation;
 using IxveNor.Setup.Models.XML;
 using Xunit;
 
@@ -92,6 +94,41 @@ namespace IxveNor.Tests.Setup.Manager
             Assert.False(manager.ConditionMet("$Fehlt$ = 1", variables));
             Assert.False(manager.ConditionMet("$Fehlt$ = 1", variables, ignoreIfNotFound: true));
             Assert.Equal(@"$Fehlt$\x", manager.GetValue(@"$Fehlt$\x", variables));
+        }
+
+        [Fact]
+        public void RuntimeVariablesResolveACaseInsensitiveVariableWrittenInOtherCase()
+        {
+            var variables = new List<Variable> { new Variable { Name = "Programm", Value = @"C:\IxveNor", Result = @"C:\IxveNor", CaseInsensitiv = true } };
+
+            Assert.Equal(@"C:\IxveNor\bin", managers.RuntimeVariablesManager.GetValue(@"$programm$\bin", variables));
+        }
+
+        /// <summary>
+        /// An instance key of an independent product (named by the product, not numbered) whose
+        /// folder is gone is removed when the installations are read.
+        /// </summary>
+        [Fact]
+        public async Task ReadingTheInstallationsRemovesTheKeyOfAProductWhoseFolderIsGone()
+        {
+            using (var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default).CreateSubKey(managers.RegistryKey + @"\lohn"))
+            {
+                key.SetValue("Installationspfad", managers.PathOf("Geloescht"));
+            }
+            var configuration = managers.CreateSetupRuntimeConfiguration(new InstallerSetup
+            {
+                RegistryKeyName = managers.RegistryKeyName,
+                VersionString = "24.1.0.0",
+                LanguageSettings = new LanguageSettings { Kuerzel = "D" },
+                Packages = new List<PackageSettings>
+                {
+                    new PackageSettings { Type = "Lohn", Configuration = new PackageConfiguration { IndependentProduct = new IndependentProduct { Name = "lohn" } } }
+                }
+            });
+
+            Assert.True(await configuration.LoadInstallations());
+
+            Assert.Empty(managers.RegistryManager.GetInstallationRegistryKeys(managers.RegistryKeyName));
         }
     }
 }

@@ -158,6 +158,28 @@ namespace IxveNor.Tests.Setup.Manager
         }
 
         /// <summary>
+        /// A package function marked After and AtEnd runs once, at the end of the installation.
+        /// </summary>
+        [Fact]
+        public async Task SilentInstallationRunsAFunctionForTheEndOnce()
+        {
+            var setup = CreateSetup();
+            var runs = managers.PathOf("Skripte", "laeufe.txt");
+            var script = managers.PathOf("Skripte", "zaehle.sh");
+            Directory.CreateDirectory(Path.GetDirectoryName(script));
+            File.WriteAllText(script, "#!/bin/sh\necho lauf >> '" + runs + "'\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            setup.Packages.Single().Configuration.ExecuteFile = new List<ExecuteFile>
+            {
+                new ExecuteFile { Name = SetupFunktionen.ExecuteFile, Path = new ComparablePath(Path.GetDirectoryName(script)), Filename = new ComparablePath("zaehle.sh"), ExecuteAtInstallation = true, After = true, AtEnd = true }
+            };
+
+            Assert.True(await InstallSilently(setup, managers.PathOf("Programm")));
+
+            Assert.Single(File.ReadAllLines(runs));
+        }
+
+        /// <summary>
         /// The installer's progress page asks what to do with a blocked file: cancelling stops the
         /// installation and leaves the file, retrying once it is free writes it.
         /// </summary>

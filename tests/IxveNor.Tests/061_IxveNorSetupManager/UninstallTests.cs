@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using LiteDB;
 using Microsoft.Win32;
 using IxveNor.Setup.Manager.Manager;
 using IxveNor.Setup.Manager.Manager.Installation;
@@ -118,6 +119,40 @@ namespace IxveNor.Tests.Setup.Manager
 
             Assert.True(await informations.RemoveInstallation(information.InstanceNumber));
             Assert.Empty(await informations.LoadInstallations());
+        }
+
+        /// <summary>
+        /// The older setup's uninstaller database (IxveNorSetupDatabase.db) is merged into the
+        /// current one: its newer record without package settings keeps the current ones. The
+        /// manager is made here, so that both databases lie in the test's folder.
+        /// </summary>
+        [Fact]
+        public async Task MergingTheOlderUninstallerDatabaseKeepsThePackageSettingsItLacks()
+        {
+            var informations = new UninstallInformationsManager(managers.Logger, managers.FileSystemManager, new UninstallationLiteDbManager(managers.Logger, managers.FileSystemManager, managers.LiteDbManager));
+            var information = new InstallationInformation { InstanceNumber = "1", VersionString = "24.1.0.0", InstallationspathAsString = managers.PathOf("Programm"), Packages = new List<PackageInfo>() };
+            var setup = new InstallerSetup { RegistryKeyName = managers.RegistryKeyName, VersionString = "24.1.0.0" };
+            Assert.True(await informations.AddOrUpdateInstallation(setup, information, new List<Icon>(), new[] { new PackageSettings { Type = "Finanz" } }));
+            var uninstallerDirectory = Path.Combine(managers.PathOf("LocalAppData"), Branding.CompanyName + "_Uninstaller");
+            var olderDatabase = Path.Combine(uninstallerDirectory, "IxveNorSetupDatabase.db");
+            using (var database = new LiteDatabase(olderDatabase))
+            {
+                information.Installationdate = DateTime.Today;
+                database.GetCollection<InstallationInformation>("Installationsinformationen").Insert(information.InstanceNumber, information);
+            }
+
+            // Where LiteDB keeps the data in its log file (as under Mono), the log goes beside the
+            // copy TempDbCopy.db that the merge reads.
+            var log = Path.Combine(uninstallerDirectory, "IxveNorSetupDatabase-log.db");
+            if (File.Exists(log))
+            {
+                File.Copy(log, Path.Combine(uninstallerDirectory, "TempDbCopy-log.db"));
+            }
+
+            Assert.Equal(DateTime.Today, (await informations.LoadInstallations()).Single().Installationdate);
+
+            Assert.False(File.Exists(olderDatabase));
+            Assert.Equal("Finanz", informations.LoadInstallationPackageConfigurations("1").Single().Type);
         }
 
         /// <summary>

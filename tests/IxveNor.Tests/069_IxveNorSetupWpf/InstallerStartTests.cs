@@ -77,5 +77,25 @@ namespace IxveNor.Tests.Setup.Wpf
                 Directory.Delete(directory, true);
             }
         }
+
+        [Fact]
+        public async Task LogFileStaysWhenItIsMovedIntoTheDirectoryItIsIn()
+        {
+            var directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            try
+            {
+                var logger = new InstallerLogger(new ComparablePath(directory));
+                logger.LogInformation("Beginne Installation");
+
+                var systemManager = new SystemManager();
+                await logger.ChangeLoggerTargetDirectory(new FileSystemManager(NullLogger.Instance, systemManager, new CheckSumManager(systemManager)), new ComparablePath(directory));
+
+                Assert.Contains("Beginne Installation", File.ReadAllText(ProtocolPath(logger)));
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
     }
 }
