@@ -436,12 +436,11 @@ namespace IxveNor.Setup.Models
         }
 
         /// <summary>
-        /// The hash uses the exact case, while IsEqual ignores case, so paths equal apart from case
-        /// can hash differently.
+        /// The hash uses the lower-cased path, matching IsEqual, which ignores case.
         /// </summary>
         public override int GetHashCode()
         {
-            return 550573991 + EqualityComparer<string>.Default.GetHashCode(NormalizedPath);
+            return 550573991 + EqualityComparer<string>.Default.GetHashCode(NormalizedPath?.ToLower());
         }
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using IxveNor.Setup.Models;
+using IxveNor.Setup.Models.Interfaces;
 using Xunit;
 
 namespace IxveNor.Tests.Setup.Models
@@ -19,6 +21,13 @@ namespace IxveNor.Tests.Setup.Models
             // A path read back from LiteDB only gets its NormalizedPath set.
             Assert.True(new ComparablePath { NormalizedPath = @"C:\a\b" }.IsDirectory);
             Assert.Equal(@"C:\a\b", new ComparablePath { NormalizedPath = @"C:\a\\b\" }.NormalizePath().NormalizedPath);
+        }
+
+        [Fact]
+        public void PathsDifferingOnlyInCaseAreOneKey()
+        {
+            var iniFiles = new Dictionary<IComparablePath, int> { [new ComparablePath(@"C:\Programme\IxveNor\Finanz.ini")] = 1 };
+            Assert.True(iniFiles.ContainsKey(new ComparablePath(@"c:\programme\ixvenor\FINANZ.INI")));
         }
 
         [Fact]
