@@ -1,3 +1,4 @@
+using System.Linq;
 using IxveNor.Setup.Share.Models.Setup;
 using Xunit;
 
@@ -28,6 +29,14 @@ namespace IxveNor.Tests.SetupShare
             Assert.True(datei.StartsWith(basis));
             Assert.Equal("Daten/Datei.TXT", datei.TrimFromStart("/TMP/SETUP").NormalizedPath);
             Assert.Equal("/tmp/Setup", new ComparablePath("/tmp/Setup/Daten").GetParent().NormalizedPath);
+        }
+
+        [Fact]
+        public void PfadeNurMitAndererSchreibweiseSindEinSchluessel()
+        {
+            var pfade = new[] { new ComparablePath(@"C:\Programme\IxveNor"), new ComparablePath(@"c:\programme\ixvenor") };
+
+            Assert.Single(pfade.Distinct());
         }
     }
 }

@@ -83,6 +83,21 @@ namespace IxveNor.Tests.SetupShare
             Assert.False(datenbank.InstallationenVorhanden());
         }
 
+        [Fact]
+        public void InstallationOhneGespeichertePackagesWirdAktualisiert()
+        {
+            var informationen = new Installationsinformationen
+            {
+                Instanznummer = "32", Version = "18.2.0", Installationspfad = Pfad("programm"),
+                PackageInformationen = new List<PackageInfo> { new PackageInfo("Hauptprogramm", "Hauptprogramm", "5.1.2") }
+            };
+
+            Methoden.FileDatabase.UpdateInstallationsinformationen(informationen, new List<Icon>(), Methoden.Logging);
+
+            Assert.Equal("18.2.0", Methoden.FileDatabase.LoadSetupinformationen("32", Methoden.Logging).Version);
+            Assert.Empty(Methoden.FileDatabase.LoadSetupinformationenPackages("32", Methoden.Logging));
+        }
+
         /// <summary>
         /// Builder side with CompressionMethod.Copy, then what engine and UI do with the result:
         /// payload and package database out of their streams, the files into the installation.

@@ -68,14 +68,16 @@ namespace IxveNor.Tests.SetupShare
             Assert.Null(Methoden.Registry.OpenSubKey(schluessel + @"\8"));
         }
 
-        [Fact]
-        public void InstallationAusRegistryUndInformationsdatei()
+        [Theory]
+        [InlineData("1.0.0.0")]
+        [InlineData(null)]
+        public void InstallationAusRegistryUndInformationsdatei(string elsterVersion)
         {
             var installationspfad = Pfad("programm");
             Directory.CreateDirectory(installationspfad.Combine("Setup").NormalizedPath);
             var informationen = new Installationsinformationen
             {
-                Instanznummer = "7", Version = "5.1.2", UnterstuetzteElsterVersion = "1.0.0.0", Sprachversion = "DE",
+                Instanznummer = "7", Version = "5.1.2", UnterstuetzteElsterVersion = elsterVersion, Sprachversion = "DE",
                 PackageInformationen = new List<PackageInfo> { new PackageInfo("Hauptprogramm", "Hauptprogramm", "5.1.2") { Installiert = true } }
             };
             using (var xml = new MemoryStream())
@@ -98,6 +100,7 @@ namespace IxveNor.Tests.SetupShare
             Assert.Equal(new DateTime(2020, 12, 24, 13, 5, 0), installation.Installationsdatum);
             Assert.Equal(installationspfad, installation.Installationspfad);
             Assert.Equal("Hauptprogramm", Assert.Single(installation.InstalliertePackagesInfos).Id);
+            Assert.Equal(new Version(elsterVersion ?? "0.0.0.0"), installation.UnterstuetzteElsterVersion);
         }
 
         [Fact]
