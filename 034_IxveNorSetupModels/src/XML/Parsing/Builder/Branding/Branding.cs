@@ -48,7 +48,7 @@ namespace IxveNor.Setup.Models.XML.Parsing.Builder.Branding {
 
       LicenceFilesPath = branding.LicenceFilesPath.IsEmptyOrWhitespace() ? fallback.LicenceFilesPath : branding.LicenceFilesPath;
 
-      #region TFS 20857 ProductTranslation merged by ProductName not overwriting the whole group
+      #region ProductTranslation merged by ProductName not overwriting the whole group
       // Merge-Logik: Übernimm die PT aus dem Fallback und aktualisiere (oder ergänze) sie nur, wenn für den gleichen ProductName eine PT existiert
       ProductTranslation = fallback.ProductTranslation;
       // The fallback's dictionary instance is reused and changed here, so the fallback object sees
@@ -89,7 +89,7 @@ namespace IxveNor.Setup.Models.XML.Parsing.Builder.Branding {
     public SqlDatabaseSettings Database { get; set; }
     public string InstallationPath { get; set; }
     #endregion
-    #region TFS 20857
+    #region ProductTranslation
     /// <summary>
     /// Keyed by product name so merging replaces single products instead of the whole group.
     /// </summary>
