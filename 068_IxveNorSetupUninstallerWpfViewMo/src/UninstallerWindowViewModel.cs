@@ -34,13 +34,13 @@ namespace IxveNor.Setup.Uninstaller.Wpf.ViewModels
 
             // As the installer's window, from the setup: before an installation is chosen the
             // last installed one.
-            var page = RuntimeConfiguration.GetSetupConfiguration();
-            Versionnumber = page.Version.ToShortString();
-            ShowBuildNumber = page.ShowBuildNumber;
-            Buildnumber = page.Version.Revision.ToString();
-            SetupLanguageVersion = page.LanguageSettings.Kuerzel;
-            SetupArt = page.VariantName;
-            AvailableLanguages = DisplayLanguage.LizenzFreeLanguages(page);
+            var setupConfiguration = RuntimeConfiguration.GetSetupConfiguration();
+            Versionnumber = setupConfiguration.Version.ToShortString();
+            ShowBuildNumber = setupConfiguration.ShowBuildNumber;
+            Buildnumber = setupConfiguration.Version.Revision.ToString();
+            SetupLanguageVersion = setupConfiguration.LanguageSettings.Kuerzel;
+            SetupArt = setupConfiguration.VariantName;
+            AvailableLanguages = DisplayLanguage.LizenzFreeLanguages(setupConfiguration);
         }
         /// <summary>
         /// Raises a change so the window swaps in the new page.

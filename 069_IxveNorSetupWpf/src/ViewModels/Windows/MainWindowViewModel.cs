@@ -52,22 +52,22 @@ namespace IxveNor.Setup.Wpf.ViewModels.Windows
                 CurrentViewModel = App.Resolve<StartPageViewModel>();
             }
 
-            var page = configuration.GetSetupConfiguration();
+            var setupConfiguration = configuration.GetSetupConfiguration();
 
-            Versionnumber = page.Version.ToShortString();
-            ShowBuildNumber = page.ShowBuildNumber;
+            Versionnumber = setupConfiguration.Version.ToShortString();
+            ShowBuildNumber = setupConfiguration.ShowBuildNumber;
             // Only the revision part of the version is shown as the build number. For example, a
             // revision of 45 displays "45".
-            Buildnumber = page.Version.Revision.ToString();
+            Buildnumber = setupConfiguration.Version.Revision.ToString();
 
-            SetupLanguageVersion = page.LanguageSettings.Kuerzel;
+            SetupLanguageVersion = setupConfiguration.LanguageSettings.Kuerzel;
 
             RuntimeConfiguration = configuration;
             ContactFactory = contactFactory;
 
             AvailableLanguages = availableLanguages;
 
-            SetupArt = page.VariantName;
+            SetupArt = setupConfiguration.VariantName;
         }
 
         /// <summary>
