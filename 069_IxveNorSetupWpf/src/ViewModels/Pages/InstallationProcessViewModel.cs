@@ -158,10 +158,10 @@ namespace IxveNor.Setup.Wpf.ViewModels.Pages
         {
             while (!InstallationWasCanceled() && !InstallationManager.IsInstallationDone())
             {
-                var max = await InstallationManager.GetActualProgress();
-                if (max != ProgressValue)
+                var actualProgress = await InstallationManager.GetActualProgress();
+                if (actualProgress != ProgressValue)
                 {
-                    ProgressValue = max;
+                    ProgressValue = actualProgress;
                     Logger.LogDebug("Setze Installationsfortschritt auf: {current}/{max}", ProgressValue,
                         MaxProgressValue);
                 }
