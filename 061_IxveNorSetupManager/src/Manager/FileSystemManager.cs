@@ -599,8 +599,7 @@ namespace IxveNor.Setup.Manager.Manager
 		{
 			try
 			{
-				var args = new FileInfo(path.NormalizedPath);
-				return args.CreationTime;
+				return new FileInfo(path.NormalizedPath).CreationTime;
 			}
 			catch
 			{
