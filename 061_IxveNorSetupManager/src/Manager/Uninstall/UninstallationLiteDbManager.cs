@@ -72,8 +72,7 @@ namespace IxveNor.Setup.Manager.Manager.Uninstall
                         return false;
                     }
                     ILiteCollection<InstallationInformation> collection = database.GetCollection<InstallationInformation>("Installationsinformationen");
-                    var search = collection.Delete(identifier);
-                    return search;
+                    return collection.Delete(identifier);
                 }
             }
             catch (Exception e)
@@ -321,8 +320,7 @@ namespace IxveNor.Setup.Manager.Manager.Uninstall
                         return false;
                     }
                     ILiteCollection<InstallationsPackagesSettings> collection = database.GetCollection<InstallationsPackagesSettings>("InstallationsPackagesEinstellungen");
-                    var search = collection.Delete(identifier);
-                    return search;
+                    return collection.Delete(identifier);
                 }
             }
             catch (Exception e)
