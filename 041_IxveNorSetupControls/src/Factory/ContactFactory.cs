@@ -75,13 +75,13 @@ namespace IxveNor.Setup.Controls.Factory
             foreach (var icon in model.Icons)
             {
                 // Missing or undecodable images come back as empty bitmaps, not exceptions.
-                var imagee = new SocialIconHyperlink
+                var iconLink = new SocialIconHyperlink
                 {
                     LinkUrl = new Uri(icon.Url),
                     BildUrl = icons.GetBitmapWithPath(icon.Path),
                     BildHoverUrl = icons.GetBitmapWithPath(icon.HoverPath)
                 };
-                textBlock.Inlines.Add(imagee);
+                textBlock.Inlines.Add(iconLink);
             }
         }
     }
