@@ -95,7 +95,7 @@ namespace IxveNor.HelpIntegration.Wpf
                 if (helpTopicProperty != null)
                 {
                     var value = (HelpContext)helpTopicProperty;
-                    if (value != 0)
+                    if (value != HelpContext.DEFAULT_VALUE)
                     {
                         return value;
                     }
