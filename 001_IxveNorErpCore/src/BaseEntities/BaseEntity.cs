@@ -227,11 +227,11 @@ namespace IxveNor.Erp.Core.BaseEntities
             {
                 // "AttributeUsage" only allows for Inherited Attributes and not runtime-defined attributes.
                 // Therefore the following work-around is introduce.
-                var attributeUsai = runtimeAttribute.GetType().GetCustomAttributes(typeof(AttributeUsageAttribute)).Cast<AttributeUsageAttribute>().FirstOrDefault();
+                var attributeUsage = runtimeAttribute.GetType().GetCustomAttributes(typeof(AttributeUsageAttribute)).Cast<AttributeUsageAttribute>().FirstOrDefault();
                 // A runtime attribute replaces declared attributes of the same type when its usage
                 // forbids multiples. Otherwise, and when no usage is found, it is appended.
-                if (attributeUsai != null
-                    && !attributeUsai.AllowMultiple)
+                if (attributeUsage != null
+                    && !attributeUsage.AllowMultiple)
                 {
                     attributes.RemoveAll(x => x.GetType() == runtimeAttribute.GetType());
                 }
