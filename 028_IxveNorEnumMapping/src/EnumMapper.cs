@@ -211,14 +211,14 @@ namespace IxveNor.EnumMapping
         {
             Type underlyingType = Nullable.GetUnderlyingType(enumType) ?? enumType;
             // Ermittle die EnumItems die dem Type der Enumeration entsprechen
-            foreach (var enumItemOff in Enum.GetValues(underlyingType))
+            foreach (var enumItem in Enum.GetValues(underlyingType))
             {
                 // Holen von Mapper Daten
-                EnumMapperAttribute enumMapper = GetEnumMapperAttribute((Enum)enumItemOff);
+                EnumMapperAttribute enumMapper = GetEnumMapperAttribute((Enum)enumItem);
 
                 // Prüfe den Wert aus dem Mapper gegen den übergebenen Wert
                 if (enumMapper != null && value?.ToString() == enumMapper.Value?.ToString())
-                    return ((Enum)enumItemOff);
+                    return ((Enum)enumItem);
             }
             return null;
         }
