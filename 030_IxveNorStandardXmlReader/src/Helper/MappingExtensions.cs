@@ -234,12 +234,12 @@ namespace IxveNor.StandardXmlReader.Helper
 
         private static ModelColumnInformation GetIdentityColumnInformation(this string tableName)
         {
-            var foundTabelleInformation = new ModelColumnInformation();
-            foundTabelleInformation.IsIdentity = true;
-            foundTabelleInformation.Name = GetUnderlineIdFieldName(tableName);
-            foundTabelleInformation.Type = typeof(int);
-            foundTabelleInformation.FeldDatenTyp = StandardXmlDatenTyp.Integer;
-            return foundTabelleInformation;
+            var identityColumnInformation = new ModelColumnInformation();
+            identityColumnInformation.IsIdentity = true;
+            identityColumnInformation.Name = GetUnderlineIdFieldName(tableName);
+            identityColumnInformation.Type = typeof(int);
+            identityColumnInformation.FeldDatenTyp = StandardXmlDatenTyp.Integer;
+            return identityColumnInformation;
         }
 
         private static ModelColumnInformation GetTimestampColumnInformation()
