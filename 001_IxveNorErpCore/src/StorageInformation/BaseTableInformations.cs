@@ -55,7 +55,7 @@ namespace IxveNor.Erp.Core.StorageInformation
 		/// <inheritdoc />
 		public IEnumerator<TableInformation> GetEnumerator()
 		{
-			return (IEnumerator<TableInformation>) Items.Values.GetEnumerator();
+			return Items.Values.GetEnumerator();
 		}
 
 		/// <inheritdoc />
