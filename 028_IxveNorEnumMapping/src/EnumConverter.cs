@@ -178,6 +178,6 @@ namespace IxveNor.EnumMapping
         /// Throws InvalidCastException if the value is not of type T.
         /// </summary>
         object IEnumStorageConverter.ConvertToStorage(Enum value)
-            => ConvertEnumToString((T)(Enum)value);
+            => ConvertEnumToString((T)value);
     }
 }
