@@ -22,8 +22,8 @@ namespace IxveNor.SearchCH.Legacy.Dependencies
         {
             // When isJahrDatenbank is true the year connection is used, otherwise the client
             // connection.
-            var databaseReader = new ExtraFieldInitializer(new TableColumnsReader(new DatabaseReader(isJahrDatenbank ? JahrConnectionParameter : MandantConnectionParameter), new ObjectCache()));
-            databaseReader.InitializeExtraFields(entity);
+            var extraFieldInitializer = new ExtraFieldInitializer(new TableColumnsReader(new DatabaseReader(isJahrDatenbank ? JahrConnectionParameter : MandantConnectionParameter), new ObjectCache()));
+            extraFieldInitializer.InitializeExtraFields(entity);
         }
     }
 }
