@@ -989,7 +989,7 @@ namespace IxveNor.Setup.Ui.ViewModels
             // selectable product is listed directly, without features.
             if (KomponentenListenEintraege.Count == 0 && packages.Count > 0)
             {
-                //#3980 Faktisch hat es auch vorher schon keine Produkte gegeben, aber die zu installierenden Packages (mit Inhalt aus Package-Verzeichnis) mussten angezeigt werden.
+                //Faktisch hat es auch vorher schon keine Produkte gegeben, aber die zu installierenden Packages (mit Inhalt aus Package-Verzeichnis) mussten angezeigt werden.
                 //Wir können beim Aktualisieren oben nicht prüfen, ob ein Produkt in der aktuellen Installation hinzu kommt, weil die Exe-Produkte auch neu eingetragen wurden.
 
                 packages.ForEach(p =>
