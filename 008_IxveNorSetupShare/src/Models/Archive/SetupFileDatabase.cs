@@ -331,38 +331,38 @@ namespace IxveNor.Setup.Share.Models.Archive
                 {
                     var identifier = installation.Instanznummer;
 
-                    var line5Einstellungen = FindPackageEinstellungenOrEmpty(collectionInstallationsPackagesEinstellungen, identifier, logging);
+                    var packageEinstellungen = FindPackageEinstellungenOrEmpty(collectionInstallationsPackagesEinstellungen, identifier, logging);
                     // Only installations that already have stored settings are extended; an empty
                     // list means nothing was stored and nothing is created.
-                    if (line5Einstellungen.Any())
+                    if (packageEinstellungen.Any())
                     {
                         //Noch nicht eingetragenes hinzufügen
                         foreach (var packageInfo in installation.PackageInformationen)
                         {
-                            if (line5Einstellungen.All(x => x.Typ != packageInfo.Id))
+                            if (packageEinstellungen.All(x => x.Typ != packageInfo.Id))
                             {
                                 logging.Log($"Update Package Einstellungen {packageInfo.Id} für Installation {installation.Installationspfad}");
                                 var package = einstellungen.FirstOrDefault(x => x.Typ == packageInfo.Id);
                                 if (package != null)
                                 {
                                     logging.Log("Package Einstellungen geupdatet");
-                                    line5Einstellungen.Add(package);
+                                    packageEinstellungen.Add(package);
                                 }
                             }
                         }
 
                         // Delete then Insert replaces the whole record with the extended list.
                         collectionInstallationsPackagesEinstellungen.Delete(identifier);
-                        collectionInstallationsPackagesEinstellungen.Insert(identifier, new InstallationsPackagesEinstellungen { Identifier = identifier, Packages = line5Einstellungen });
+                        collectionInstallationsPackagesEinstellungen.Insert(identifier, new InstallationsPackagesEinstellungen { Identifier = identifier, Packages = packageEinstellungen });
                     }
 
-                    var line5Packages = FindPackagesOrEmpty(collectionInstallationsPackages, identifier, logging);
-                    if (line5Packages.Any())
+                    var installationsPackages = FindPackagesOrEmpty(collectionInstallationsPackages, identifier, logging);
+                    if (installationsPackages.Any())
                     {
                         //Noch nicht eingetragenes hinzufügen
                         foreach (var packageInfo in installation.PackageInformationen)
                         {
-                            if (line5Packages.All(x => x.Id != packageInfo.Id))
+                            if (installationsPackages.All(x => x.Id != packageInfo.Id))
                             {
                                 logging.Log($"Update Package {packageInfo.Id} für Installation {installation.Installationspfad}");
                                 var package = packages.FirstOrDefault(x => x.Id == packageInfo.Id);
@@ -370,13 +370,13 @@ namespace IxveNor.Setup.Share.Models.Archive
                                 {
                                     logging.Log("Package geupdatet");
                                     package.AktuellerStatus = packageInfo.Installiert ? AktuellerStatus.Installiert : AktuellerStatus.Deinstalliert;
-                                    line5Packages.Add(package);
+                                    installationsPackages.Add(package);
                                 }
                             }
                         }
 
                         collectionInstallationsPackages.Delete(identifier);
-                        collectionInstallationsPackages.Insert(identifier, new InstallationsPackages { Identifier = identifier, Packages = line5Packages });
+                        collectionInstallationsPackages.Insert(identifier, new InstallationsPackages { Identifier = identifier, Packages = installationsPackages });
                     }
 
 
@@ -438,9 +438,9 @@ namespace IxveNor.Setup.Share.Models.Archive
                 // settings per Typ win.
                 foreach (var installation in availableInstallations.OrderBy(x => x.Installationsdatum).Where(x => !ComparablePath.IsNullOrEmpty(x.Installationspfad)))
                 {
-                    var il5PackagesEinstellungen = availableInstallationsPackageEinstellungen.FirstOrDefault(x => x.Identifier == installation.Instanznummer);
-                    if (il5PackagesEinstellungen == null) continue;
-                    foreach (var packageEinstellung in il5PackagesEinstellungen.Packages)
+                    var installationsPackagesEinstellungen = availableInstallationsPackageEinstellungen.FirstOrDefault(x => x.Identifier == installation.Instanznummer);
+                    if (installationsPackagesEinstellungen == null) continue;
+                    foreach (var packageEinstellung in installationsPackagesEinstellungen.Packages)
                     {
                         if (!existingPackages.Any(x => x.Typ == packageEinstellung.Typ))
                         {
