@@ -876,10 +876,10 @@ namespace IxveNor.Setup.Ui.ViewModels
                     if (!errorWhileGettingDesiredTempPath)
                     {
                         ComparablePath temporaererDownloadPfad = temppfad?.Combine($"{produkt.Name}.exe");
-                        bool successfulDepopulation;
+                        bool downloadErfolgreich;
                         if (Engine.TestMode)
                         {
-                            successfulDepopulation = true;
+                            downloadErfolgreich = true;
                             for (int i = 0; i < 100; i++)
                             {
                                 Protokoll?.Remove(Protokoll.Last());
@@ -901,9 +901,9 @@ namespace IxveNor.Setup.Ui.ViewModels
                                 Thread.Sleep(1);
                                 System.Windows.Forms.Application.DoEvents();
                             }
-                            successfulDepopulation = task.Status == TaskStatus.RanToCompletion;
+                            downloadErfolgreich = task.Status == TaskStatus.RanToCompletion;
                         }
-                        if (successfulDepopulation)
+                        if (downloadErfolgreich)
                         {
                             if (Engine.Methoden.FileSystem.Exists(temporaererDownloadPfad) || Engine.TestMode)
                             {
