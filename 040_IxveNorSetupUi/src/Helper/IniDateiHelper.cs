@@ -83,13 +83,13 @@ namespace IxveNor.Setup.Ui.Helper
                 abschnitte.ForEach(sektion =>
                 {
                     engine.Methoden.Logging.Log("Lese Abschnitt: " + sektion + ".");
-                    var fddata = engine.Methoden.IniFile.HoleWerte(sektion, iniDateiPfad);
-                    fddata?.ForEach(eintrag =>
+                    var werte = engine.Methoden.IniFile.HoleWerte(sektion, iniDateiPfad);
+                    werte?.ForEach(eintrag =>
                     {
                         engine.Methoden.Logging.Log("Wert " + eintrag.Key + " gefunden: " + eintrag.Value + ".");
                     });
 
-                    ergebnis.Add(sektion, fddata);
+                    ergebnis.Add(sektion, werte);
 
                     engine.Methoden.Logging.Log("Lesen des Abschnittes " + sektion + " beendet.");
                 });
