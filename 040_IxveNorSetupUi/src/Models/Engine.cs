@@ -423,7 +423,7 @@ namespace IxveNor.Setup.Ui.Models
                 var package = Packages?.FirstOrDefault(x => x.DatenbankEinstellungen != null);
                 if (package != null)
                 {
-                    package.DatenbankEinstellungen = (IDatenbankEinstellungen)Setupinformationen?.DatenbankEinstellungen;
+                    package.DatenbankEinstellungen = Setupinformationen?.DatenbankEinstellungen;
                 }
             }
 
