@@ -15,6 +15,7 @@ using IxveNor.Setup.Share.Models.External;
 using IxveNor.Setup.Share.Models.Packages.Instanzen;
 using IxveNor.Setup.Share.Models.Setup;
 using IxveNor.Setup.Share.Serializing;
+using IxveNor.Setup.Ui.Enums;
 using IxveNor.Setup.Ui.Models;
 using IxveNor.Setup.Ui.ViewModels;
 using IxveNor.Setup.Ui.Views;
@@ -136,7 +137,7 @@ namespace IxveNor.Setup.Ui
                             // end is not left waiting. A timeout is ignored so exit is always
                             // reached.
                             Methoden.Pipes.Pipe.Write("STOP", Methoden, throwExceptionOnTimeout: false);
-                            Methoden.ExitEnvironment(3);
+                            Methoden.ExitEnvironment((int)ExitCodes.NoRightsToWriteInWorkingDirectory);
                         }
                         return;
                     }

@@ -116,7 +116,7 @@ namespace IxveNor.Setup.Ui.Models
                 // yet. "STOP" tells the engine to end before this process exits with code 2.
                 Methoden.Pipes.Pipe?.Write("STOP", Methoden, TestMode);
                 Program.SetzeArbeitsverzeichnisZurueck();
-                externalMethods.ExitEnvironment(2);
+                externalMethods.ExitEnvironment((int)ExitCodes.NoAdmin);
                 return;
             }
 
