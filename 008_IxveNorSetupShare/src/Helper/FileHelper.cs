@@ -192,12 +192,12 @@ namespace IxveNor.Setup.Share.Helper
 
                 logging("Prüfen Löschen der Datei.");
                 // Beim ersten mal werden z.T. noch Handles gehalten. Deswegen testen wir zweimal.
-                bool genullt = fileMethods.Delete(datei);
+                bool geloescht = fileMethods.Delete(datei);
                 // The second delete attempt runs only after a 100 ms pause and only if the first
                 // attempt failed.
-                if (!genullt)
+                if (!geloescht)
                     System.Threading.Thread.Sleep(100);
-                if (!genullt && !fileMethods.Delete(datei))
+                if (!geloescht && !fileMethods.Delete(datei))
                 {
                     logging("Löschen nicht erfolgreich.");
                     return TempFolderChangeResult.DateiLoeschenNichtMoeglich;
