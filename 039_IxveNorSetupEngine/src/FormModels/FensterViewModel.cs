@@ -26,7 +26,7 @@ namespace IxveNor.Setup.Engine.FormModels
         #region Attribute
 
         private string headerText;
-        private string statusTextText;
+        private string statusText;
         private bool fortschrittAnzeigen;
         private double fortschrittWert;
         private bool nurFortschrittAnimation;
@@ -69,14 +69,14 @@ namespace IxveNor.Setup.Engine.FormModels
 
         public string StatusText
         {
-            get { return statusTextText; }
+            get { return statusText; }
 
             set
             {
-                if (statusTextText == value)
+                if (statusText == value)
                     return;
 
-                statusTextText = value;
+                statusText = value;
                 StatusTextGeaendert?.Invoke(this, EventArgs.Empty);
             }
         }
