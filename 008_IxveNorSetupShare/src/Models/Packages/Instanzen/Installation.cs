@@ -358,18 +358,18 @@ namespace IxveNor.Setup.Share.Models.Packages.Instanzen
                 // The stream must be rewound after extraction, or the deserializer would start
                 // reading at its end and find nothing.
                 stream.Seek(0, SeekOrigin.Begin);
-                var elsterInformationen = methoden.Xml.DeserializeModelFromXmlStream<Installationsinformationen>(stream);
-                if (elsterInformationen != null)
+                var installationsinformationen = methoden.Xml.DeserializeModelFromXmlStream<Installationsinformationen>(stream);
+                if (installationsinformationen != null)
                 {
                     // Paths missing from the file fall back to the path found in the registry, so
                     // both paths are set before mapping.
-                    elsterInformationen.Installationspfad =
-                        new ComparablePath(elsterInformationen.InstallationspfadAsString ??
+                    installationsinformationen.Installationspfad =
+                        new ComparablePath(installationsinformationen.InstallationspfadAsString ??
                                            Installationspfad.NormalizedPath);
-                    elsterInformationen.AppDataPfad =
-                        new ComparablePath(elsterInformationen.AppDataPfadAsString ??
+                    installationsinformationen.AppDataPfad =
+                        new ComparablePath(installationsinformationen.AppDataPfadAsString ??
                                            Installationspfad.NormalizedPath);
-                    MapProperties(elsterInformationen, methoden);
+                    MapProperties(installationsinformationen, methoden);
                 }
             }
         }
