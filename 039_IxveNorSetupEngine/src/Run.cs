@@ -375,9 +375,9 @@ namespace IxveNor.Setup.Engine
 
                     try
                     {
-                        HoleDatenAusEngineResourcen enumFehler = 
+                        HoleDatenAusEngineResourcen typ = 
                             (HoleDatenAusEngineResourcen) Enum.Parse(typeof(HoleDatenAusEngineResourcen), abfrage);
-                        switch (enumFehler)
+                        switch (typ)
                         {
                             case HoleDatenAusEngineResourcen.Setupinformationen:
                                 Methoden.Logging.Log($"Hole Setupinformationen und sende an UI");
