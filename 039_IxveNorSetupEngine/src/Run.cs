@@ -257,7 +257,7 @@ namespace IxveNor.Setup.Engine
             }
         }
 
-        private int ConnectWithUi(Process engine)
+        private int ConnectWithUi(Process uiProzess)
         {
             int exitCode = 0;
 
@@ -357,11 +357,11 @@ namespace IxveNor.Setup.Engine
                         {
                         }
 
-                        Methoden.ProcessWaitForExit(engine);
+                        Methoden.ProcessWaitForExit(uiProzess);
 
                         try
                         {
-                            exitCode = engine.ExitCode;
+                            exitCode = uiProzess.ExitCode;
                         }
                         catch (Exception)
                         {
