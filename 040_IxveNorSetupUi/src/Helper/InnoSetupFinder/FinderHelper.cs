@@ -54,11 +54,11 @@ namespace IxveNor.Setup.Ui.Helper.InnoSetupFinder
                 }
 
                 string produktName = externeMethoden.FileSystem.ProductName(fileVersionInfo);
-                string originalFilename = string.Empty;
+                string copyright = string.Empty;
 
                 try
                 {
-                    originalFilename = externeMethoden.FileSystem.LegalCopyright(fileVersionInfo).ToUpperInvariant();
+                    copyright = externeMethoden.FileSystem.LegalCopyright(fileVersionInfo).ToUpperInvariant();
                 }
                 catch (Exception)
                 {
@@ -72,7 +72,7 @@ namespace IxveNor.Setup.Ui.Helper.InnoSetupFinder
                 }
                 string dllName = dllFilename.ToUpperInvariant();
 
-                bool istSchweizerVersion = dllName.Contains("CHSQL") || originalFilename.Contains("IXVENOR SOFTWARE AG") || dllName.Contains("AuftragInt".ToUpperInvariant());
+                bool istSchweizerVersion = dllName.Contains("CHSQL") || copyright.Contains("IXVENOR SOFTWARE AG") || dllName.Contains("AuftragInt".ToUpperInvariant());
 
                 //der Produktname in der Exe ist falsch geschrieben
                 if (produktName == "Kassenbuch" && istSchweizerVersion)
