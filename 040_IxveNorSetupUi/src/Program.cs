@@ -84,7 +84,7 @@ namespace IxveNor.Setup.Ui
                 // with one to three arguments throws here. With no arguments, every path and the
                 // language code are empty.
                 var binDir = new ComparablePath(args.Any() ? args[0] : string.Empty);
-                var guidFolder = new ComparablePath(args.Any() ? args[2] : string.Empty);
+                var logDateiname = new ComparablePath(args.Any() ? args[2] : string.Empty);
                 
                 Silent = StartParameterHelper.IsSilent(args);
                 // The default is to delete temp files; they are only kept when the start
@@ -92,7 +92,7 @@ namespace IxveNor.Setup.Ui
                 DeleteTempFiles = !StartParameterHelper.ManualDeleteFiles(args);
 
                 Methoden = new SetupExternalMethods(Silent, DeleteTempFiles);
-                Methoden.Logging.SetzeLoggingOrdnerUndDateinamen(binDir, guidFolder);
+                Methoden.Logging.SetzeLoggingOrdnerUndDateinamen(binDir, logDateiname);
 
                 // Registered right after logging is set up so a crash on any thread still leaves
                 // its exception in the log file.
