@@ -31,7 +31,7 @@ namespace IxveNor.Setup.Ui.Helper.InnoSetupFinder
                 externeMethoden.Logging.Log(fehlermeldung);
             }
 
-            return innoInstallation ?? null;
+            return innoInstallation;
         }
 
         /// <summary>
