@@ -131,9 +131,8 @@ namespace IxveNor.Erp.Core.BaseEntities
         PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties()
         {
             // Descriptor-based consumers see the class's declared properties followed by the
-            // extra fields.
-            var declaredProperties = TypeDescriptor.GetProperties(this, true).Cast<PropertyDescriptor>();
-            return new PropertyDescriptorCollection(declaredProperties.Concat(ExtraFieldPropertyCollection.Cast<PropertyDescriptor>()).ToArray());
+            // extra fields; no attributes means no filter.
+            return ((ICustomTypeDescriptor)this).GetProperties(null);
         }
 
         /// <summary />
