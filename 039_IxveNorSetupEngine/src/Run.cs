@@ -174,6 +174,7 @@ namespace IxveNor.Setup.Engine
             catch (Exception e)
             {
                 Methoden.Logging.Exception($"Exception: {e.Message}", e);
+                exitCode = 1;
             }
             finally
             {
@@ -242,8 +243,14 @@ namespace IxveNor.Setup.Engine
 
         private void End()
         {
-            while (Methoden.FileSystem.Exists(ExtractedUiPfad))
+            // A UI file that stays locked is left behind after ten tries half a second apart.
+            for (int versuch = 0; versuch < 10 && Methoden.FileSystem.Exists(ExtractedUiPfad); versuch++)
             {
+                if (versuch > 0)
+                {
+                    Thread.Sleep(500);
+                }
+
                 try
                 {
                     Methoden.FileSystem.TryToDeleteTempFiles();

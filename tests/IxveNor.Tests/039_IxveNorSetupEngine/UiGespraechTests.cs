@@ -61,10 +61,26 @@ namespace IxveNor.Tests.SetupEngine
             Assert.Equal(true, Aktion(EngineAktionen.EntfernePackageDatabase, packageDatenbank).Objekt);
             Assert.Equal(false, Aktion(EngineAktionen.EntfernePackageDatabase, packageDatenbank).Objekt);
 
+            // A UI file that can't be deleted is left behind instead of holding the engine.
+            File.SetAttributes(Pfad("temp", "IxveNorInstaller.Ui.Exe").NormalizedPath, FileAttributes.ReadOnly);
             Methoden.Pipes.Pipe.Write("STOP", Methoden);
             Assert.True(exitCode.Wait(60000));
             Assert.Equal((int)ExitCodes.UiBeendetMitExitCode, exitCode.Result);
             Assert.Contains("Befehl nicht gefunden: Unbekannt", File.ReadAllText(Pfad("log", "engine.txt").NormalizedPath));
+        }
+
+        [Fact]
+        public void EngineGibtEinenFehlerBeimStartDerUiAlsFehlerZurueck()
+        {
+            var run = new Run(new string[0]);
+            run.Methoden.Logging.SetzeLoggingOrdnerUndDateinamen(Pfad("log"), new ComparablePath("engine.txt"));
+            run.Methoden.FileSystem.SetzeTempDateipfad(Pfad("temp"));
+            // Reading the UI from the engine's resources throws.
+            run.Methoden.Assembly = new MitUi(null);
+
+            var exitCode = run.Start();
+            run.Methoden.Pipes.Pipe.PipeServer.Dispose();
+            Assert.Equal(1, exitCode);
         }
 
         private PipeModel Frage(string abfrage)
