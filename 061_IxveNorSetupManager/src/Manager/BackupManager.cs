@@ -459,14 +459,15 @@ namespace IxveNor.Setup.Manager.Manager
             {
                 try
                 {
-                    // Entries that are not RegistryKeyBackup are skipped. The value is written
-                    // only as a string; any other type arrives as null.
+                    // Entries that are not RegistryKeyBackup are skipped. The value goes back in
+                    // the text form WriteKey reads: numbers as invariant text, lists joined by '|'.
                     if (registryKeyData.Value is not RegistryKeyBackup registryBackup)
                     {
                         continue;
                     }
 
-                    await this.RegistryManager.WriteKey(registryBackup.Root, registryBackup.Key, registryBackup.Name, registryBackup.Type, registryBackup.Value as string);
+                    await this.RegistryManager.WriteKey(registryBackup.Root, registryBackup.Key, registryBackup.Name, registryBackup.Type,
+                        registryBackup.Value is IEnumerable<object> lines ? string.Join("|", lines) : Convert.ToString(registryBackup.Value, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 catch (Exception ex)
                 {

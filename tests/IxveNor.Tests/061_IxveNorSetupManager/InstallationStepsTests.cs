@@ -32,16 +32,24 @@ namespace IxveNor.Tests.Setup.Manager
             File.WriteAllText(file, "vorher");
             var value = new RegistryValue { Root = "HKCU", Key = managers.RegistryKey, Name = "Modus", Type = "SZ" };
             await managers.RegistryManager.WriteKey(value.Root, value.Key, value.Name, value.Type, "vorher");
+            var number = new RegistryValue { Root = "HKCU", Key = managers.RegistryKey, Name = "Anzahl", Type = "DWORD" };
+            await managers.RegistryManager.WriteKey(number.Root, number.Key, number.Name, number.Type, "7");
+            var lines = new RegistryValue { Root = "HKCU", Key = managers.RegistryKey, Name = "Zeilen", Type = "MULTI_SZ" };
+            await managers.RegistryManager.WriteKey(lines.Root, lines.Key, lines.Name, lines.Type, "a|b");
 
             Assert.True(await managers.BackupManager.BackupFiles("Finanz", new List<IComparablePath> { new ComparablePath(file) }));
-            Assert.True(await managers.BackupManager.SaveRegistryEntries("Finanz", new[] { value }));
+            Assert.True(await managers.BackupManager.SaveRegistryEntries("Finanz", new[] { value, number, lines }));
             File.WriteAllText(file, "nachher");
             await managers.RegistryManager.WriteKey(value.Root, value.Key, value.Name, value.Type, "nachher");
+            await managers.RegistryManager.WriteKey(number.Root, number.Key, number.Name, number.Type, "8");
+            await managers.RegistryManager.WriteKey(lines.Root, lines.Key, lines.Name, lines.Type, "c");
 
             Assert.True(await managers.BackupManager.RestoreStateBeforeInstallation());
 
             Assert.Equal("vorher", File.ReadAllText(file));
             Assert.Equal("vorher", managers.RegistryManager.GetKeyValue(RegistryHive.CurrentUser, value.Key, value.Name, string.Empty));
+            Assert.Equal(7, managers.RegistryManager.GetKeyValue(RegistryHive.CurrentUser, number.Key, number.Name, 0));
+            Assert.Equal(new[] { "a", "b" }, managers.RegistryManager.GetKeyValue(RegistryHive.CurrentUser, lines.Key, lines.Name, new string[0]));
         }
 
         /// <summary>
