@@ -139,7 +139,8 @@ namespace IxveNor.Setup.Models.Installation
                 UnregisterDll = this.UnregisterDll,
                 Variables = this.Variables,
                 WindowsServiceFunction = this.WindowsServiceFunction,
-                MoveFile = this.MoveFile
+                MoveFile = this.MoveFile,
+                ExecuteCheck = this.ExecuteCheck
             };
         }
     }

@@ -55,6 +55,18 @@ namespace IxveNor.Tests.Setup.Models
         }
 
         [Fact]
+        public void ExternProductCopyKeepsItsSetupActions()
+        {
+            var check = new IxveNor.Setup.Models.XML.Functions.ExecuteCheck { Parameter = "/pruefe" };
+            var product = new ExternProduct { Name = "Runtime", ExecuteCheck = { check } };
+
+            var copy = product.Copy();
+
+            Assert.Equal("Runtime", copy.Name);
+            Assert.Same(check, Assert.Single(copy.ExecuteCheck));
+        }
+
+        [Fact]
         public void InstallationInformationInternSetupAndStandardXmlVersion()
         {
             var information = new InstallationInformation { StandardXmlVersionString = "12" };
