@@ -119,6 +119,7 @@ namespace IxveNor.Tests.Setup.Models
                 CompanyName = "IxveNor",
                 SetupName = "Setup",
                 IconPath = new ComparablePath(@"C:\Icons"),
+                Help = new Help { Url = "https://example.org/hilfe" },
                 ProductTranslation = new Dictionary<ProductName, ProductTranslation>
                 {
                     [new ProductName("Finanz")] = new ProductTranslation { DisplayNames = new List<KeyValuePair> { new KeyValuePair { Key = "de-DE", Value = "Alt" } } },
@@ -143,6 +144,9 @@ namespace IxveNor.Tests.Setup.Models
             Assert.Equal(@"C:\Icons", merged.IconPath.NormalizedPath);
             Assert.Equal(2, merged.ProductTranslation.Count);
             Assert.Equal("Neu", merged.ProductTranslation[new ProductName("Finanz")].DisplayNames.Single().Value);
+            Assert.Equal("https://example.org/hilfe", merged.Help.Url);
+            // The fallback is shared by every branding and keeps its own translations.
+            Assert.Equal("Alt", fallback.ProductTranslation[new ProductName("Finanz")].DisplayNames.Single().Value);
         }
     }
 }

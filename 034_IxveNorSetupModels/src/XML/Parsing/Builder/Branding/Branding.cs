@@ -36,6 +36,10 @@ namespace IxveNor.Setup.Models.XML.Parsing.Builder.Branding {
 
       Colors = branding.Colors ?? fallback.Colors;
 
+      Help = branding.Help ?? fallback.Help;
+
+      Ai = branding.Ai ?? fallback.Ai;
+
       Contact = branding.Contact ?? fallback.Contact;
 
       Database = branding.Database ?? fallback.Database;
@@ -50,10 +54,9 @@ namespace IxveNor.Setup.Models.XML.Parsing.Builder.Branding {
 
       #region ProductTranslation merged by ProductName not overwriting the whole group
       // Merge-Logik: Übernimm die PT aus dem Fallback und aktualisiere (oder ergänze) sie nur, wenn für den gleichen ProductName eine PT existiert
-      ProductTranslation = fallback.ProductTranslation;
-      // The fallback's dictionary instance is reused and changed here, so the fallback object sees
-      // these entries too. An entry for the same product name replaces the fallback's entry, and
-      // new names are added.
+      ProductTranslation = new Dictionary<ProductName, ProductTranslation>(fallback.ProductTranslation);
+      // The fallback's entries are copied, so the fallback itself stays as it is. An entry for the
+      // same product name replaces the fallback's entry, and new names are added.
       foreach (var x in branding.ProductTranslation) {
         if (ProductTranslation.ContainsKey(x.Key)) {
           ProductTranslation.Remove(x.Key);
