@@ -50,11 +50,12 @@ namespace IxveNor.Setup.Manager.Manager
 
 		/// <summary>
 		/// Each file is written independently, so one failed write does not stop the others. The
-		/// result is always true, even when every write failed.
+		/// result is false when any write failed.
 		/// </summary>
 		public async Task<bool> Write(Dictionary<IComparablePath, IniData> newIniFileData)
 		{
 			var parser = new FileIniDataParser();
+			var written = true;
 			foreach (var iniFilePath in newIniFileData.Keys)
 			{
 				if (newIniFileData.TryGetValue(iniFilePath, out var iniData))
@@ -66,13 +67,14 @@ namespace IxveNor.Setup.Manager.Manager
 					catch (Exception ex)
 					{
 						Logger.LogError(ex, $"Fehler beim Schreiben in die Ini-Datei '{iniFilePath.NormalizedPath}'");
+						written = false;
 					}
 				}
 			}
 
 			await Task.Yield();
 
-			return true;
+			return written;
 		}
 	}
 }

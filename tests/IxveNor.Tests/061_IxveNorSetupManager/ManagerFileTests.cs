@@ -77,6 +77,7 @@ namespace IxveNor.Tests.Setup.Manager
 
             Assert.Equal(@"D:\IxveNor", read["Allgemein"]["Installationspfad"]);
             Assert.Null(manager.ReadSync(new ComparablePath(Path.Combine(directory, "fehlt.ini"))));
+            Assert.False(await manager.Write(new Dictionary<IComparablePath, IniData> { [new ComparablePath(Path.Combine(directory, "fehlt", "a.ini"))] = data }));
         }
 
         private class TestLogger : SetupLogger
