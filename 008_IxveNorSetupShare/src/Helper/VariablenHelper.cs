@@ -295,7 +295,9 @@ public static class VariablenHelper
             val = val.Substring("file:\\\\\\".Length);
         }
 
-        if (Path.GetExtension(val) != string.Empty)
+        // A value with an extension is taken as a file, unless it is an existing folder such as
+        // "IxveNor 24.1".
+        if (Path.GetExtension(val) != string.Empty && !Directory.Exists(val))
         {
             val = Path.GetDirectoryName(val);
         }

@@ -60,6 +60,15 @@ namespace IxveNor.Tests.SetupShare
         }
 
         [Fact]
+        public void VerzeichnisvariableMitPunktImOrdnernamenBleibtDerOrdner()
+        {
+            var ordner = Directory.CreateDirectory(Path.Combine(Ordner, "IxveNor 24.1")).FullName;
+            var variablen = new List<XmlVariable> { new XmlVariable("Ordner", ordner) { IstVerzeichnis = true } };
+
+            Assert.Equal(ordner.Replace("/", "\\"), variablen.ErmittleVariablenWert<string>(variablen, Methoden));
+        }
+
+        [Fact]
         public void SchluesselOhneBasisWirdUnterLocalMachineGeoeffnet()
         {
             Registry.LocalMachine.CreateSubKey(schluessel + @"\7").Close();
