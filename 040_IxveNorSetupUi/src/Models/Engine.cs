@@ -740,7 +740,8 @@ namespace IxveNor.Setup.Ui.Models
         {
             foreach (var info in aktuelleInstallation.InstallierteProdukteInfos)
             {
-                foreach (var package in packages.Where(x => x.Art == "Mobil"))
+                // Nur die einzelne Mobil-Installation beschreibt mit ihrem Eintrag die Mobil-Packages.
+                foreach (var package in packages.Where(x => x.Art == "Mobil" && aktuelleInstallation.IstEinzelInstallation))
                 {
                     package.AktuellerStatus = info.Installiert
                         ? AktuellerStatus.Installiert

@@ -154,6 +154,25 @@ namespace IxveNor.Tests.SetupUi
             Assert.Equal(GeplanterStatus.Installieren, package.GeplanterStatus);
         }
 
+        [Fact]
+        public void MobilPackageUebernimmtNichtDieProdukteEinerAltenSuite()
+        {
+            var mobil = new Package { Id = "Mobil", Art = "Mobil", Version = new Version(3, 0), ZuweisungAlteProduktSetups = new List<string>() };
+            var engine = new Engine
+            {
+                Methoden = Methoden,
+                Setupinformationen = new InstallerSetup { Versionsnummer = "5.1", Sprachversion = new XmlSprachversion("Deutschland", "D", "CH") },
+                Packages = new List<Package> { mobil }
+            };
+            var installation = new Installation { Version = "5.0", IstSuiteZuEinerAltenInstallation = true };
+            installation.InstallierteProdukteInfos.Add(new PackageInfo("IxveNor Finanz", "IxveNor Finanz", "5.0"));
+
+            engine.SetzeAktuelleStatus(installation);
+
+            Assert.Equal(AktuellerStatus.NichtInstalliert, mobil.AktuellerStatus);
+            Assert.Null(mobil.InstallierteVersion);
+        }
+
         [Theory]
         [InlineData("<Standard version=\"1,200\" />", 1200)]
         [InlineData("<Standard />", -1)]
